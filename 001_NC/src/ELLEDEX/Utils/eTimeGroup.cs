@@ -1,0 +1,12 @@
+namespace ELLEDEX.Utils
+{
+    /// <summary>
+    /// Groups of timers.
+    /// </summary>
+    public enum eTimeGroup
+    {
+        common,
+        map,
+        map_ui
+    }
+}
