@@ -59,9 +59,8 @@ public class BlockMeshGenerator : MonoBehaviour
 
     private void Start()
     {
-        // Index 0 is never queued, so block 0 is never generated; the ascending loop leaves the
-        // list sorted as the search expects.
-        for(int i = 1; i < roadGraphGenerator.blocks.Count; i++)
+        // The ascending loop leaves the list sorted as the search expects.
+        for(int i = 0; i < roadGraphGenerator.blocks.Count; i++)
         {
             ungeneratedBlocks.Add(i);
         }

@@ -119,9 +119,7 @@ public class HouseGenerator : MonoBehaviour
         }
         else if (CarManager.instance != null)
         {
-            // The car position is only compared for change. The value stored afterwards is the
-            // gen_center position, so the two may seldom match and generation can rerun every idle
-            // frame.
+            // The car position is only compared for change.
             Vector2 newpos = MapSettings.instance.settings.GameToWorldPosition(CarManager.instance.GetPosition());
             if (center_last_pos != newpos)
             {
@@ -130,7 +128,7 @@ public class HouseGenerator : MonoBehaviour
                 housesToGenerate.Clear();
                 Generate();
 
-                center_last_pos = gen_center.transform.position;
+                center_last_pos = newpos;
             }
         }
     }
@@ -180,10 +178,8 @@ public class HouseGenerator : MonoBehaviour
 
     private IEnumerator GenerateHouse(House house, SuperLoop loop)
     {
-        // Yielding here does not stop the routine; a null house still reaches GetMesh on the next
-        // step.
         if (house == null)
-            yield return null;
+            yield break;
 
         Mesh mesh = house.GetMesh();
         mesh.Clear();
@@ -315,8 +311,7 @@ public class HouseGenerator : MonoBehaviour
                         hasRoof = false;
                 }
 
-                // These two checks step by 3, so only every third edge of the outline is tested.
-                for (int j = 0; j < vertCount && hasRoof; j += 3)
+                for (int j = 0; j < vertCount && hasRoof; j++)
                 {
                     Vector2 v0 = roofVerts[j % vertCount];
                     Vector2 v1 = loop.verts[j % vertCount];
@@ -328,7 +323,7 @@ public class HouseGenerator : MonoBehaviour
                         hasRoof = false;
                 }
 
-                for (int j = 0; j < vertCount && hasRoof; j += 3)
+                for (int j = 0; j < vertCount && hasRoof; j++)
                 {
                     Vector2 v0 = loop.verts[(j + 1) % vertCount];
                     Vector2 v1 = roofVerts[(j + 1) % vertCount];

@@ -62,8 +62,8 @@ public class TravelData
     }
 
     /// <summary>
-    /// This overload and the copy constructor leave the fare multiplier at its 1.0 field default,
-    /// so fare then equals distance.
+    /// This overload leaves the fare multiplier at its 1.0 field default, so fare then equals
+    /// distance.
     /// </summary>
     public TravelData(float distance, float tip)
     {
@@ -71,14 +71,13 @@ public class TravelData
         _tip = tip;
     }
 
-    /// <summary>
-    /// Copies the computed tip, not the raw percentage, so the copy's tip getter applies the
-    /// multipliers a second time.
-    /// </summary>
     public TravelData(TravelData data)
     {
-        _tip = data.tip;
+        _tip = data._tip;
         _distance = data._distance;
+        _fare_mul = data._fare_mul;
+        _tip_mul = data._tip_mul;
+        _path = data._path;
     }
 
     public float fare

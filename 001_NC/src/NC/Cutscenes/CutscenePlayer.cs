@@ -284,12 +284,12 @@ namespace NC.Cutscenes
         }
 
         /// <summary>
-        /// Stops whatever is playing after 5 seconds, even if another cutscene has taken over.
+        /// Stops the given cutscene after 5 seconds, unless another cutscene has taken over.
         /// </summary>
         IEnumerator WaitAndStopCutscene(CutsceneScript cutscene)
         {
             yield return new WaitForSeconds(5f);
-            if(is_playing)
+            if(is_playing && _current_cutscene._platform_cutscene_player.cutscene == cutscene)
             {
                 StopCutscene();
             }

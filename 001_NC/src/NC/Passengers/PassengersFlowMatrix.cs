@@ -457,10 +457,8 @@ namespace NC.Passengers
 
             // Get random passenger from result list
             List<FetchResult> results = null;
-            // The draw starts at 1 rather than 0. The chosen passenger is the first slot whose
-            // running total reaches the drawn value, so a slot whose threshold is below 1 is never
-            // picked.
-            float startingRandomValue = Random.Range(1, maxWeight);
+            // The chosen passenger is the first slot whose running total reaches the drawn value.
+            float startingRandomValue = Random.Range(0f, maxWeight);
             int foundIndex = -1;
             if (verboseLog)
             {
@@ -498,7 +496,7 @@ namespace NC.Passengers
                     }
 
                     // calculate next one
-                    startingRandomValue = Random.Range(1, maxWeight);
+                    startingRandomValue = Random.Range(0f, maxWeight);
                     result = DOFetchNext_RetrieveRandomPassenger(ref foundIndex, startingRandomValue, availablePassengers, maxPassengerWeight, finalWeights, storeExtraData);
                     if (result == null) { break; }
                     results.Add(result);

@@ -363,9 +363,8 @@ public class PassengersFlowPriority {
             return false;
         }
 
-        // Walks from the end back over n + 1 entries (or the whole list), so this looks at the
-        // tail of the list while lastPassenger uses index 0.
-        for (var i = prevPlayedPassengers.Count - 1; i >= Mathf.Max(0, prevPlayedPassengers.Count - 1 - n); --i) {
+        // Walks the n + 1 newest entries (or the whole list): index 0 is the latest passenger.
+        for (var i = 0; i <= Mathf.Min(n, prevPlayedPassengers.Count - 1); ++i) {
             if (prevPlayedPassengers[i].is_forced_passenger) {
                 return true;
             }

@@ -546,12 +546,11 @@ namespace NC.Room
             _popup_document.SetContent(doc);
             _popup_document.Show();
 
-            // Affordability is checked on the raw cost, without the difficulty multiplier applied
-            // in AnalyzeDocument.
-            if (TimelineManager.instance.CanConsume(doc.clue.cost, ENightScene.Room))
+            float cost_multiplier = SaveManager.IsLoaded ? SaveManager.instance.current_save.difficulty.doc_analysis_mul : 1;
+            if (TimelineManager.instance.CanConsume(doc.clue.cost * cost_multiplier, ENightScene.Room))
             {
                 doc.analyzable = true;
-                TimelineManager.instance.PreviewConsume(doc.clue.cost, ENightScene.Room);
+                TimelineManager.instance.PreviewConsume(doc.clue.cost * cost_multiplier, ENightScene.Room);
 
                 _popup_document.SetAnalyzable(true);
             }

@@ -84,15 +84,15 @@ namespace NC.Save
 		}
 
 		/// <summary>
-		/// Treated as seconds. Days are dropped and seconds are ignored: 3725 s gives "1h2m", 45 s
-		/// gives "0m", and 90000 s (25 h) gives "1h".
+		/// Treated as seconds. Seconds are ignored: 3725 s gives "1h2m", 45 s gives "0m", and
+		/// 90000 s gives "25h".
 		/// </summary>
 		public string total_play_time_string{
 			get{
 				TimeSpan span = TimeSpan.FromSeconds(_total_play_time);
 				string ret = string.Empty;
 
-				if (span.Hours > 0) { ret += span.Hours.ToString() + "h"; }
+				if ((int)span.TotalHours > 0) { ret += ((int)span.TotalHours).ToString() + "h"; }
 				if (span.Minutes > 0) { ret += span.Minutes.ToString() + "m"; }
 				if (string.IsNullOrEmpty(ret)) { ret = "0m";}
 				return ret;

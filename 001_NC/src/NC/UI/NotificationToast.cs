@@ -71,8 +71,7 @@ namespace NC.UI {
         }
 
         public void Show(EClueType type) {
-            // Every type is stored as one of the two FAKE keys, so the POI branch in
-            // ShowAndDismiss is never taken for queued items.
+            // Every type is stored as one of the two FAKE keys.
             var real_type = type == EClueType.POI ? EClueType.FAKE_POI : EClueType.FAKE;
             if (!_clues_to_display.ContainsKey(real_type)) {
                 _clues_to_display.Add(real_type, 0);
@@ -90,7 +89,7 @@ namespace NC.UI {
             // A count of 1 uses the singular key and 2 or more the plural, e.g.
             // "UI.ROOM.CLUES.DISCOVERED".
             var plural = count > 1 ? "S" : string.Empty;
-            if (type == EClueType.POI) {
+            if (type == EClueType.FAKE_POI) {
                 _text.text = string.Format(LocalizationManager.instance.GetLocalizedString("UI.ROOM.POI" + plural + ".DISCOVERED"), count);
             } else {
                 _text.text = string.Format(LocalizationManager.instance.GetLocalizedString("UI.ROOM.CLUE" + plural + ".DISCOVERED"), count);

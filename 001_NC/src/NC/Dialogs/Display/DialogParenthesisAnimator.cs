@@ -149,8 +149,8 @@ namespace NC.Dialogs.Display
         }
 
         /// <summary>
-        /// Only brackets showing for thoughts are faded; the speaker is kept, so the next thoughts
-        /// line counts as repeated and is skipped.
+        /// Only brackets showing for thoughts are faded; the speaker is reset, so the next thoughts
+        /// line shows them again.
         /// </summary>
         public void Hide()
         {
@@ -164,6 +164,7 @@ namespace NC.Dialogs.Display
             if (_current_speaker == DialogSpeaker.thoughts)
             {
                 HideParenthesis();
+                _current_speaker = DialogSpeaker.driver;
             }
         }
 

@@ -55,9 +55,7 @@ namespace NC.Dialogs.Triggers
 
             var lock_dialog = (match.Groups[1]).ToString() == "!";
 
-            // Matches on the full action, so "!anim" passes the regex but hits the default and
-            // returns false.
-            switch (trigger.action)
+            switch (match.Groups[2].Value)
             {
                 case "anim":
                     for (int i = 0; i < trigger.parameters.Length; i++)

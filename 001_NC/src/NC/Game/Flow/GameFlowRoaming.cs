@@ -85,9 +85,7 @@ namespace NC.Game.Flow
 
 			if (SaveManager.instance.current_save.is_freeroaming)
 			{
-				// This clears the shared config list itself, so after one free-roam entry the
-				// forced narratives stay empty for the rest of the session.
-				forced_narratives.Clear();
+				forced_narratives = new List<ForcedNarrativePassengerBehaviourScript>();
 			}
 
 			var acc_id = SaveManager.instance.current_save.investigation.accused_suspect_id;

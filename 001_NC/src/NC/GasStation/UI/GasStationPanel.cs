@@ -326,7 +326,7 @@ namespace NC.GasStation.UI
                     {
                         if (guaranteed_gains[i].Value == gain)
                         {
-                            gain_level = i + 1;
+                            gain_level = i;
                             break;
                         }
                     }
