@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using Prompter.Utils;
 
 namespace Prompter.Runtime
 {
@@ -143,14 +145,15 @@ namespace Prompter.Runtime
 			}
 
 			/*select from variable*/
-			if(passage_title.Contains(";;") &&
-				passage_title.Contains("?"))
+			if(passage_title.Contains("?"))
 			{
 				System.Random rand = new System.Random ();
-				// From "x=1?A;;B" this takes "A;;B" and picks A or B at random.
-				string random_input = passage_title.Split ('?')[1].Replace (";;",";");
-				var choices = random_input.Split (';');
+				// From "x=1?A;;[y=2?]B;;C" this picks one part at random and keeps its target: A, B or C.
+				var choices = Regex.Split (passage_title, PrompterMatches.link_separator);
 				passage_title = choices [rand.Next (choices.Length)];
+				Match conditional = Regex.Match (passage_title, PrompterMatches.conditional_link_value);
+				if(conditional.Success)
+					passage_title = conditional.Groups[4].ToString();
 			}
 
 			/*find the passage we're interested in*/

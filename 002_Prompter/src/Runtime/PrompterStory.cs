@@ -208,9 +208,9 @@ namespace Prompter.Runtime
 			PassageContext prev_context = _history.GetPreviousPassage ();
 			PassageContext current_context = _history.GetBackToContext (prev_context);
 			LoadPassage (current_context.passage);
-			// Loading the passage runs its modifiers again; this line puts back the variables
-			// saved for that passage.
-			variables = current_context.variables;
+			// Loading the passage runs its modifiers again; this line puts back a copy of the
+			// variables saved for that passage, so later play leaves the saved state as it was.
+			variables = new List<DialogVariable>(current_context.variables);
 		}
 
 		/// <summary>
@@ -399,14 +399,12 @@ namespace Prompter.Runtime
 			while(can_continue)
 			{
 				string line = GetNextLine();
+				// A "<>" line reaches here empty (CleanLine strips it); it ends a block that has text.
+				if(line == "" && output != "")
+					return output;
+
 				if(!String.IsNullOrEmpty(line))
 				{
-					// A line starting with "<>" ends the block and is dropped.
-					if(Regex.IsMatch(line, @"^<>"))
-					{
-						return output;
-					}
-
 					output += line + "\n";
 				}
 			}

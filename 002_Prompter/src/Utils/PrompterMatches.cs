@@ -17,9 +17,9 @@ namespace Prompter.Utils
 		public static string variable_init = @"^\s*VAR\s*(.+)\s*=\s*([0-9]+)\s*$";
 		public static string variable_set = @"\{\s*(.+\s*[+-]?=\s*-?\d+)\s*\}";
 		/// <summary>
-		/// Only whole numbers without a sign are taken, so "x=-3" doesn't match.
+		/// Takes a negative number too, as variable_set lets the compiler store it ("x=-3").
 		/// </summary>
-		public static string variable_modifier = @"([a-zA-Z0-9_.-]+?)([+-]?=)(\d+)";
+		public static string variable_modifier = @"([a-zA-Z0-9_.-]+?)([+-]?=)(-?\d+)";
 
 		public static string userdata = @"^\s*\+\+\+\s*(.*)$";
 		public static string choice = @"^\*(.+)->(.+)$";

@@ -36,6 +36,7 @@ namespace PrompterCompiler.Parser
         public Dialog Compile (string[] content, bool validate = true) {
             if (content != null && content.Length > 0) {
                 _dialog_compiler = new DialogCompiler();
+                _current_section = null;
                 _content = content;
 
                 Parse();

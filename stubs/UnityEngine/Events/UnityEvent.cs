@@ -1,0 +1,48 @@
+// Stand-in for the Unity engine (UnityEngine.Events): UnityAction and UnityEvent. Not the engine; it lets the scripts run outside it.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+	public abstract class UnityEventBase
+	{
+		protected readonly List<Delegate> listeners = new List<Delegate>();
+
+		public void RemoveAllListeners() { listeners.Clear(); }
+
+		protected void Raise(Action<Delegate> call)
+		{
+			// A copy, so listeners may add or remove listeners while being called.
+			foreach (Delegate d in listeners.ToArray())
+				call(d);
+		}
+	}
+
+	[Serializable]
+	public class UnityEvent : UnityEventBase
+	{
+		public void AddListener(UnityAction call) { listeners.Add(call); }
+		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
+		public void Invoke() { Raise(d => ((UnityAction)d)()); }
+	}
+
+	[Serializable]
+	public class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
+		public void Invoke(T0 arg0) { Raise(d => ((UnityAction<T0>)d)(arg0)); }
+	}
+
+	[Serializable]
+	public class UnityEvent<T0, T1> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1> call) { listeners.Add(call); }
+		public void RemoveListener(UnityAction<T0, T1> call) { listeners.Remove(call); }
+		public void Invoke(T0 arg0, T1 arg1) { Raise(d => ((UnityAction<T0, T1>)d)(arg0, arg1)); }
+	}
+}
