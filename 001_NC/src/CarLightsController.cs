@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
-using UnityUtils;
 
 /// <summary>
 /// Drives the passing street-light sweep: a phase advanced by car speed is turned into left and

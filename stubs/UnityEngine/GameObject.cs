@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -46,7 +47,9 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public Scene scene { get { return new Scene(tr.root.gameObject.scene_data); } }
 		public bool activeSelf { get { return active_self; } }
-		public bool activeInHierarchy { get { return active_self && !destroyed && !asset && (tr.parent_tr == null || tr.parent_tr.go.activeInHierarchy); } }
+		public bool activeInHierarchy { get { return !asset && ActiveInTree; } }
+		/// <summary>Active in its own tree: what component look-ups use, so that they also work on a prefab asset.</summary>
+		bool ActiveInTree { get { return active_self && !destroyed && (tr.parent_tr == null || tr.parent_tr.go.ActiveInTree); } }
 
 		public void SetActive(bool value)
 		{
@@ -124,7 +127,7 @@ namespace UnityEngine
 		}
 		void Collect<T>(List<T> list, bool inactive)
 		{
-			if (!inactive && !activeInHierarchy) return;
+			if (!inactive && !ActiveInTree) return;
 			list.AddRange(GetComponents<T>());
 			foreach (Transform child in tr.children) child.go.Collect(list, inactive);
 		}
@@ -133,7 +136,7 @@ namespace UnityEngine
 		{
 			List<T> list = new List<T>();
 			for (Transform t = tr; t != null; t = t.parent_tr)
-				if (t.go.activeInHierarchy) list.AddRange(t.go.GetComponents<T>());
+				if (t.go.ActiveInTree) list.AddRange(t.go.GetComponents<T>());
 			return list.ToArray();
 		}
 
@@ -174,7 +177,8 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Instantiate: copies objects, their serialized fields (shallow) and, for a GameObject, its components and children.</summary>
+	/// <summary>Instantiate: copies objects and their serialized fields and, for a GameObject, its components and children.
+	/// References into the copied hierarchy point to the copies; lists, arrays and [Serializable] class values are copied, other references shared.</summary>
 	static class Cloner
 	{
 		internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
@@ -186,6 +190,7 @@ namespace UnityEngine
 				Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
 				CopyFields(original, copy, null);
 				copy.name = original.name + "(Clone)";
+				if (copy is ScriptableObject so) so.Loaded();
 				return copy;
 			}
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -234,22 +239,21 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					bool own = t.Assembly == typeof(Object).Assembly;
-					if (!f.IsDefined(typeof(NonSerializedAttribute), false) && (own || (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))))) list.Add(f);
+					if (!f.IsDefined(typeof(NonSerializedAttribute), false)
+						&& (own || (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && JsonUtility.Serializable(f.FieldType)))) list.Add(f);
 				}
 			fs = list.ToArray();
 			field_cache[type] = fs;
 			return fs;
 		}
 
-		static void CopyFields(object from, object to, Dictionary<Object, Object> map)
+		static void CopyFields(object from, object to, Dictionary<Object, Object> map, int depth = 0)
 		{
 			foreach (FieldInfo f in Fields(from.GetType()))
-			{
-				f.SetValue(to, Remap(f.GetValue(from), map));
-			}
+				f.SetValue(to, Remap(f.GetValue(from), map, depth));
 		}
 
-		static object Remap(object v, Dictionary<Object, Object> map)
+		static object Remap(object v, Dictionary<Object, Object> map, int depth)
 		{
 			if (v == null) return null;
 			if (v is Object o) { Object m; return map != null && map.TryGetValue(o, out m) ? m : o; }
@@ -257,14 +261,22 @@ namespace UnityEngine
 			if (v is Array a)
 			{
 				Array n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++) n.SetValue(Remap(a.GetValue(i), map), i);
+				for (int i = 0; i < a.Length; i++) n.SetValue(Remap(a.GetValue(i), map, depth), i);
 				return n;
 			}
 			if (v is IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
 			{
 				IList n = (IList)Activator.CreateInstance(v.GetType());
-				foreach (object e in l) n.Add(Remap(e, map));
+				foreach (object e in l) n.Add(Remap(e, map, depth));
 				return n;
+			}
+			Type t = v.GetType();
+			if (depth < 10 && t.IsDefined(typeof(SerializableAttribute), false) && JsonUtility.Serializable(t))
+			{
+				object copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+					? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
+				CopyFields(v, copy, map, depth + 1);
+				return copy;
 			}
 			return v;
 		}

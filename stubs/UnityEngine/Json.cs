@@ -32,7 +32,7 @@ namespace UnityEngine
 			return sw.ToString();
 		}
 		public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-		public static object FromJson(string json, Type type)
+		static object FromJson(string json, Type type)
 		{
 			if (string.IsNullOrEmpty(json)) return null;
 			if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
@@ -52,9 +52,10 @@ namespace UnityEngine
 			if (t.IsPrimitive || t == typeof(string) || t.IsEnum || typeof(Object).IsAssignableFrom(t)) return true;
 			Type e = ElementOf(t);
 			if (e != null) return !element && Serializable(e, true);
-			if (t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || t.Namespace == "System" || t.Namespace == "System.Collections.Generic") return false;
+			if (t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || IsSystem(t)) return false;
 			return t.IsDefined(typeof(SerializableAttribute), false);
 		}
+		static bool IsSystem(Type t) { return t.Namespace != null && (t.Namespace == "System" || t.Namespace.StartsWith("System.")); }
 		internal static Type ElementOf(Type t)
 		{
 			if (t.IsArray) return t.GetArrayRank() == 1 ? t.GetElementType() : null;
@@ -93,7 +94,7 @@ namespace UnityEngine
 			{
 				// the engine's objects and [Serializable] types are written field by field, even if they are enumerable
 				if (!objectType.IsPrimitive && objectType != typeof(string) && ElementOf(objectType) == null
-					&& (typeof(Object).IsAssignableFrom(objectType) || (objectType.IsDefined(typeof(SerializableAttribute), false) && objectType.Namespace != "System" && !objectType.IsEnum)))
+					&& (typeof(Object).IsAssignableFrom(objectType) || (objectType.IsDefined(typeof(SerializableAttribute), false) && !IsSystem(objectType) && !objectType.IsEnum)))
 					return CreateObjectContract(objectType);
 				return base.CreateContract(objectType);
 			}

@@ -47,6 +47,7 @@ namespace UnityEngine
 		}
 		internal override void EnabledChanged(bool value)
 		{
+			if (!awoken) return; // Awake is still pending (scene being built): OnEnable follows it
 			if (value && !live) { live = true; Send("OnEnable"); }
 			else if (!value && live) { live = false; Send("OnDisable"); }
 		}

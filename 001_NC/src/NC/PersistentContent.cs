@@ -1,7 +1,6 @@
 using NC.Passengers;
 using Prompter.Runtime;
 using PrompterCompiler.Parser;
-using PrompterCompiler.Validator;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;

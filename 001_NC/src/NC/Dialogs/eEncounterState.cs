@@ -10,6 +10,8 @@ namespace NC.Dialogs
         waiting,
         accepted,
         refused,
-        finished
+        finished,
+        undecided = waiting,
+        undefined = waiting
     }
 }

@@ -5,13 +5,6 @@ using Random = UnityEngine.Random;
 
 namespace NC.GasStation
 {
-    public enum EGasStationPrices
-    {
-        Low,
-        Regular,
-        High
-    }
-
     /// <summary>
     /// A value type, so every assignment copies it.
     /// </summary>

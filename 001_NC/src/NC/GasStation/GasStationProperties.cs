@@ -1,5 +1,4 @@
 using UnityEngine;
-using NC.Week;
 using System;
 using FMODUnity;
 using NC.Save;

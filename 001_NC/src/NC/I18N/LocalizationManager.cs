@@ -1,5 +1,4 @@
 using ELLEDEX.Utils;
-using NC.Analytics;
 using NC.Extensions;
 using NC.Save;
 using System;

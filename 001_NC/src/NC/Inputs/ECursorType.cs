@@ -8,5 +8,7 @@ namespace NC.Inputs
         regular,
         focused,
         hidden,
+        pointer = focused, action = focused, clickable = focused, Hand = focused,
+        idle = regular, unclickable = regular, Default = regular,
     }
 }

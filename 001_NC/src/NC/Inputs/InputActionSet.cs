@@ -1,5 +1,4 @@
 using NC.I18N;
-using NC.Logic;
 using NC.UI;
 using System;
 using UnityEngine;

@@ -15,6 +15,8 @@ namespace NC.Investigation
         NewsArticle,
         Rumor,
         CustomerFact,
-        CustomerVision
+        CustomerVision,
+        FAKE_POI,
+        FAKE
     }
 }

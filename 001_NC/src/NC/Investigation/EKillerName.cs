@@ -8,6 +8,7 @@ namespace NC.Investigation
     [Flags]
     public enum EKillerName
     {
+        none = 0,
         judge = 1,
         sandman = 2,
         angel = 4,

@@ -8,7 +8,6 @@ using NC.Map;
 using NC.Narrative;
 using NC.Room;
 using NC.UI;
-using NC.Voice;
 
 namespace NC.Investigation
 {
@@ -98,7 +97,7 @@ namespace NC.Investigation
 		/// <summary>
 		/// Starts a new investigation on the current save slot and saves it.
 		/// </summary>
-		public void InitInvestigation(InvestigationScript investigation, EDifficulty difficulty, Action callback)
+		public void InitInvestigation(InvestigationScript investigation, EDifficulty difficulty, Action callback = null)
 		{
 			SaveSlot save = SaveManager.instance.current_save;
 

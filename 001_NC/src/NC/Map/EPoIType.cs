@@ -11,5 +11,6 @@ namespace NC.Map
         Room,
         GasStation,
         Investigation,
+        MAX,
     }
 }

@@ -1,6 +1,6 @@
 using ELLEDEX.SkeletalSystem;
 using ELLEDEX.Utils;
-using NC.Audio;
+using MM.SkeletalSystem;
 using NC.Car;
 using NC.Dialogs;
 using NC.Dialogs.Display;

@@ -4,7 +4,6 @@ using System.Linq;
 using NC.Car;
 using NC.Extensions;
 using NC.Investigation;
-using NC.Localization;
 using NC.Map;
 using NC.Save;
 using NC.Timeline;

@@ -309,9 +309,9 @@ namespace NC.Room
                 if (guess_item != null)
                 {
                     // Update every other Clue arrows to print a link to the new Guess
-                    foreach (BoardItemClue clue_item in clues_items)
+                    foreach (BoardItemClue other_item in clues_items)
                     {
-                        clue_item.UpdateArrows();
+                        other_item.UpdateArrows();
                     }
                 }
                 return guess_item;

@@ -98,7 +98,7 @@ namespace NC.Save
         }
 
 
-        public static void Save(Action<bool> callback)
+        public static void Save(Action<bool> callback = null)
         {
             if (_data == null)
             {

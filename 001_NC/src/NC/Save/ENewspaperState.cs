@@ -7,6 +7,7 @@ namespace NC.Save
     {
         Missing,
         Acquired,
-        Read
+        Read,
+        NotPresent = Missing, NotTaken = Missing, DROPPED = Missing, COMPLETE = Read
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using NC.Accessibility;
-using NC.VideoGame;
 using UnityEngine;
 
 namespace NC.Save
@@ -72,7 +71,7 @@ namespace NC.Save
 			}));
 		}
 
-		public void Save(Action callback)
+		public void Save(Action callback = null)
 		{
 			if (current_save == null)
 			{

@@ -125,7 +125,7 @@ namespace NC.UI
 
         private int _step = 0;
         private Coroutine _coroutine = null;
-        private ShiftData _data = null;
+        private ShiftData _data;
 
         //--
 

@@ -1,5 +1,4 @@
 using ELLEDEX.Utils;
-using NC.Analytics;
 using UnityEngine;
 
 namespace NC.Utils

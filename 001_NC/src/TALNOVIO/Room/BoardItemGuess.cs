@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-namespace TALNOVIO.Room
+namespace NC.Room
 {
 	public class BoardItemGuess : BoardItem
 	{
@@ -10,7 +10,7 @@ namespace TALNOVIO.Room
 		[SerializeField] private Image _stroke;
 		[SerializeField] private Sprite[] _strokes;
 
-		public void SetGuess(RoomInvestigationBoard board, TALNOVIO.Investigation.InvestigationClue guess)
+		public void SetGuess(RoomInvestigationBoard board, NC.Investigation.InvestigationClue guess)
 		{
 			// Only a newly assigned clue gets a fresh stroke and tilt, so refreshing the same
 			// guess does not keep rotating the card.
@@ -19,7 +19,7 @@ namespace TALNOVIO.Room
 			name = "Guess #" + guess.id;
 
 			_clue_text.text = guess.id + ".title";
-			_clue_text.GetComponent<TALNOVIO.I18N.LocalizedText>().UpdateKeyAndTextContent();
+			_clue_text.GetComponent<NC.I18N.LocalizedText>().UpdateKeyAndTextContent();
 
 			if (should_rotate)
 			{
@@ -32,7 +32,7 @@ namespace TALNOVIO.Room
 			}
 		}
 
-		public TALNOVIO.Investigation.InvestigationClue Guess { get; private set; }
+		public NC.Investigation.InvestigationClue Guess { get; private set; }
 
 		public override bool show_popup_on_focus { get { return false; } }
 	}

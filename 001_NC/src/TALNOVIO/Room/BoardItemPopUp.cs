@@ -1,9 +1,9 @@
-using TALNOVIO.UI;
+using NC.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-namespace TALNOVIO.Room
+namespace NC.Room
 {
 	public abstract class BoardItemPopUp : UIPopUp
 	{

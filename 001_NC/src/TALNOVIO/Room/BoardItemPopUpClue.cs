@@ -1,10 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using TALNOVIO.I18N;
+using NC.I18N;
 using System.Collections.Generic;
 
-namespace TALNOVIO.Room
+namespace NC.Room
 {
 	public class BoardItemPopUpClue : BoardItemPopUp
 	{

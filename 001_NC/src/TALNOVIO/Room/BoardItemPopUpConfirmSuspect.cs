@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace TALNOVIO.Room
+namespace NC.Room
 {
 	public class BoardItemPopUpConfirmSuspect : BoardItemPopUp
 	{

@@ -1,9 +1,9 @@
-using TALNOVIO.I18N;
-using TALNOVIO.Investigation;
+using NC.I18N;
+using NC.Investigation;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace TALNOVIO.Room
+namespace NC.Room
 {
 	public class BoardItemPopUpSuspect : BoardItemPopUp
 	{

@@ -1,9 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TALNOVIO.Investigation;
+using NC.Investigation;
 using TMPro;
 
-namespace TALNOVIO.Room
+namespace NC.Room
 {
 	public class BoardItemSuspect : BoardItem
 	{

@@ -1,13 +1,13 @@
 using UnityEngine;
 using TMPro;
 
-namespace TALNOVIO.Room
+namespace NC.Room
 {
 	public class BoardItemVictim : BoardItem
 	{
 		[SerializeField] private TextMeshProUGUI _text;
 
-		public void SetVictim(TALNOVIO.Investigation.InvestigationVictim victim)
+		public void SetVictim(NC.Investigation.InvestigationVictim victim)
 		{
 			Victim = victim;
 			// Naming the object by id makes victims easy to find in the hierarchy.

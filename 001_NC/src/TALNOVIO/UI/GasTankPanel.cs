@@ -1,4 +1,4 @@
-namespace TALNOVIO.UI {
+namespace NC.UI {
     using UnityEngine;
     using UnityEngine.UI;
     using TMPro;

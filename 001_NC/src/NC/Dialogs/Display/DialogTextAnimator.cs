@@ -86,7 +86,7 @@ namespace NC.Dialogs.Display
             _client_id_text.color = color;
 
             _background_img.enabled = false;
-            _arrow_anim.Hide(hide_up : true, hide_down : true);
+            _arrow_anim.Hide(instant : true, hide_all : true);
 
             is_locked = false;
         }
@@ -255,7 +255,7 @@ namespace NC.Dialogs.Display
 
             // hide up and down arrow, parathesis
             _parenthesis_anim.Hide();
-            _arrow_anim.Hide(hide_up : false, hide_down : false);
+            _arrow_anim.Hide(instant : false, hide_all : false);
 
             // hide our text
             _text_sequence.Join(_client_id_text.DOFade(0.0f,

@@ -84,7 +84,7 @@ namespace NC.Dialogs.Triggers
 
             if (lock_dialog)
             {
-                 _dialog_display.Lock(_passenger_instance.GetAnimQueueSize);
+                 _dialog_display.Lock(_passenger_instance.GetAnimQueueCount);
             }
 
             return true;

@@ -80,8 +80,7 @@ namespace NC.Dialogs.Triggers
                 else
                 {
                     _cutscene_player.PlayCutscene(cutscene_name,
-                                                 cb,
-                                                 ignore_if_already_played : false);
+                                                 cb);
                 }
             }
             else

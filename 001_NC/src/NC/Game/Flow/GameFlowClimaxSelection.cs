@@ -102,7 +102,7 @@ namespace NC.Game.Flow {
                 _dropoff_data.position_world = _configurator.game_props.airport_location_props.location.world_position;
                 _dropoff_data.radius_world = settings.GameToWorldSize(0.004f);
             } else if (_potential_encounter.dropoff_location.is_set) {
-                _dropoff_data = _potential_encounter.dropoff_location as PassengerLocationData;
+                _dropoff_data = _potential_encounter.dropoff_location;
             } else {
                 _dropoff_data = new PassengerLocationData(PassengerEncounter.eLocationType.dropoff);
                 _dropoff_data.position_world = Vector2.zero;
@@ -133,7 +133,7 @@ namespace NC.Game.Flow {
                 }
                 // The icon position is made relative to the superloop centre and turned into a 3D
                 // point with Y and Z swapped, at height 0.
-                MapVisualizer.instance.ShowDestinationIcon((_path.GetLastPoint().world_position - MapSettings.instance.settings.superloop_data.world_center).ToVector3SwapYZ(0f));
+                MapVisualizer.instance.ShowDestinationIcon((_path.destination.world_position - MapSettings.instance.settings.superloop_data.world_center).ToVector3SwapYZ(0f));
 
                 // first_met is true only when the save has not met this passenger before.
                 bool first_met = SaveManager.instance.current_save.HasMetPassenger(_potential_passenger.id) ? false : true;

@@ -2,18 +2,12 @@ using NC.Map;
 using NC.UI;
 using UnityEngine;
 using NC.Car;
-using NC.UI.Dialogs;
 using NC.Save;
-using NC.Demo;
 using NC.Timeline;
-using MM.Boot;
 using NC.Inputs;
-using NC.Cheat;
 using NC.Cameras;
 using NC.I18N;
-using NC.Analytics;
 using NC.Roaming.UI;
-using NC.Roaming.NightEvents;
 using NC.Passengers;
 using NC.Music;
 

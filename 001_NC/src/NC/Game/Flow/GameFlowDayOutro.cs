@@ -1,10 +1,6 @@
 using UnityEngine;
 using NC.UI;
 using NC.Save;
-using MM.Quests;
-using NC.GAF;
-using NC.Analytics;
-using NC.Demo;
 using NC.Dialogs.Display;
 using NC.Car;
 using NC.Dialogs;
@@ -12,12 +8,7 @@ using NC.Utils;
 using NC.Inputs;
 using NC.Music;
 using NC.Map;
-using NC.Store;
-using NC.Billing;
-using MM.Boot;
-using NC.Roaming.NightEvents;
 using NC.Map.Visualizer;
-using MM.Sounds;
 
 namespace NC.Game.Flow {
     /// <summary>

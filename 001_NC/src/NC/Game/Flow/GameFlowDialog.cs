@@ -1,4 +1,3 @@
-using NC.Cheat;
 using NC.Car;
 using System.Collections.Generic;
 using NC.UI;
@@ -6,23 +5,16 @@ using UnityEngine;
 using NC.Passengers;
 using NC.Dialogs;
 using NC.Dialogs.Display;
-using NC.Repu;
 using NC.Cutscenes;
 using NC.Map;
 using NC.Timeline;
 using NC.Map.Visualizer;
 using NC.I18N;
-using NC.Demo;
-using NC.Analytics;
-using NC.GAF;
-using NC.Skins;
 using NC.Music;
 using NC.Save;
 using NC.Utils;
 using NC.Inputs;
-using NC.Roaming.NightEvents;
 using NC.Cameras;
-using NC.Help;
 using NC.Map.Navigation;
 using Prompter.Runtime;
 
@@ -283,7 +275,7 @@ namespace NC.Game.Flow {
         void OnTeleportCarVideoOver (UnityEngine.GameObject source) {
             // -1 marks "no teleport pending"; the stored ratio is clamped to 0..1 before the move.
             if (_teleporting != -1) {
-                DialogLength a = CarPassenger.instance.GetDialogLength();
+                DialogLength a = CarPassenger.instance.GetDialogLength(true);
                 DialogLength b = CarPassenger.instance.GetDialogLength(false);
                 CarManager.instance.TravelToRatio(Mathf.Clamp(Mathf.Abs(_teleporting), 0f, 1f));
                 _teleporting = -1;

@@ -10,12 +10,8 @@ using NC.Map.Navigation;
 using NC.Map.Visualizer;
 using NC.Save;
 using NC.Timeline;
-using NC.Analytics;
 using NC.Inputs;
-using NC.GAF;
-using NC.Demo;
 using NC.Extensions;
-using NC.Roaming.NightEvents;
 using NC.Cameras;
 
 namespace NC.Game.Flow {
@@ -58,7 +54,7 @@ namespace NC.Game.Flow {
                     Vector2 pos_dropoff = Vector2.zero;
                     var settings = MapSettings.instance.settings;
                     if (_forced_passenger.encounter.dropoff_location.is_set) {
-                        _dropoff_data = _forced_passenger.encounter.dropoff_location as PassengerLocationData;
+                        _dropoff_data = _forced_passenger.encounter.dropoff_location;
                     } else {
                         _dropoff_data = new PassengerLocationData(PassengerEncounter.eLocationType.dropoff);
                         _dropoff_data.position_world = Vector2.zero;

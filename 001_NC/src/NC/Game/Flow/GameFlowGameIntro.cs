@@ -16,7 +16,6 @@ using NC.Timeline;
 using NC.UI;
 using NC.Utils;
 using UnityEngine;
-using NC.Cutscenes.NCPlatformCutsceneModes;
 
 namespace NC.Game.Flow {
 	/// <summary>

@@ -5,7 +5,6 @@ using NC.I18N;
 using NC.Investigation;
 using NC.Map;
 using NC.Map.Navigation;
-using NC.Map.Navigation.NavigationPathModifiers;
 using NC.Map.Visualizer;
 using NC.Passengers;
 using NC.Save;

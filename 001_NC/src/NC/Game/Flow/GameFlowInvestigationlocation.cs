@@ -7,7 +7,6 @@ using NC.Investigation;
 using NC.GasStation.UI;
 using System;
 using NC.Inputs;
-using NC.UI.Roaming;
 
 namespace NC.Game.Flow {
     /// <summary>

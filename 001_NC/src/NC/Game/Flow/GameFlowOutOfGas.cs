@@ -1,7 +1,6 @@
 using NC.Car;
 using NC.Dialogs;
 using NC.Dialogs.Display;
-using NC.Gas;
 using NC.GasStation;
 using NC.GasStation.UI;
 using NC.Map;
@@ -22,7 +21,7 @@ namespace NC.Game.Flow {
 	public class GameFlowOutOfGas : IGameFlowState {
 
         DialogDisplay _dialog_display = null;
-		GasStationObject _closest_station = null;
+		GasStationObject _closest_station;
 		Node _closest_node = null;
 		bool _go_back_roaming = false;
         bool _go_game_over = false;

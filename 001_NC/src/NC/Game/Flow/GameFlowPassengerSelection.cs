@@ -1,4 +1,3 @@
-using MapMagic;
 using NC.Car;
 using NC.Dialogs;
 using NC.Dialogs.Display;
@@ -30,7 +29,7 @@ namespace NC.Game.Flow {
         PassengerEncounter _encounter = null;
         Vector2 _pickup_point = Vector2.zero;
         Vector2 _dropoff_point = Vector2.zero;
-        PassengerLocationData _dropoff_data = null;
+        PassengerLocationData _dropoff_data;
         NavigationPath _path = null;
         NavigationPathMeshGenerator _path_meshgen = null;
         DialogEncounter _dialog_encounter = null;
@@ -127,14 +126,14 @@ namespace NC.Game.Flow {
                 }
                 // The destination is shown relative to the superloop centre, with Y and Z swapped
                 // for the 3D map.
-                MapVisualizer.instance.ShowDestinationIcon(((_path.GetLastPoint().world_position - MapSettings.instance.settings.superloop_data.world_center)).ToVector3SwapYZ());
+                MapVisualizer.instance.ShowDestinationIcon(((_path.destination.world_position - MapSettings.instance.settings.superloop_data.world_center)).ToVector3SwapYZ());
                 bool is_first_meeting = !SaveManager.instance.current_save.HasMetPassenger(_potential_passenger.id);
                 _dialog_encounter = new DialogEncounter(_potential_passenger, _potential_encounter, is_first_meeting, _path, _dropoff_data);
                 DialogModalWindows.instance.passenger_selection.ShowSelectionProperties(_dialog_encounter, false);
                 // Range(-0.5, 0.5) on the base 1 gives 0.5 to 1.5 blocks; a second found path adds
                 // another offset.
                 _timeline_to_use = _timeline_to_use + UnityEngine.Random.Range(-0.5f, 0.5f);
-                TimelineManager.instance.PreviewConsume(_timeline_to_use);
+                TimelineManager.instance.PreviewConsume(_timeline_to_use, ENightScene.Taxi);
             }
             else {
                 // Each failure retries until 10; then Update goes back to roaming.
@@ -173,7 +172,7 @@ namespace NC.Game.Flow {
                         PointsOfInterestManager.instance.DestroyIcon(_potential_passenger);
                         // The previewed cost is spent in timeline and gas only on accept; a
                         // refusal just cancels the preview.
-                        TimelineManager.instance.Consume(_timeline_to_use);
+                        TimelineManager.instance.Consume(_timeline_to_use, ENightScene.Taxi);
                         SaveManager.instance.current_save.ConsumeGasFromBlocks(_timeline_to_use);
                         GasTankPanel.instance.UpdateDisplay();
                         return new GameFlowDialog(_dialog_encounter, _path, false, false);

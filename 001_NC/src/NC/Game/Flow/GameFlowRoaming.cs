@@ -42,7 +42,7 @@ namespace NC.Game.Flow
 		EPoIType			_selected_poi = EPoIType.MAX;
 		PassengerObject		_selected_passenger = null;
 		PassengerEncounter	_selected_encounter = null;
-		GasStationObject	_selected_station = null;
+		GasStationObject	_selected_station;
 		InvestigationPoI	_selected_clue = null;
 		float _spawn_next_time = 0;
 
@@ -561,7 +561,7 @@ namespace NC.Game.Flow
 					{
 						if (_selected_passenger.is_forced_passenger || SaveManager.instance.current_save.is_freeroaming)
 						{
-							return new GameFlowForcedPassengerAppearance(new AppearanceForcedPassenger(_selected_passenger, _selected_encounter));
+							return new GameFlowForcedPassengerAppearance(new AppearanceForcedPassenger(_selected_passenger, _selected_encounter, true));
 						}
 
 						return new GameFlowPassengerSelection(_selected_passenger, _selected_encounter);

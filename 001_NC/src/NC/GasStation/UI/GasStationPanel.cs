@@ -5,7 +5,6 @@ using UnityEngine;
 using NC.UI;
 using NC.Save;
 using NC.Inputs;
-using NC.Dialogs.View;
 using NC.Music;
 using NC.Game.Flow;
 using NC.Dialogs.Display;
@@ -161,7 +160,7 @@ namespace NC.GasStation.UI
 					}
 					else if(InputManager.instance.Actions.validate.WasPressed)
 					{
-						_cursor.StartFillLoading(HOLD_ACTIVATION_DURATION);
+						_cursor.StartFillLoading(HOLD_ACTIVATION_DURATION, null);
 						_current_area_loading = 0f;
 					}
 					else if(InputManager.instance.Actions.validate.IsPressed)

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using FMODUnity;
-using NC.Configs;
 using NC.Inputs;
 using NC.Music;
 using NC.Save;

@@ -1,6 +1,5 @@
 using NC.Investigation;
 using NC.Save;
-using NC.Sound;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -1,5 +1,3 @@
-using NC.Car.LowPolyDynamicCar;
-using NC.Map.OSMImporter;
 
 using System;
 using System.Collections.Generic;

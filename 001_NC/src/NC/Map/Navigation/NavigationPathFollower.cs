@@ -2,13 +2,9 @@ using System.Linq;
 
 using UnityEngine;
 
-using NC.Map.OSMImporter;
-using NC.Map.VirualGPS;
 using NC.Car;
 using NC.Map.Navigation;
-using NC.Map.MapBehaviour;
 using ELLEDEX.Utils;
-using NC.Map.OSMImporter.MapV2;
 
 namespace NC.Map.Navigation
 {

@@ -2,12 +2,10 @@ using UnityEngine;
 using DG.Tweening;
 
 using NC.Map;
-using NC.Map.Inputs;
 using NC.Car;
 using NC.Inputs;
 using NC.UI;
 
-using ELLEDEX.Unity;
 using UnityEngine.Assertions;
 
 namespace NC.Map.Visualizer {

@@ -132,8 +132,8 @@ namespace NC.Passengers.UI
                     Reveal current_reveal = _reveal_list[_reveal_list.Count - 1];
                     _reveal_list.Remove(current_reveal);
 
-                    PassengerObjectScript passenger_database = Configurator.instance.game_props.passengers;
-                    PassengerObject passenger = passenger_database.GetPassengerById( current_reveal.passenger_id );
+                    PassengerHolderScript passenger_database = Configurator.instance.game_props.passengers;
+                    PassengerObjectScript passenger = passenger_database.GetPassengerById( current_reveal.passenger_id );
 
                     if (passenger != null)
                     {

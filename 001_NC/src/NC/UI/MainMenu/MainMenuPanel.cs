@@ -1,9 +1,7 @@
-using NC.Cheats;
 using NC.I18N;
 using UnityEngine;
 using NC.Save;
 using NC.UI.Menu;
-using NC.Save.Factories;
 using FMODUnity;
 using System.Linq;
 using DG.Tweening;

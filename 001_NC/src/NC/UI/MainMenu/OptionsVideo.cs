@@ -9,7 +9,6 @@ using System.Linq;
 using NC.Utils;
 using NC.Save;
 using NC.I18N;
-using Ludiq;
 using NC.Investigation;
 
 namespace NC.UI.MainMenu

@@ -1,11 +1,11 @@
 using UnityEngine;
-using TALNOVIO.Car;
-using TALNOVIO.GasStation.UI;
-using TALNOVIO.GasStation;
+using NC.Car;
+using NC.GasStation.UI;
+using NC.GasStation;
 using Prompter;
-using TALNOVIO.Timeline;
+using NC.Timeline;
 
-namespace TALNOVIO.Game.Flow
+namespace NC.Game.Flow
 {
 	public class GameFlowGasStation : IGameFlowState
 	{

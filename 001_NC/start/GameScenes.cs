@@ -1,0 +1,99 @@
+// The start: the game's scenes, built in code with the root components each scene holds.
+using System;
+using System.Collections.Generic;
+using ELLEDEX.Utils;
+using NC.Cameras;
+using NC.Car;
+using NC.Cutscenes;
+using NC.Dialogs.Display;
+using NC.GasStation.UI;
+using NC.Game.Flow;
+using NC.I18N;
+using NC.Inputs;
+using NC.Investigation;
+using NC.Map;
+using NC.Map.Navigation;
+using NC.Map.Visualizer;
+using NC.Music;
+using NC.Notebook;
+using NC.Passengers;
+using NC.Roaming.UI;
+using NC.Room;
+using NC.Save;
+using NC.Stories;
+using NC.Stories.Dialog.UI;
+using NC.Test;
+using NC.Timeline;
+using NC.UI;
+using NC.UI.MainMenu;
+using NC.Utils;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace NC.Start
+{
+    public static class GameScenes
+    {
+        /// <summary>
+        /// The splash scene: its name is not in NCScenes, it is only ever the boot's first scene.
+        /// </summary>
+        public const string SPLASH = "splashscreen";
+
+        /// <summary>
+        /// Registers one builder per scene the code loads. first_scene is what the boot scene's
+        /// BootBehaviour loads.
+        /// </summary>
+        public static void Register(string first_scene)
+        {
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.boot), objects => Set(objects[objects.Length - 1].GetComponent<BootBehaviour>(), "_first_scene", new SceneField(first_scene)),
+                typeof(Configurator), typeof(TimeManager), typeof(PersistentContent), typeof(SaveManager), typeof(LocalizationManager),
+                typeof(MusicManager), typeof(InputManager), typeof(CursorBehaviour), typeof(CutscenePlayer), typeof(LoadingTransition), typeof(BootBehaviour));
+            Register(SPLASH, null, typeof(Splashscreen));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.mainmenu), null, typeof(MainMenuPanel), typeof(MenuTesterAccess));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.story_select), null, typeof(NC.StorySelect.StorySelect));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.car), null,
+                typeof(InvestigationManager), typeof(TimelineManager), typeof(MapSettings), typeof(MapNavigator), typeof(MapVisualizer),
+                typeof(MapCameraController), typeof(PointsOfInterestManager), typeof(CarManager), typeof(CarPassenger), typeof(CameraHolder),
+                typeof(ViewportResizer), typeof(DialogDisplay), typeof(DialogModalWindows), typeof(WalletPanel), typeof(GasTankPanel),
+                typeof(RoamingPanel), typeof(GasStationPanel), typeof(InvestigationLocationPanel), typeof(EndShiftPanel), typeof(IntroDayPanel),
+                typeof(IntroGamePanel), typeof(TutorialCluesPanel), typeof(NotificationToast), typeof(PausePanel), typeof(GameFlow));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.room), null,
+                typeof(InvestigationManager), typeof(TimelineManager), typeof(DialogDisplay), typeof(RoomCameraBehaviour), typeof(RoomInvestigationBoard),
+                typeof(RoomInvestigationDesk), typeof(DeskUI), typeof(NotebookLogic), typeof(NotificationToast), typeof(PausePanel), typeof(RoomFlow));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.ending_scene), null, typeof(DialogDisplay), typeof(CreditRoller), typeof(CreditSceneLogic));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.utils_character_integration), null, typeof(DialogDisplay), typeof(CharacterTester), typeof(DriverTester));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.utils_dev_mainmenu), null, typeof(MenuTester));
+            Register("stories_volume1_intro", null, typeof(StoriesDialogDisplay), typeof(NC.stories.IntroductionLogic), typeof(DisclaimerLogic));
+            Register("stories_volume1", null, typeof(StoriesDialogDisplay), typeof(NC.stories.OutroLogic));
+        }
+
+        /// <summary>
+        /// Each root component stands on a root object of its own, inactive until every field of the
+        /// scene is filled; the objects are then activated in the listed order, which wakes them.
+        /// </summary>
+        private static void Register(string scene_name, Action<GameObject[]> setup, params Type[] roots)
+        {
+            SceneManager.RegisterScene(scene_name, scene =>
+            {
+                var wiring = new SceneWiring();
+                var objects = new GameObject[roots.Length];
+                for (int i = 0; i < roots.Length; i++)
+                {
+                    objects[i] = new GameObject(roots[i].Name);
+                    objects[i].SetActive(false);
+                    wiring.Use(objects[i].AddComponent(roots[i]));
+                }
+                setup?.Invoke(objects);
+                wiring.WireAll();
+                foreach (var go in objects)
+                    go.SetActive(true);
+            });
+        }
+
+        private static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
+                .SetValue(target, value);
+        }
+    }
+}

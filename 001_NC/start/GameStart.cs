@@ -1,0 +1,73 @@
+// The start: runs the game outside the engine, scene by scene, the way the engine would.
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using NC.Utils;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace NC.Start
+{
+    /// <summary>
+    /// Registers the scenes, loads the boot scene and runs frames until the game quits or standard
+    /// input ends. Each line of standard input is the player's input: one action (see ACTIONS), then
+    /// one second of play; an empty line lets one second pass, "wait N" lets N seconds pass.
+    /// </summary>
+    public static class GameStart
+    {
+        public static readonly Dictionary<string, string> ACTIONS = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "validate", "Validate" }, { "cancel", "Cancel" }, { "special", "Special Action" }, { "automode", "Dialog: Automode" },
+            { "pause", "Pause" }, { "left", "Move Left" }, { "right", "Move Right" }, { "up", "Move Up" }, { "down", "Move Down" },
+            { "map", "Map: Movement" }, { "zoom-in", "Zoom in" }, { "zoom-out", "Zoom out" },
+            { "camera-left", "Move Camera Left" }, { "camera-right", "Move Camera Right" }, { "camera-up", "Move Camera Up" }, { "camera-down", "Move Camera Down" },
+        };
+
+        private static int FramesPerSecond { get { return Mathf.RoundToInt(1f / Time.fixedStepDelta); } }
+
+        public static int Main(string[] args)
+        {
+            GameScenes.Register(args.Length > 0 ? args[0] : GameScenes.SPLASH);
+            SceneManager.LoadScene(NCScenes.GetSceneName(NCScenes.eScenes.boot));
+
+            var lines = new System.Collections.Concurrent.BlockingCollection<string>();
+            new Thread(() =>
+            {
+                for (string line; (line = Console.ReadLine()) != null;)
+                    lines.Add(line);
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
+
+            // Typed input plays in real time; redirected input plays as fast as the frames run.
+            bool real_time = !Console.IsInputRedirected;
+            while (!EngineLoop.quitRequested)
+            {
+                string line;
+                if (real_time ? lines.TryTake(out line) : lines.TryTake(out line, Timeout.Infinite))
+                    EngineLoop.RunFrames(Play(line.Trim()) * FramesPerSecond);
+                else if (lines.IsCompleted)
+                    break;
+                else
+                {
+                    EngineLoop.RunFrame();
+                    Thread.Sleep(1000 / FramesPerSecond);
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>Queues the line's action; returns the seconds of play that follow it.</summary>
+        public static int Play(string line)
+        {
+            int seconds;
+            if (line.StartsWith("wait ") && int.TryParse(line.Substring(5), out seconds))
+                return seconds;
+            string action;
+            if (ACTIONS.TryGetValue(line, out action))
+                Input.QueueAction(action);
+            else if (line.Length > 0)
+                Console.WriteLine("[start] unknown action \"" + line + "\"; actions: " + string.Join(", ", ACTIONS.Keys));
+            return 1;
+        }
+    }
+}
