@@ -99,8 +99,10 @@ namespace NC.Start
 
         private Component Component(Type type, Component owner, string name)
         {
-            if (type == typeof(Transform) || type == typeof(RectTransform))
+            if (type == typeof(Transform))
                 return Child(owner, name).transform;
+            if (type == typeof(RectTransform))
+                return Child(owner, name).AddComponent<RectTransform>();
             Component found;
             if (type.Assembly == _game && (_shared.TryGetValue(type, out found) && found))
                 return found;

@@ -11,7 +11,7 @@ namespace NC.Tests
         {
             // start (5 lines with the trigger line, 17 words) -> corner (1, 5) -> first choice "left" (1, 6)
             // -> "home" or "lost" (1, 5 each).
-            PrompterStory story = Start(Load("walk"));
+            PrompterStory story = StartStory(Load("walk"));
             DialogLength whole = story.GetLength(false);
             Assert.Equal((4, 8, 33), (whole.depth, whole.lines, whole.words));
 
@@ -23,7 +23,7 @@ namespace NC.Tests
         [Fact]
         public void GetLengthApprox_FollowsAConditionalLink()
         {
-            DialogLength length = Start(FromLines("=== start", "Go.", "-> [x=1?]next", "=== next", "Stop here.", "-> END")).GetLengthApprox(false);
+            DialogLength length = StartStory(FromLines("=== start", "Go.", "-> [x=1?]next", "=== next", "Stop here.", "-> END")).GetLengthApprox(false);
             Assert.Equal((2, 2, 3), (length.depth, length.lines, length.words));
         }
 
@@ -31,7 +31,7 @@ namespace NC.Tests
         public void CountOccurrence_TakesThePathWithMostHits()
         {
             // "left" brings steps to 3, so its link reaches "home": 3 lines with "rain"; the "right" path has 2.
-            Assert.Equal(3, Start(Load("walk")).CountOccurrence("rain"));
+            Assert.Equal(3, StartStory(Load("walk")).CountOccurrence("rain"));
         }
     }
 }

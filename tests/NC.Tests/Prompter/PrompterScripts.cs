@@ -28,7 +28,7 @@ namespace NC.Tests
         }
 
         /// <summary>Starts a story; each action trigger it raises is added to <paramref name="triggers"/>.</summary>
-        public static PrompterStory Start(Dialog dialog, List<DialogVariable> variables = null, List<string> triggers = null)
+        public static PrompterStory StartStory(Dialog dialog, List<DialogVariable> variables = null, List<string> triggers = null)
         {
             PrompterStory story = new PrompterStory(dialog);
             if (triggers != null) { story.OnActionTriggered += trigger => triggers.Add(trigger.action); }

@@ -12,7 +12,7 @@ namespace NC.Tests
         public void GetNextLine_ShowsTextAndRaisesTriggers()
         {
             List<string> triggers = new List<string>();
-            PrompterStory story = Start(Load("cab"), null, triggers);
+            PrompterStory story = StartStory(Load("cab"), null, triggers);
             List<string> lines = new List<string>();
             while (story.can_continue) { lines.Add(story.GetNextLine()); }
 
@@ -26,7 +26,7 @@ namespace NC.Tests
         [Fact]
         public void GetNextBlock_EndsAtSeparator_GetCompleteTextReadsToTheChoices()
         {
-            PrompterStory story = Start(Load("cab"));
+            PrompterStory story = StartStory(Load("cab"));
             Assert.Equal("Good evening.\nWhere to?\n", story.GetNextBlock());
             Assert.Equal("You look tired.\nFirst time in my cab?\n", story.GetNextBlock());
             Assert.False(story.can_continue);
@@ -41,7 +41,7 @@ namespace NC.Tests
         [InlineData("text")]
         public void ChooseAnswer_FollowsTheChoiceToTheEnd(string by)
         {
-            PrompterStory story = Start(Load("cab"));
+            PrompterStory story = StartStory(Load("cab"));
             story.GetCompleteText();
             if (by == "index") { story.ChooseAnswer(1); }
             else if (by == "object") { story.ChooseAnswer(story.GetChoices()[1]); }
@@ -66,7 +66,7 @@ namespace NC.Tests
         [InlineData("x>3?hi", null)]     // no part holds: the story stops
         public void ConditionalLink_TakesTheFirstPartThatHolds(string link, string expected)
         {
-            PrompterStory story = Start(FromLines("VAR x = 3", "=== start", "Go.", "-> " + link, "=== hi", "Hi.", "=== lo", "Lo."));
+            PrompterStory story = StartStory(FromLines("VAR x = 3", "=== start", "Go.", "-> " + link, "=== hi", "Hi.", "=== lo", "Lo."));
             story.GetCompleteText();
             Assert.Equal(expected, story.current_passage?.title);
             Assert.True(story.is_over);
@@ -78,7 +78,7 @@ namespace NC.Tests
             Dialog dialog = FromLines("=== start", "Go.", "-> ??hi|lo", "=== hi", "Hi.", "=== lo", "Lo.");
             HashSet<string> reached = new HashSet<string>();
             for (int i = 0; i < 40; ++i) {
-                PrompterStory story = Start(dialog);
+                PrompterStory story = StartStory(dialog);
                 story.GetCompleteText();
                 reached.Add(story.current_passage.title);
             }
@@ -88,7 +88,7 @@ namespace NC.Tests
         [Fact]
         public void Variables_HandedInReadAndSet()
         {
-            PrompterStory story = Start(Load("cab"), new List<DialogVariable> { new DialogVariable("met", 1) });
+            PrompterStory story = StartStory(Load("cab"), new List<DialogVariable> { new DialogVariable("met", 1) });
             story.GetCompleteText();
             Assert.Equal("ask", story.current_passage.title); // met=1 took the entry through "again"
             Assert.Equal(3, story.FindVariable("trust").value);
@@ -108,14 +108,14 @@ namespace NC.Tests
         [InlineData("{gold+=4}", "gold", 4)] // undeclared: starts at 0
         public void Modifier_ChangesItsVariableOnEntry(string modifier, string name, int expected)
         {
-            PrompterStory story = Start(FromLines("VAR x = 2", "=== start", modifier, "Done."));
+            PrompterStory story = StartStory(FromLines("VAR x = 2", "=== start", modifier, "Done."));
             Assert.Equal(expected, story.FindVariable(name).value);
         }
 
         [Fact]
         public void RewindToPreviousPassage_RestoresItsLinesAndVariables()
         {
-            PrompterStory story = Start(Load("walk"));
+            PrompterStory story = StartStory(Load("walk"));
             for (int round = 0; round < 2; ++round) {
                 while (story.can_continue) { story.GetNextLine(); }
                 Assert.Equal("corner", story.current_passage.title);
@@ -131,7 +131,7 @@ namespace NC.Tests
         [Fact]
         public void RewindToPreviousLine_ReadsTheLineAgain()
         {
-            PrompterStory story = Start(Load("walk"));
+            PrompterStory story = StartStory(Load("walk"));
             story.GetNextLine();
             story.GetNextLine();
             Assert.Equal("You walk on.", story.GetNextLine()); // past the trigger line
@@ -144,7 +144,7 @@ namespace NC.Tests
         public void SkipPassage_GoesToItsLastLine()
         {
             List<string> triggers = new List<string>();
-            PrompterStory story = Start(Load("walk"), null, triggers);
+            PrompterStory story = StartStory(Load("walk"), null, triggers);
             story.GetNextLine();
             story.SkipPassage();
             Assert.Equal("The rain starts.", story.GetNextLine());
@@ -169,7 +169,7 @@ namespace NC.Tests
             Assert.Equal("SectionLinkNotFoundException", ErrorOf(() => new PrompterParser().Compile(lines)));
 
             // Unvalidated, the part is taken as a plain title that no passage has.
-            PrompterStory story = Start(new PrompterParser().Compile(lines, false));
+            PrompterStory story = StartStory(new PrompterParser().Compile(lines, false));
             Assert.Equal("Go.\n", story.GetCompleteText());
             Assert.True(story.is_over);
             Assert.Null(story.current_passage);

@@ -5,6 +5,15 @@ using Random = UnityEngine.Random;
 
 namespace NC.GasStation
 {
+#if false // a second copy of EGasStationPrices.cs, left out of the build (see the README)
+    public enum EGasStationPrices
+    {
+        Low,
+        Regular,
+        High
+    }
+#endif
+
     /// <summary>
     /// A value type, so every assignment copies it.
     /// </summary>
