@@ -32,7 +32,7 @@ using UnityEngine.SceneManagement;
 
 namespace NC.Start
 {
-    public static class GameScenes
+    public static partial class GameScenes
     {
         /// <summary>
         /// The splash scene: its name is not in NCScenes, it is only ever the boot's first scene.
@@ -45,33 +45,33 @@ namespace NC.Start
         /// </summary>
         public static void Register(string first_scene)
         {
-            Register(NCScenes.GetSceneName(NCScenes.eScenes.boot), objects => Set(objects[objects.Length - 1].GetComponent<BootBehaviour>(), "_first_scene", new SceneField(first_scene)),
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.boot), (objects, wiring) => Set(objects[objects.Length - 1].GetComponent<BootBehaviour>(), "_first_scene", new SceneField(first_scene)),
                 typeof(Configurator), typeof(TimeManager), typeof(PersistentContent), typeof(SaveManager), typeof(LocalizationManager),
                 typeof(MusicManager), typeof(InputManager), typeof(CursorBehaviour), typeof(CutscenePlayer), typeof(LoadingTransition), typeof(BootBehaviour));
-            Register(SPLASH, null, typeof(Splashscreen));
-            Register(NCScenes.GetSceneName(NCScenes.eScenes.mainmenu), null, typeof(MainMenuPanel), typeof(MenuTesterAccess));
-            Register(NCScenes.GetSceneName(NCScenes.eScenes.story_select), null, typeof(NC.StorySelect.StorySelect));
-            Register(NCScenes.GetSceneName(NCScenes.eScenes.car), null,
+            Register(SPLASH, Splash, typeof(Splashscreen));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.mainmenu), MainMenu, typeof(MainMenuPanel), typeof(MenuTesterAccess));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.story_select), StorySelect, typeof(NC.StorySelect.StorySelect));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.car), Car,
                 typeof(InvestigationManager), typeof(TimelineManager), typeof(MapSettings), typeof(MapNavigator), typeof(MapVisualizer),
                 typeof(MapCameraController), typeof(PointsOfInterestManager), typeof(CarManager), typeof(CarPassenger), typeof(CameraHolder),
                 typeof(ViewportResizer), typeof(DialogDisplay), typeof(DialogModalWindows), typeof(WalletPanel), typeof(GasTankPanel),
                 typeof(RoamingPanel), typeof(GasStationPanel), typeof(InvestigationLocationPanel), typeof(EndShiftPanel), typeof(IntroDayPanel),
                 typeof(IntroGamePanel), typeof(TutorialCluesPanel), typeof(NotificationToast), typeof(PausePanel), typeof(GameFlow));
-            Register(NCScenes.GetSceneName(NCScenes.eScenes.room), null,
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.room), Room,
                 typeof(InvestigationManager), typeof(TimelineManager), typeof(DialogDisplay), typeof(RoomCameraBehaviour), typeof(RoomInvestigationBoard),
                 typeof(RoomInvestigationDesk), typeof(DeskUI), typeof(NotebookLogic), typeof(NotificationToast), typeof(PausePanel), typeof(RoomFlow));
-            Register(NCScenes.GetSceneName(NCScenes.eScenes.ending_scene), null, typeof(DialogDisplay), typeof(CreditRoller), typeof(CreditSceneLogic));
-            Register(NCScenes.GetSceneName(NCScenes.eScenes.utils_character_integration), null, typeof(DialogDisplay), typeof(CharacterTester), typeof(DriverTester));
-            Register(NCScenes.GetSceneName(NCScenes.eScenes.utils_dev_mainmenu), null, typeof(MenuTester));
-            Register("stories_volume1_intro", null, typeof(StoriesDialogDisplay), typeof(NC.stories.IntroductionLogic), typeof(DisclaimerLogic));
-            Register("stories_volume1", null, typeof(StoriesDialogDisplay), typeof(NC.stories.OutroLogic));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.ending_scene), Ending, typeof(DialogDisplay), typeof(CreditRoller), typeof(CreditSceneLogic));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.utils_character_integration), CharacterIntegration, typeof(DialogDisplay), typeof(CharacterTester), typeof(DriverTester));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.utils_dev_mainmenu), DevMainMenu, typeof(MenuTester));
+            Register("stories_volume1_intro", StoriesIntro, typeof(StoriesDialogDisplay), typeof(NC.stories.IntroductionLogic), typeof(DisclaimerLogic));
+            Register("stories_volume1", Stories, typeof(StoriesDialogDisplay), typeof(NC.stories.OutroLogic));
         }
 
         /// <summary>
         /// Each root component stands on a root object of its own, inactive until every field of the
         /// scene is filled; the objects are then activated in the listed order, which wakes them.
         /// </summary>
-        private static void Register(string scene_name, Action<GameObject[]> setup, params Type[] roots)
+        private static void Register(string scene_name, Action<GameObject[], SceneWiring> setup, params Type[] roots)
         {
             SceneManager.RegisterScene(scene_name, scene =>
             {
@@ -83,14 +83,20 @@ namespace NC.Start
                     objects[i].SetActive(false);
                     wiring.Use(objects[i].AddComponent(roots[i]));
                 }
-                setup?.Invoke(objects);
+                if (scene_name != "boot")
+                {
+                    // Every scene has its own main camera and event system.
+                    new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+                    new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
+                }
+                setup?.Invoke(objects, wiring);
                 wiring.WireAll();
                 foreach (var go in objects)
                     go.SetActive(true);
             });
         }
 
-        private static void Set(object target, string field, object value)
+        internal static void Set(object target, string field, object value)
         {
             target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
                 .SetValue(target, value);

@@ -61,7 +61,7 @@ namespace NC.Start
 
         private static bool IsSerialized(FieldInfo f)
         {
-            return !f.IsInitOnly && !f.IsNotSerialized && !f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))
+            return !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))
                 && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
         }
 

@@ -1,0 +1,14 @@
+// The start: the investigation room scene.
+using UnityEngine;
+
+namespace NC.Start
+{
+    public static partial class GameScenes
+    {
+        /// <summary>What the scene holds beyond its root components and the wiring.</summary>
+        private static void Room(GameObject[] roots, SceneWiring wiring)
+        {
+        }
+
+    }
+}
