@@ -7,11 +7,11 @@ using UnityEngine;
 public static class ExtraMath
 {
     /// <summary>
-    /// Turns v a quarter turn counter-clockwise: (x, y) gives (-y, x).
+    /// Turns v a quarter turn clockwise: (x, y) gives (y, -x), so a clockwise outline's edges turn inward.
     /// </summary>
     public static Vector2 Rotate2D90(this Vector2 v)
     {
-        return new Vector2(-v.y, v.x);
+        return new Vector2(v.y, -v.x);
     }
 
     /// <summary>
