@@ -45,12 +45,17 @@ namespace NC.Start
         /// </summary>
         public static void Register(string first_scene)
         {
-            Register(NCScenes.GetSceneName(NCScenes.eScenes.boot), (objects, wiring) => Set(objects[objects.Length - 1].GetComponent<BootBehaviour>(), "_first_scene", new SceneField(first_scene)),
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.boot), (objects, wiring) =>
+                {
+                    Set(objects[objects.Length - 1].GetComponent<BootBehaviour>(), "_first_scene", new SceneField(first_scene));
+                    // The cursor is a UI element, placed on the canvas.
+                    objects[7].AddComponent<RectTransform>();
+                },
                 typeof(Configurator), typeof(TimeManager), typeof(PersistentContent), typeof(SaveManager), typeof(LocalizationManager),
                 typeof(MusicManager), typeof(InputManager), typeof(CursorBehaviour), typeof(CutscenePlayer), typeof(LoadingTransition), typeof(BootBehaviour));
             Register(SPLASH, Splash, typeof(Splashscreen));
             Register(NCScenes.GetSceneName(NCScenes.eScenes.mainmenu), MainMenu, typeof(MainMenuPanel), typeof(MenuTesterAccess));
-            Register(NCScenes.GetSceneName(NCScenes.eScenes.story_select), StorySelect, typeof(NC.StorySelect.StorySelect));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.story_select), StorySelect, typeof(InvestigationManager), typeof(NC.StorySelect.StorySelect));
             Register(NCScenes.GetSceneName(NCScenes.eScenes.car), Car,
                 typeof(InvestigationManager), typeof(TimelineManager), typeof(MapSettings), typeof(MapNavigator), typeof(MapVisualizer),
                 typeof(MapCameraController), typeof(PointsOfInterestManager), typeof(CarManager), typeof(CarPassenger), typeof(CameraHolder),
@@ -59,12 +64,14 @@ namespace NC.Start
                 typeof(IntroGamePanel), typeof(TutorialCluesPanel), typeof(NotificationToast), typeof(PausePanel), typeof(GameFlow));
             Register(NCScenes.GetSceneName(NCScenes.eScenes.room), Room,
                 typeof(InvestigationManager), typeof(TimelineManager), typeof(DialogDisplay), typeof(RoomCameraBehaviour), typeof(RoomInvestigationBoard),
-                typeof(RoomInvestigationDesk), typeof(DeskUI), typeof(NotebookLogic), typeof(NotificationToast), typeof(PausePanel), typeof(RoomFlow));
+                typeof(RoomInvestigationDesk), typeof(DeskUI), typeof(NotificationToast), typeof(PausePanel), typeof(RoomFlow));
             Register(NCScenes.GetSceneName(NCScenes.eScenes.ending_scene), Ending, typeof(DialogDisplay), typeof(CreditRoller), typeof(CreditSceneLogic));
-            Register(NCScenes.GetSceneName(NCScenes.eScenes.utils_character_integration), CharacterIntegration, typeof(DialogDisplay), typeof(CharacterTester), typeof(DriverTester));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.utils_character_integration), CharacterIntegration,
+                typeof(MapSettings), typeof(CameraHolder), typeof(CarManager), typeof(CarPassenger), typeof(DialogDisplay), typeof(CharacterTester), typeof(DriverTester));
             Register(NCScenes.GetSceneName(NCScenes.eScenes.utils_dev_mainmenu), DevMainMenu, typeof(MenuTester));
-            Register("stories_volume1_intro", StoriesIntro, typeof(StoriesDialogDisplay), typeof(NC.stories.IntroductionLogic), typeof(DisclaimerLogic));
-            Register("stories_volume1", Stories, typeof(StoriesDialogDisplay), typeof(NC.stories.OutroLogic));
+            Register("stories_volume1_intro", StoriesIntro, typeof(DisclaimerLogic));
+            Register("stories_volume1", Stories, typeof(IntroductionMoviePlayer), typeof(NC.stories.IntroductionLogic), typeof(CharacterChoiceDisplay),
+                typeof(StoriesDialogDisplay), typeof(UIChoiceController), typeof(NC.Stories.Sounds.MusicPlayer), typeof(NC.Stories.Sounds.SoundParameterManager));
         }
 
         /// <summary>

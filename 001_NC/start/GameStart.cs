@@ -11,7 +11,8 @@ namespace NC.Start
     /// <summary>
     /// Registers the scenes, loads the boot scene and runs frames until the game quits or standard
     /// input ends. Each line of standard input is the player's input: one action (see ACTIONS), then
-    /// one second of play; an empty line lets one second pass, "wait N" lets N seconds pass.
+    /// one second of play; an empty line lets one second pass, "wait N" lets N seconds pass, "hold ACTION N"
+    /// keeps the action pressed for N seconds.
     /// </summary>
     public static class GameStart
     {
@@ -63,6 +64,13 @@ namespace NC.Start
             if (line.StartsWith("wait ") && int.TryParse(line.Substring(5), out seconds))
                 return seconds;
             string action;
+            string[] hold = line.Split(' ');
+            // "hold ACTION N": the action stays pressed for N seconds, which pass.
+            if (hold.Length == 3 && hold[0] == "hold" && ACTIONS.TryGetValue(hold[1], out action) && int.TryParse(hold[2], out seconds))
+            {
+                Input.HoldAction(action, seconds * FramesPerSecond);
+                return seconds;
+            }
             if (ACTIONS.TryGetValue(line, out action))
                 Input.QueueAction(action);
             else if (line.Length > 0)

@@ -20,6 +20,11 @@ namespace DG.Tweening
 
     public enum LoopType { Restart, Yoyo }
 
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween t, bool complete = false) { if (t != null) t.KillTween(complete); }
+    }
+
     public abstract class Tween : ABSSequentiable
     {
         /// <summary>Slack for times summed frame by frame in floats.</summary>
@@ -89,13 +94,12 @@ namespace DG.Tweening
                 complete = true;
                 Fire(on_step_complete);
                 Fire(on_complete);
-                if (auto_kill && parent == null) Kill();
+                if (auto_kill && parent == null) KillTween(false);
             }
         }
 
-        public void Kill() { Kill(false); }
-
-        public void Kill(bool complete)
+        /// <summary>Kill is an extension method, as in DOTween: killing a null tween does nothing.</summary>
+        internal void KillTween(bool complete)
         {
             if (!active) return;
             if (complete) Complete();
@@ -189,7 +193,7 @@ namespace DG.Tweening
             catch (Exception e)
             {
                 Debug.LogWarning("Tween killed: its target could not be set (" + e.Message + ")");
-                Kill();
+                KillTween(false);
             }
         }
 
@@ -286,13 +290,16 @@ namespace DG.Tweening
         internal override void Apply(int loop, float local, bool callbacks)
         {
             float p = duration > 0 ? EaseFunctions.Evaluate(ease, local / duration) * duration : 0f;
+            float fired_at = float.NaN;
             foreach (var item in _items.ToArray())
             {
-                if (!active) return;
+                // A callback that kills its own sequence does not stop the callbacks placed at the same moment.
+                if (!active && !(item.callback != null && Math.Abs(item.time - fired_at) <= EPSILON)) return;
                 if (item.callback != null)
                 {
                     if (item.fired || p + EPSILON < item.time) continue;
                     item.fired = true;
+                    fired_at = item.time;
                     if (callbacks) Fire(item.callback);
                 }
                 else if (p + EPSILON >= item.time)

@@ -77,9 +77,11 @@ namespace InControl
         public PlayerAction(string name, PlayerActionSet owner) { Name = name; Owner = owner; }
 
         bool Live { get { return Owner == null || Owner.Enabled; } }
-        public override bool IsPressed { get { return Live && Input.IsActionPressed(Name); } }
-        public override bool WasPressed { get { return Live && Input.WasActionPressed(Name); } }
-        public override bool WasReleased { get { return Live && Input.WasActionReleased(Name); } }
+        /// <summary>Fed by its own name, or by the name of a bound control ("DPadDown", "DownArrow", "LeftButton").</summary>
+        bool Fed(Func<string, bool> fed) { return Live && (fed(Name) || Bindings.Exists(b => fed(b.Control.ToString()))); }
+        public override bool IsPressed { get { return Fed(Input.IsActionPressed); } }
+        public override bool WasPressed { get { return Fed(Input.WasActionPressed); } }
+        public override bool WasReleased { get { return Fed(Input.WasActionReleased); } }
         public override float Value { get { return IsPressed ? 1f : 0f; } }
 
         public void AddDefaultBinding(Key key) { Bindings.Add(new BindingSource(BindingSourceType.KeyBindingSource, key)); }
@@ -119,9 +121,23 @@ namespace InControl
         public IList<PlayerAction> Actions { get { return _actions; } }
         public event Action<BindingSourceType> OnLastInputTypeChanged;
 
+        int _checked_frame = -1;
+
+        /// <summary>As InControl: the source type of the last binding pressed (a control fed by its name); an action fed by its own name keeps it.</summary>
         public BindingSourceType LastInputType
         {
-            get { return _last_input_type; }
+            get
+            {
+                if (_checked_frame != Time.frameCount)
+                {
+                    _checked_frame = Time.frameCount;
+                    BindingSource pressed = null;
+                    foreach (PlayerAction a in _actions)
+                        pressed = pressed ?? a.Bindings.Find(b => Input.WasActionPressed(b.Control.ToString()));
+                    if (pressed != null) LastInputType = pressed.BindingSourceType;
+                }
+                return _last_input_type;
+            }
             set
             {
                 if (_last_input_type == value) return;

@@ -68,6 +68,8 @@ namespace UnityEngine
 		public static Object Load(Type type, string name)
 		{
 			if (string.IsNullOrEmpty(name)) return null;
+			// Loading a plain Object gives the prefab: the same one as loading the GameObject.
+			if (type == typeof(Object)) type = typeof(GameObject);
 			string key = type.FullName + "|" + name;
 			Object o;
 			if (cache.TryGetValue(key, out o) && o) return o;

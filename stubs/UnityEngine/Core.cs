@@ -105,20 +105,29 @@ namespace UnityEngine
 		/// <summary>Stand-in only.</summary>
 		public static bool IsActionPressed(string name) { return Same(current, name); }
 		/// <summary>Stand-in only: down this frame and not the frame before.</summary>
-		public static bool WasActionPressed(string name) { return Same(current, name); }
+		public static bool WasActionPressed(string name) { return Same(current, name) && !Same(previous, name); }
 		/// <summary>Stand-in only: down the frame before, not this frame.</summary>
 		public static bool WasActionReleased(string name) { return Same(previous, name) && !Same(current, name); }
 
 		static bool Same(string a, string b) { return a != null && string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
 
+		static string held;
+		static int held_frames;
+		/// <summary>Stand-in only: the action is held down during the next frames (a button kept pressed).</summary>
+		public static void HoldAction(string actionName, int frames) { held = actionName; held_frames = frames; }
+
 		internal static void BeginFrame()
 		{
 			previous = current;
+			if (held_frames > 0) { held_frames--; current = held; return; }
 			// the same action twice in a row gets a frame up between the two presses
 			current = queue.Count > 0 && !Same(previous, queue.Peek()) ? queue.Dequeue() : null;
 		}
 		internal static void EndFrame() { }
-		internal static void Clear() { queue.Clear(); current = previous = null; }
+		internal static void Clear() { queue.Clear(); current = previous = held = null; held_frames = 0; mouse = Vector3.zero; }
+		static Vector3 mouse;
+		/// <summary>Stand-in only: the mouse moves to this screen position.</summary>
+		public static void MoveMouseTo(Vector2 screenPosition) { mouse = screenPosition; }
 
 		public static bool GetKey(KeyCode key) { return IsActionPressed(key.ToString()); }
 		public static bool GetKeyDown(KeyCode key) { return WasActionPressed(key.ToString()); }
@@ -126,11 +135,12 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return IsActionPressed("Mouse" + button); }
 		public static bool GetMouseButtonDown(int button) { return WasActionPressed("Mouse" + button); }
 		public static bool GetMouseButtonUp(int button) { return WasActionReleased("Mouse" + button); }
-		public static bool GetButtonDown(string buttonName) { return WasActionPressed(buttonName); }
+		/// <summary>"Submit" is also the validate button (Enter, pad A).</summary>
+		public static bool GetButtonDown(string buttonName) { return WasActionPressed(buttonName) || (buttonName == "Submit" && WasActionPressed("Validate")); }
 		public static bool touchSupported { get { return false; } }
 		public static bool anyKey { get { return current != null; } }
 		public static bool anyKeyDown { get { return current != null; } }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static Vector3 mousePosition { get { return mouse; } }
 		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
 	}
 
@@ -175,10 +185,30 @@ namespace UnityEngine
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
-	/// <summary>Nothing has a physical shape here: rays hit nothing.</summary>
+	/// <summary>Colliders are their bounds: a ray hits the active, enabled colliders whose box it crosses.</summary>
 	public static class Physics
 	{
-		public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance, int layerMask) { return 0; }
+		public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance, int layerMask)
+		{
+			int n = 0;
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				if (n >= results.Length) break;
+				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+				Bounds b = c.bounds;
+				float near = 0f, far = maxDistance;
+				for (int i = 0; i < 3 && near <= far; i++)
+				{
+					float o = ray.origin[i], d = ray.direction[i], lo = b.min[i], hi = b.max[i];
+					if (Mathf.Abs(d) < 1e-8f) { if (o < lo || o > hi) near = far + 1f; continue; }
+					float t1 = (lo - o) / d, t2 = (hi - o) / d;
+					near = Mathf.Max(near, Mathf.Min(t1, t2));
+					far = Mathf.Min(far, Mathf.Max(t1, t2));
+				}
+				if (near <= far) results[n++] = new RaycastHit { collider = c };
+			}
+			return n;
+		}
 	}
 
 	public class Event

@@ -47,7 +47,7 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public Scene scene { get { return new Scene(tr.root.gameObject.scene_data); } }
 		public bool activeSelf { get { return active_self; } }
-		public bool activeInHierarchy { get { return !asset && ActiveInTree; } }
+		public bool activeInHierarchy { get { return !tr.root.go.asset && ActiveInTree; } }
 		/// <summary>Active in its own tree: what component look-ups use, so that they also work on a prefab asset.</summary>
 		bool ActiveInTree { get { return active_self && !destroyed && (tr.parent_tr == null || tr.parent_tr.go.ActiveInTree); } }
 
@@ -257,7 +257,9 @@ namespace UnityEngine
 		{
 			if (v == null) return null;
 			if (v is Object o) { Object m; return map != null && map.TryGetValue(o, out m) ? m : o; }
-			if (v is string || v.GetType().IsValueType || v is Delegate) return v;
+			// A [Serializable] struct of the game is copied field by field below, so its references into the hierarchy are remapped too.
+			if (v is string || v is Delegate || (v.GetType().IsValueType && (v.GetType().IsPrimitive || v.GetType().IsEnum || v.GetType().Assembly == typeof(object).Assembly
+				|| !v.GetType().IsDefined(typeof(SerializableAttribute), false)))) return v;
 			if (v is Array a)
 			{
 				Array n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);

@@ -26,13 +26,79 @@ namespace UnityEngine.EventSystems
 
 		private void OnDestroy()
 		{
-			if (current == this) current = null;
+			// Another scene's event system takes over, as in the engine.
+			if (current == this) current = Array.Find(FindObjectsOfType<EventSystem>(), e => e != this);
 		}
 
 		public void SetSelectedGameObject(GameObject selected)
 		{
 			currentSelectedGameObject = selected;
 		}
+
+		/// <summary>The pointer: the topmost raycast-target graphic under the input module's mouse position
+		/// (rects in screen space, overlay canvases) gets pointer enter, the one it leaves pointer exit;
+		/// handlers are looked up from the graphic to its parents.</summary>
+		GameObject hovered;
+		void Update()
+		{
+			if (current != this) return;
+			BaseInputModule module = currentInputModule;
+			if (module != null) module.Process();
+			Vector2 p = module != null ? module.input.mousePosition : (Vector2)Input.mousePosition;
+			GameObject hit = null;
+			foreach (UI.Graphic g in FindObjectsOfType<UI.Graphic>())
+			{
+				RectTransform rt = g.transform as RectTransform;
+				if (!g.raycastTarget || rt == null) continue;
+				Rect r = rt.rect;
+				Vector3 s = rt.lossyScale, c = rt.position;
+				if (p.x >= c.x + r.xMin * s.x && p.x <= c.x + r.xMax * s.x && p.y >= c.y + r.yMin * s.y && p.y <= c.y + r.yMax * s.y) hit = g.gameObject;
+			}
+			GameObject target = Handler<IPointerEnterHandler>(hit);
+			// A press of the pointer's button (for the game's module: validate) clicks what is under it.
+			GameObject clicked = module != null && module.input.GetMouseButtonDown(0) ? Handler<IPointerClickHandler>(hit) : null;
+			if (clicked != null) foreach (IPointerClickHandler h in clicked.GetComponents<IPointerClickHandler>()) h.OnPointerClick(new PointerEventData(this) { position = p, pointerEnter = hit });
+			if (target == hovered) return;
+			// As in the engine, pointerEnter is still the object left while exits are sent.
+			var data = new PointerEventData(this) { position = p, pointerEnter = hovered };
+			GameObject left = hovered;
+			hovered = target;
+			if (left != null) foreach (IPointerExitHandler h in left.GetComponents<IPointerExitHandler>()) h.OnPointerExit(data);
+			data.pointerEnter = target;
+			if (target != null) foreach (IPointerEnterHandler h in target.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(data);
+		}
+
+		static GameObject Handler<T>(GameObject go)
+		{
+			for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+				if (t.GetComponent<T>() != null) return t.gameObject;
+			return null;
+		}
+	}
+
+	public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4 }
+
+	/// <summary>Calls its entries' callbacks for the pointer events it receives.</summary>
+	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
+	{
+		public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
+		public class Entry
+		{
+			public EventTriggerType eventID = EventTriggerType.PointerClick;
+			public TriggerEvent callback = new TriggerEvent();
+		}
+
+		public System.Collections.Generic.List<Entry> triggers = new System.Collections.Generic.List<Entry>();
+
+		void Execute(EventTriggerType id, BaseEventData data)
+		{
+			foreach (Entry e in triggers.ToArray()) if (e.eventID == id) e.callback.Invoke(data);
+		}
+		public virtual void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
+		public virtual void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
+		public virtual void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
+		public virtual void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
+		public virtual void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
 	}
 
 	public class BaseInput : UIBehaviour
@@ -58,11 +124,39 @@ namespace UnityEngine.EventSystems
 				return found != null ? found : gameObject.AddComponent<BaseInput>();
 			}
 		}
+
+		/// <summary>Called by the event system every frame.</summary>
+		public virtual void Process() { }
 	}
 
 	public abstract class PointerInputModule : BaseInputModule { }
 
-	public class StandaloneInputModule : PointerInputModule { }
+	/// <summary>
+	/// Keyboard and pad navigation, as the engine's module: with nothing selected, the event system's first selected
+	/// object is; the arrows (the "Move Up/Down/Left/Right" actions) move the selection to the previous or next active,
+	/// interactable selectable (nothing is laid out here: in the order they were made); Submit (the validate button)
+	/// goes to the selected object's submit handlers.
+	/// </summary>
+	public class StandaloneInputModule : PointerInputModule
+	{
+		public override void Process()
+		{
+			EventSystem es = GetComponent<EventSystem>();
+			if (es == null || !es.sendNavigationEvents) return;
+			GameObject selected = es.currentSelectedGameObject;
+			if (selected == null || !selected.activeInHierarchy) es.SetSelectedGameObject(selected = es.firstSelectedGameObject);
+			int step = Input.WasActionPressed("Move Down") || Input.WasActionPressed("Move Right") ? 1
+				: Input.WasActionPressed("Move Up") || Input.WasActionPressed("Move Left") ? -1 : 0;
+			if (step != 0)
+			{
+				var all = new System.Collections.Generic.List<UI.Selectable>(FindObjectsOfType<UI.Selectable>()).FindAll(s => s.enabled && s.interactable);
+				int i = all.FindIndex(s => s.gameObject == selected);
+				if (all.Count > 0) es.SetSelectedGameObject(all[i < 0 ? 0 : Mathf.Clamp(i + step, 0, all.Count - 1)].gameObject);
+			}
+			else if (selected != null && input.GetButtonDown("Submit"))
+				foreach (ISubmitHandler h in selected.GetComponents<ISubmitHandler>()) h.OnSubmit(new BaseEventData(es) { selectedObject = selected });
+		}
+	}
 
 	public abstract class AbstractEventData
 	{
@@ -96,4 +190,5 @@ namespace UnityEngine.EventSystems
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+	public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
 }

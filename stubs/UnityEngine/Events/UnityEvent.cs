@@ -10,12 +10,27 @@ namespace UnityEngine.Events
 
 	public abstract class UnityEventBase
 	{
-		protected readonly List<Delegate> listeners = new List<Delegate>();
+		// Listeners added from code are not copied by Instantiate; persistent calls are.
+		[NonSerialized] protected readonly List<Delegate> listeners = new List<Delegate>();
+		List<Object> persistent_targets = new List<Object>();
+		List<string> persistent_methods = new List<string>();
 
 		public void RemoveAllListeners() { listeners.Clear(); }
 
+		/// <summary>Stand-in only: a persistent call as the editor saves it (an object and its method without
+		/// arguments); Instantiate points the copy's call at the copied object. Persistent calls run first.</summary>
+		public void AddPersistentListener(Object target, string methodName)
+		{
+			persistent_targets.Add(target);
+			persistent_methods.Add(methodName);
+		}
+
 		protected void Raise(Action<Delegate> call)
 		{
+			for (int i = 0; i < persistent_targets.Count; i++)
+				if (persistent_targets[i])
+					persistent_targets[i].GetType().GetMethod(persistent_methods[i], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null)
+						.Invoke(persistent_targets[i], null);
 			// A copy, so listeners may add or remove listeners while being called.
 			foreach (Delegate d in listeners.ToArray())
 				call(d);

@@ -174,37 +174,6 @@ namespace TMPro
 		public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera) { return -1; }
 	}
 
-	public class TMP_Dropdown : Selectable
-	{
-		public class OptionData
-		{
-			public OptionData() { }
-			public OptionData(string text) { this.text = text; }
-			public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
-			public string text { get; set; }
-			public Sprite image { get; set; }
-		}
-		public class DropdownEvent : UnityEvent<int> { }
-
-		[field: NonSerialized] public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-		public List<OptionData> options { get; set; } = new List<OptionData>();
-
-		private int m_Value;
-		public int value
-		{
-			get { return m_Value; }
-			set
-			{
-				if (options.Count == 0) return;
-				int v = Mathf.Clamp(value, 0, options.Count - 1);
-				if (v == m_Value) return;
-				m_Value = v;
-				onValueChanged.Invoke(v);
-			}
-		}
-
-		public void ClearOptions() { options.Clear(); m_Value = 0; }
-		public void AddOptions(List<OptionData> added) { options.AddRange(added); }
-		public void AddOptions(List<string> added) { foreach (string s in added) options.Add(new OptionData(s)); }
-	}
+	/// <summary>The text-mesh dropdown: the same as the UI one here, since neither draws.</summary>
+	public class TMP_Dropdown : UnityEngine.UI.Dropdown { }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.UI): layout groups, layout element, scroll rect. Not the engine; it lets the scripts run outside it: they hold their values and lay out nothing.
+// Stand-in for the Unity engine (UnityEngine.UI): layout groups, layout element, scroll rect. Not the engine; it lets the scripts run outside it: they hold their values; a horizontal group lays out its children.
 using System;
 using UnityEngine.EventSystems;
 
@@ -19,7 +19,23 @@ namespace UnityEngine.UI
 		public bool childForceExpandHeight { get; set; } = true;
 	}
 
-	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+	/// <summary>Lays its active children out side by side (by their rect widths and the spacing), centred on it.</summary>
+	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
+	{
+		void LateUpdate()
+		{
+			var children = new System.Collections.Generic.List<RectTransform>();
+			foreach (Transform t in transform) if (t.gameObject.activeSelf && t is RectTransform rt) children.Add(rt);
+			float width = -spacing;
+			foreach (RectTransform rt in children) width += rt.rect.width + spacing;
+			float x = -width / 2f;
+			foreach (RectTransform rt in children)
+			{
+				rt.localPosition = new Vector3(x + rt.rect.width * rt.pivot.x, 0f, rt.localPosition.z);
+				x += rt.rect.width + spacing;
+			}
+		}
+	}
 
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 

@@ -16,10 +16,12 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Button : Selectable
+	/// <summary>Submit (see StandaloneInputModule) clicks it; its persistent calls are copied by Instantiate.</summary>
+	public class Button : Selectable, ISubmitHandler
 	{
-		public class ButtonClickedEvent : UnityEvent { }
-		[field: NonSerialized] public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		[Serializable] public class ButtonClickedEvent : UnityEvent { }
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		public virtual void OnSubmit(BaseEventData eventData) { if (IsActive() && interactable) onClick.Invoke(); }
 	}
 
 	public class Toggle : Selectable

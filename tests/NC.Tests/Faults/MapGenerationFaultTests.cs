@@ -70,10 +70,13 @@ namespace NC.Tests.Faults
             House next = HouseOn(Square(20f, 0f));
             generator.QueueHouse(gone);
             generator.QueueHouse(next);
+            Mesh gone_mesh = gone.GetMesh();
             Object.DestroyImmediate(gone.gameObject);
 
             EngineLoop.RunFrames(30);
 
+            // The routine stops at the destroyed house instead of building its mesh.
+            Assert.Empty(gone_mesh.vertices);
             Assert.Empty((List<House>)Get(generator, "housesToGenerate"));
             Assert.NotEmpty(next.GetMesh().vertices);
         }
@@ -81,11 +84,11 @@ namespace NC.Tests.Faults
         [Fact]
         public void Houses_RoofRejectedWhenAnEdgeOtherThanEveryThirdFails()
         {
-            // A quadrilateral outline with two corners given twice (indices 0-1 and 3-4): the inset
-            // roof passes the checks at edges 0 and 3 but not at edge 1.
+            // A thin outline whose short third edge (index 2) is narrower than the roof inset: the
+            // inset of that edge runs backwards, which only the check of edge 2 sees.
             SuperLoop loop = new SuperLoop();
-            loop.verts.AddRange(new[] { new Vector2(4f, 5f), new Vector2(4f, 5f), new Vector2(0f, -3f), new Vector2(5f, 3f), new Vector2(5f, 3f), new Vector2(6f, 6f) });
-            loop.tris.AddRange(new ushort[] { 5, 1, 0, 5, 2, 1, 5, 3, 2, 5, 4, 3 });
+            loop.verts.AddRange(new[] { new Vector2(-6f, -6f), new Vector2(-2f, -5f), new Vector2(0f, -6f), new Vector2(2f, -8f) });
+            loop.tris.AddRange(new ushort[] { 0, 1, 2, 0, 2, 3 });
             loop.CalculateBounds();
             HouseGenerator generator = Houses();
             House house = HouseOn(loop);
@@ -95,7 +98,7 @@ namespace NC.Tests.Faults
 
             // Walls (4 vertices per edge) and a flat cap (one per outline point), no sloped roof band.
             Assert.Empty((List<House>)Get(generator, "housesToGenerate"));
-            Assert.Equal(6 * 4 + 6, house.GetMesh().vertices.Length);
+            Assert.Equal(4 * 4 + 4, house.GetMesh().vertices.Length);
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using ELLEDEX.Utils;
 using NC.Game.Flow;
@@ -35,7 +34,7 @@ namespace NC.Tests.Faults
         public void ForcedUnseenInLastN_LooksAtTheNewestPassengers()
         {
             Configure();
-            Environment.SetEnvironmentVariable("NC_SAVE_PATH", Path.Combine(Path.GetTempPath(), "nc-faults-" + Guid.NewGuid().ToString("N")));
+            FreshSaveFolder();
             CommonDataManager.Load(null, true);
             PassengersFlowPriority rule = new PassengersFlowPriority(PassengersFlowPriority.eType.forced_unseen_in_last_N_encounters, new IntRange(0, 0), 0) { priority = 1 };
             PassengerObject candidate = new PassengerObject(Passenger());
@@ -75,7 +74,6 @@ namespace NC.Tests.Faults
         [Fact]
         public void FreeRoam_KeepsTheConfiguredForcedNarratives()
         {
-            Environment.SetEnvironmentVariable("NC_SAVE_PATH", Path.Combine(Path.GetTempPath(), "nc-faults-" + Guid.NewGuid().ToString("N")));
             InvestigationScript freeroam = ScriptableObject.CreateInstance<InvestigationScript>();
             freeroam.id = "freeroam";
             freeroam.dialog_variables = new List<DialogVariable>();
@@ -95,7 +93,7 @@ namespace NC.Tests.Faults
             });
             Make<PersistentContent>();
             Make<InvestigationManager>();
-            Make<SaveManager>().Load(SaveManager.FREEROAM_SLOT, null);
+            LoadNewSave(SaveManager.FREEROAM_SLOT);
             EngineLoop.RunFrame();
 
             Call(new GameFlowRoaming(), "GetNextPassengers");

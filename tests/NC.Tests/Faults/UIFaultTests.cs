@@ -55,16 +55,10 @@ namespace NC.Tests.Faults
             toast.Show(EClueType.POI);
             EngineLoop.RunFrames(15);
             Assert.Equal("2 new places", ToastText(toast));
-        }
 
-        [Fact]
-        public void Toast_NewClue_StillShowsTheClueText()
-        {
-            NotificationToast toast = MakeToast();
-
+            EngineLoop.RunFrames(150);
             toast.Show(EClueType.Clue);
             EngineLoop.RunFrames(15);
-
             Assert.Equal("1 new clue", ToastText(toast));
         }
 

@@ -139,7 +139,7 @@ namespace NC.Save
 				var props = Configurator.instance.game_props.investigation;
 				// The enum value indexes the configured difficulty list, so that list must stay in
 				// easy, normal, hard order.
-				return 	props.difficulties[(int)this._difficulty];
+				return 	props.difficulties[(int)this._investigation.difficulty];
 			}
 		}
 		public int seed { 
