@@ -52,7 +52,7 @@ namespace NC.Start
                     objects[7].AddComponent<RectTransform>();
                 },
                 typeof(Configurator), typeof(TimeManager), typeof(PersistentContent), typeof(SaveManager), typeof(LocalizationManager),
-                typeof(MusicManager), typeof(InputManager), typeof(CursorBehaviour), typeof(CutscenePlayer), typeof(LoadingTransition), typeof(BootBehaviour));
+                typeof(MusicManager), typeof(InputManager), typeof(CursorBehaviour), typeof(CutscenePlayer), typeof(SaveLoadWidget), typeof(LoadingTransition), typeof(BootBehaviour));
             Register(SPLASH, Splash, typeof(Splashscreen));
             Register(NCScenes.GetSceneName(NCScenes.eScenes.mainmenu), MainMenu, typeof(MainMenuPanel), typeof(MenuTesterAccess));
             Register(NCScenes.GetSceneName(NCScenes.eScenes.story_select), StorySelect, typeof(InvestigationManager), typeof(NC.StorySelect.StorySelect));
@@ -68,9 +68,9 @@ namespace NC.Start
             Register(NCScenes.GetSceneName(NCScenes.eScenes.ending_scene), Ending, typeof(DialogDisplay), typeof(CreditRoller), typeof(CreditSceneLogic));
             Register(NCScenes.GetSceneName(NCScenes.eScenes.utils_character_integration), CharacterIntegration,
                 typeof(MapSettings), typeof(CameraHolder), typeof(CarManager), typeof(CarPassenger), typeof(DialogDisplay), typeof(CharacterTester), typeof(DriverTester));
-            Register(NCScenes.GetSceneName(NCScenes.eScenes.utils_dev_mainmenu), DevMainMenu, typeof(MenuTester));
+            Register(NCScenes.GetSceneName(NCScenes.eScenes.utils_dev_mainmenu), DevMainMenu, typeof(MainMenuPanel), typeof(InvestigationManager), typeof(MenuTester));
             Register("stories_volume1_intro", StoriesIntro, typeof(DisclaimerLogic));
-            Register("stories_volume1", Stories, typeof(IntroductionMoviePlayer), typeof(NC.stories.IntroductionLogic), typeof(CharacterChoiceDisplay),
+            Register("stories_volume1", Stories, typeof(Configurator), typeof(TimeManager), typeof(MusicManager), typeof(InputManager), typeof(IntroductionMoviePlayer), typeof(NC.stories.IntroductionLogic), typeof(CharacterChoiceDisplay),
                 typeof(StoriesDialogDisplay), typeof(UIChoiceController), typeof(NC.Stories.Sounds.MusicPlayer), typeof(NC.Stories.Sounds.SoundParameterManager));
         }
 

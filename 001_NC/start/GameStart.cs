@@ -12,7 +12,7 @@ namespace NC.Start
     /// Registers the scenes, loads the boot scene and runs frames until the game quits or standard
     /// input ends. Each line of standard input is the player's input: one action (see ACTIONS), then
     /// one second of play; an empty line lets one second pass, "wait N" lets N seconds pass, "hold ACTION N"
-    /// keeps the action pressed for N seconds.
+    /// keeps the action pressed for N seconds, "mouse X Y" moves the mouse.
     /// </summary>
     public static class GameStart
     {
@@ -65,16 +65,28 @@ namespace NC.Start
                 return seconds;
             string action;
             string[] hold = line.Split(' ');
+            float x, y;
+            // "mouse X Y": the mouse moves to that point of the screen (in pixels from the bottom left).
+            if (hold.Length == 3 && hold[0] == "mouse" && float.TryParse(hold[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)
+                && float.TryParse(hold[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y))
+            {
+                Input.MoveMouseTo(new Vector2(x, y));
+                return 1;
+            }
             // "hold ACTION N": the action stays pressed for N seconds, which pass.
             if (hold.Length == 3 && hold[0] == "hold" && ACTIONS.TryGetValue(hold[1], out action) && int.TryParse(hold[2], out seconds))
             {
                 Input.HoldAction(action, seconds * FramesPerSecond);
                 return seconds;
             }
+            InControl.InputControlType control;
             if (ACTIONS.TryGetValue(line, out action))
                 Input.QueueAction(action);
+            else if (Enum.TryParse(line, false, out control) && control != InControl.InputControlType.None)
+                // A gamepad control (DPadDown, Action1…): the actions bound to it are pressed.
+                Input.QueueAction(control.ToString());
             else if (line.Length > 0)
-                Console.WriteLine("[start] unknown action \"" + line + "\"; actions: " + string.Join(", ", ACTIONS.Keys));
+                Console.WriteLine("[start] unknown action \"" + line + "\"; actions: " + string.Join(", ", ACTIONS.Keys) + ", or a gamepad control (DPadDown, Action1...)");
             return 1;
         }
     }

@@ -1,8 +1,10 @@
 // The start: the car scene, where the night is played.
+using System;
 using System.Collections.Generic;
 using NC.Dialogs.Display;
 using NC.Map.Navigation;
 using NC.Map.Visualizer;
+using NC.Cameras;
 using NC.Roaming.UI;
 using NC.UI;
 using Pathfinding;
@@ -23,12 +25,47 @@ namespace NC.Start
         {
             CursorOnCanvas();
             roots[3].AddComponent<AstarPath>();
-            roots[5].AddComponent<Camera>();
+            // The map camera: orthographic, looking down on the map plane (world x, z), drawing
+            // the map layer; the viewport resizer lays it out beside the car's camera.
+            int map_layer = LayerMask.NameToLayer("Map");
+            var map_cam = roots[5].AddComponent<Camera>();
+            map_cam.orthographic = true;
+            map_cam.transform.rotation = Quaternion.Euler(90, 0, 0);
+            map_cam.cullingMask = 1 << map_layer;
+            Set(roots[10].GetComponent<ViewportResizer>(), "cam_map", map_cam);
+            Set(roots[10].GetComponent<ViewportResizer>(), "cam_car", new GameObject("Car camera", typeof(Camera)).GetComponent<Camera>());
+            foreach (var prefab in ((NC.Map.PointsOfInterestConfiguration)AssetStore.Load(typeof(NC.Map.PointsOfInterestConfiguration), "PointsOfInterestConfiguration")).prefabs)
+                MapIcon(prefab.prefab, prefab.poi_type, map_layer);
             Transform canvas = UI("Canvas", roots[11].transform, typeof(Canvas)).transform;
             ((RectTransform)canvas).sizeDelta = new Vector2(Screen.width, Screen.height);
             canvas.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
             DialogBox(roots[11].GetComponent<DialogDisplay>(), canvas, wiring);
+            ModalWindows(roots[12].GetComponent<DialogModalWindows>(), canvas, wiring);
+            // The scene's UI events come through the game's input module (the game's cursor and buttons).
+            System.Array.Find(UnityEngine.SceneManagement.SceneManager.sceneBeingBuilt.GetRootGameObjects(), go => go.name == "EventSystem").AddComponent<CustomInputModule>();
             wiring.Use(ActionBar(canvas));
+
+            // The clue notice: its text is localized (the toast turns the localizer off to format it).
+            var toast = roots[22].GetComponent<NotificationToast>();
+            var toast_panel = UI("Notification", canvas);
+            Set(toast, "_panel", toast_panel);
+            Set(toast, "_text", Text("Text", toast_panel.transform));
+
+            // The pause menu's five choices, labelled with their keys.
+            var pause_choices = UI("Pause choices", roots[23].transform).AddComponent<PauseChoices>();
+            var pause_buttons = new List<NC.UI.Menu.ChoiceButton>();
+            string[] labels = { "UI.MENU.CONTINUE", "UI.MENU.OPTIONS", "UI.MENU.PASSIDEX", "UI.BACK", "UI.MENU.QUIT" };
+            foreach (string field in new[] { "_continue_button", "_options_button", "_passidex_button", "_back_to_menu_button", "_exit_button" })
+            {
+                var b = wiring.Use(UI(field.Trim('_'), pause_choices.transform).AddComponent<NC.UI.Menu.ChoiceButton>());
+                var label = Text("Text", b.transform);
+                label.text = labels[pause_buttons.Count];
+                Set(b, "_choice_text", label);
+                Set(pause_choices, field, b);
+                pause_buttons.Add(b);
+            }
+            SetBase(pause_choices, "_menu_choices", pause_buttons);
+            Set(roots[23].GetComponent<PausePanel>(), "_choices", wiring.Use(pause_choices));
 
             // The car's lights, with the materials of the renderers they light.
             var lights = wiring.Use(new GameObject("Car lights").AddComponent<CarLightsController>());
@@ -80,13 +117,112 @@ namespace NC.Start
             Set(houses, "wallPixels", new List<Vector2>());
             Set(houses, "roofPixels", new List<Vector2>());
 
-            // The roaming actions: two buttons, each on a panel of its own.
+            // The roaming actions: two buttons, each on a panel of its own, at the screen's right
+            // edge; the pointer focuses them and a click picks the action.
             var roaming = roots[15].GetComponent<RoamingPanel>();
             foreach (string action in new[] { "radio", "newspaper" })
             {
                 var panel = UI(action + " panel", canvas);
-                Set(roaming, "_" + action, UI(action, panel.transform, typeof(Image)).AddComponent<RoamingActionButton>());
+                var button = UI(action, panel.transform, typeof(Image), typeof(UnityEngine.EventSystems.EventTrigger)).AddComponent<RoamingActionButton>();
+                button.transform.position = new Vector3(Screen.width * 0.93f, Screen.height * (action == "radio" ? 0.3f : 0.45f), 0);
+                var trigger = button.GetComponent<UnityEngine.EventSystems.EventTrigger>();
+                On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerEnter, () => roaming.Focus(button));
+                On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerExit, () => roaming.LoseFocus(button));
+                On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerClick, action == "radio" ? (UnityEngine.Events.UnityAction)roaming.ListenToRadio : roaming.ReadNewspaper);
+                Set(roaming, "_" + action, button);
             }
+        }
+
+        /// <summary>
+        /// A map icon's prefab: on the map layer, its collider the icon's size (the icon is drawn
+        /// 400 map units wide at scale 1, about 50 pixels at the default zoom), its sprite, its
+        /// edge arrow; a passenger's icon also holds the passenger's picture and the unknown
+        /// silhouette under a mask.
+        /// </summary>
+        private static void MapIcon(GameObject prefab, NC.Map.EPoIType type, int layer)
+        {
+            if (prefab.GetComponent<NC.Map.UI.PointOfInterestIcon>() != null)
+                return;
+            prefab.layer = layer;
+            var collider = prefab.AddComponent<BoxCollider>();
+            collider.size = new Vector3(400, 1, 400);
+            Type kind = type == NC.Map.EPoIType.Passenger ? typeof(NC.Map.UI.MapPassengerIcon) : type == NC.Map.EPoIType.GasStation ? typeof(NC.Map.UI.GasStationIcon)
+                : type == NC.Map.EPoIType.Investigation ? typeof(NC.Investigation.InvestigationIcon) : typeof(NC.Map.UI.PointOfInterestIcon);
+            var icon = prefab.AddComponent(kind);
+            SetBase(icon, "_box_collider", collider);
+            SetBase(icon, "_icon_renderer", Sprite("Icon", prefab.transform));
+            var arrow = Sprite("Arrow", prefab.transform);
+            arrow.gameObject.SetActive(false);
+            SetBase(icon, "_arrow", arrow.gameObject);
+            SetBase(icon, "_arrow_link_sprite_renderer", arrow);
+            SetBase(icon, "_arrow_link_sprite", AssetStore.Load(typeof(Sprite), "map_arrow_link"));
+            if (icon is NC.Map.UI.MapPassengerIcon)
+            {
+                var passenger = new GameObject("Passenger");
+                passenger.transform.SetParent(prefab.transform, false);
+                SetBase(icon, "_passenger", passenger);
+                SetBase(icon, "_passenger_renderer", Sprite("Picture", passenger.transform));
+                SetBase(icon, "_unknow_passenger", Sprite("Unknown", prefab.transform).gameObject);
+                var mask = new GameObject("Mask", typeof(SpriteMask));
+                mask.transform.SetParent(prefab.transform, false);
+                SetBase(icon, "_mask", mask.GetComponent<SpriteMask>());
+            }
+        }
+
+        private static SpriteRenderer Sprite(string name, Transform parent)
+        {
+            var go = new GameObject(name, typeof(SpriteRenderer));
+            go.transform.SetParent(parent, false);
+            go.layer = parent.gameObject.layer;
+            return go.GetComponent<SpriteRenderer>();
+        }
+
+        /// <summary>
+        /// The ride's windows: the offer (its texts, the passenger's face, the accept and refuse
+        /// buttons the pointer clicks, each on a panel of its own, side by side at the bottom of
+        /// the screen) and the receipt; each fades with its canvas group.
+        /// </summary>
+        private static void ModalWindows(DialogModalWindows windows, Transform canvas, SceneWiring wiring)
+        {
+            var selection = wiring.Use(UI("Passenger selection", canvas, typeof(CanvasGroup)).AddComponent<NC.Passengers.UI.PassengerSelection>());
+            var panel = UI("Panel", selection.transform);
+            Set(selection, "_root_panel", panel);
+            Set(selection, "_root_passenger", UI("Passenger", selection.transform));
+            foreach (string field in new[] { "_passenger_name", "_price_text", "_distance_text", "_passenger_intro" })
+                Set(selection, field, UI(field.Trim('_'), panel.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
+            Set(selection, "_passenger_face", UI("Face", panel.transform, typeof(Image)).GetComponent<Image>());
+            foreach (string button in new[] { "accept", "refuse" })
+            {
+                var holder = UI(button + " panel", panel.transform);
+                var image = UI(button, holder.transform, typeof(Image), typeof(UnityEngine.EventSystems.EventTrigger)).GetComponent<Image>();
+                var rect = (RectTransform)image.transform;
+                rect.sizeDelta = new Vector2(300, 100);
+                rect.position = new Vector3(button == "accept" ? Screen.width * 0.65f : Screen.width * 0.35f, Screen.height * 0.15f, 0);
+                var trigger = image.GetComponent<UnityEngine.EventSystems.EventTrigger>();
+                On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerEnter, () => selection.FocusButton(image));
+                On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerExit, () => selection.StopFocusButton(image));
+                if (button == "accept")
+                    On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerClick, selection.AcceptPassenger);
+                else
+                    On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerClick, selection.RefusePassenger);
+                Set(selection, "_" + button + "_button", image);
+            }
+            Set(windows, "_passenger_selection", selection);
+
+            var end = wiring.Use(UI("End dialog", canvas, typeof(CanvasGroup)).AddComponent<NC.Passengers.UI.EndDialog>());
+            var root = UI("Root", end.transform);
+            Set(end, "_root", root);
+            foreach (string field in new[] { "_fares_text", "_tip_text", "_profits_text" })
+                Set(end, field, UI(field.Trim('_'), root.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
+            Set(end, "_prompt", UI("Prompt", root.transform, typeof(Image)).GetComponent<Image>());
+            Set(windows, "_end_dialog", end);
+        }
+
+        private static void On(UnityEngine.EventSystems.EventTrigger trigger, UnityEngine.EventSystems.EventTriggerType type, UnityEngine.Events.UnityAction call)
+        {
+            var entry = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = type };
+            entry.callback.AddListener(e => call());
+            trigger.triggers.Add(entry);
         }
 
         /// <summary>The dialog box: the text animator and the choice animator with its buttons.</summary>

@@ -29,6 +29,8 @@ namespace NC.Start
         private static void MainMenu(GameObject[] roots, SceneWiring wiring)
         {
             var panel = roots[0].GetComponent<MainMenuPanel>();
+            // The prefabs the menu instantiates, held under an inactive object of the scene (their
+            // copies come out active).
             Transform prefabs = MenuNode(panel.transform, "Prefabs", false).transform;
             GameObject root_menu = MenuNode(panel.transform, "RootMenu");
             GameObject title_screen = MenuNode(root_menu.transform, "TitleScreen");
@@ -87,11 +89,42 @@ namespace NC.Start
             Set(panel, "_options_panel_prefab", MenuOptions(prefabs, wiring));
         }
 
-        /// <summary>The developer menu: the main menu (whose root menu it shows on Back), with the MenuTester panel over it.</summary>
+        /// <summary>
+        /// The developer menu: the main menu (hidden; Back shows it) with the MenuTester panel over
+        /// it, whose sliders have their ranges and whose buttons call it; the event system's input
+        /// module (the game's) navigates them, the launch button selected first.
+        /// </summary>
         private static void DevMainMenu(GameObject[] roots, SceneWiring wiring)
         {
             MainMenu(roots, wiring);
-            roots[0].GetComponent<MainMenuPanel>().menu.SetActive(false);
+            var panel = roots[0].GetComponent<MainMenuPanel>();
+            panel.menu.SetActive(false);
+            var tester = roots[roots.Length - 1].GetComponent<MenuTester>();
+            Set(tester, "_main", panel);
+            foreach (var (field, min, max) in new[] { ("_slot", 1f, 5f), ("_nights", 1f, 7f), ("_gas", 0f, 50f), ("_money", 0f, 10000f) })
+            {
+                var slider = new GameObject(field.Trim('_')).AddComponent<Slider>();
+                slider.transform.SetParent(tester.transform, false);
+                slider.minValue = min;
+                slider.maxValue = max;
+                slider.wholeNumbers = field == "_slot" || field == "_nights";
+                Set(tester, field, slider);
+            }
+            // Night 1 with its intro, as the tester's own night rule sets it.
+            var intro = new GameObject("watch_intro").AddComponent<Toggle>();
+            intro.transform.SetParent(tester.transform, false);
+            intro.isOn = true;
+            Set(tester, "_watch_intro", intro);
+            var events = System.Array.Find(UnityEngine.SceneManagement.SceneManager.sceneBeingBuilt.GetRootGameObjects(), g => g.GetComponent<UnityEngine.EventSystems.EventSystem>() != null);
+            events.AddComponent<CustomInputModule>();
+            foreach (string call in new[] { "LaunchGame", "LoadCharacterTester", "ResetData", "Back" })
+            {
+                var button = new GameObject(call).AddComponent<UnityEngine.UI.Button>();
+                button.transform.SetParent(tester.transform, false);
+                button.onClick.AddPersistentListener(tester, call);
+                if (call == "LaunchGame")
+                    events.GetComponent<UnityEngine.EventSystems.EventSystem>().firstSelectedGameObject = button.gameObject;
+            }
         }
 
         private static GameObject MenuNode(Transform parent, string name, bool active = true)

@@ -39,7 +39,8 @@ namespace NC.Start
         /// controller holds the character's clips, the animation logic that plays them), the
         /// animation button prefab (its Button calls CharacterAnimButton.OnButtonClick), the test
         /// panel (the three dropdowns, the Play button, first selected, that calls
-        /// CharacterTester.PlayEncounter, the two button lists), the dialog box's choices and an
+        /// CharacterTester.PlayEncounter, the two button lists), the car's lights and the scenery
+        /// behind its windows (on the map the map settings give), the dialog box's choices and an
         /// input module that moves the selection with the arrows and clicks with validate.
         /// </summary>
         private static void CharacterIntegration(GameObject[] roots, SceneWiring wiring)
@@ -49,15 +50,18 @@ namespace NC.Start
 
             void Skeleton(string path, params string[] clips)
             {
+                // The car scene may have given the same prefab its skeleton already.
                 var prefab = Resources.Load<GameObject>(path);
-                if (prefab == null || prefab.GetComponent<MM.SkeletalSystem.UnitySkeleton>() != null)
+                if (prefab == null || prefab.GetComponent<Animator>() != null)
                     return;
-                prefab.AddComponent<MM.SkeletalSystem.UnitySkeleton>();
+                if (prefab.GetComponent<MM.SkeletalSystem.UnitySkeleton>() == null)
+                    prefab.AddComponent<MM.SkeletalSystem.UnitySkeleton>();
+                if (prefab.GetComponent<MM.Animation.AnimationLogic>() == null)
+                    prefab.AddComponent<MM.Animation.AnimationLogic>();
                 new GameObject("camtrack").transform.SetParent(prefab.transform, false);
                 var controller = new RuntimeAnimatorController { name = prefab.name };
                 controller.animationClips = System.Array.ConvertAll(clips, c => new AnimationClip { name = c });
                 prefab.AddComponent<Animator>().runtimeAnimatorController = controller;
-                prefab.AddComponent<MM.Animation.AnimationLogic>();
             }
             foreach (PassengerObject passenger in PersistentContent.instance.GetAllPassengers())
                 foreach (string path in passenger.skeletons ?? new string[0])
@@ -123,9 +127,10 @@ namespace NC.Start
         }
 
         /// <summary>
-        /// The Stories episode's first scene: the disclaimer, whose button (first selected, clicked
-        /// with validate) calls DisclaimerLogic.OnDisclaimerOver; the logic loads the episode's
-        /// scene beside it at its start.
+        /// The Stories episode's first scene (its build opens it on its own, and OutroLogic loads it
+        /// alone again: it needs none of boot's managers): the disclaimer, whose button (first
+        /// selected, clicked with validate) calls DisclaimerLogic.OnDisclaimerOver; the logic loads
+        /// the episode's scene beside it at its start.
         /// </summary>
         private static void StoriesIntro(GameObject[] roots, SceneWiring wiring)
         {
@@ -136,26 +141,28 @@ namespace NC.Start
             var button = UI("Continue", canvas, typeof(Image), typeof(Button));
             button.GetComponent<Button>().onClick.AddPersistentListener(disclaimer, nameof(DisclaimerLogic.OnDisclaimerOver));
             var event_system = System.Array.Find(UnityEngine.SceneManagement.SceneManager.sceneBeingBuilt.GetRootGameObjects(), go => go.name == "EventSystem").GetComponent<UnityEngine.EventSystems.EventSystem>();
-            event_system.gameObject.AddComponent<CustomInputModule>();
+            event_system.gameObject.AddComponent<UnityEngine.EventSystems.StandaloneInputModule>();
             event_system.firstSelectedGameObject = button;
         }
 
         /// <summary>
-        /// The episode: the intro's two video screens (the loop, the intro) and the background
-        /// they fade on; the car's outside, shown once the intro is over (IntroductionLogic's
-        /// lists), where the dialog plays; the two characters the player points at and clicks to
-        /// pick (pointer enter, exit and click call the pickers); the outro video the dialog's end
-        /// enables (playing on enable) and the thanks message it then shows, which holds the
-        /// OutroLogic that fades, plays the closing video and goes back to the disclaimer; the
-        /// dialog box's choice list; the (unused) Stories choice list.
+        /// The episode, loaded beside the disclaimer, which then unloads itself: the scene holds the
+        /// managers its dialog uses (configurator, time, music, input); the intro's two video
+        /// screens (the loop, the intro) and the background they fade on; the car's outside, shown
+        /// once the intro is over (IntroductionLogic's lists), where the dialog plays; the two
+        /// characters the player points at and clicks to pick (pointer enter, exit and click call
+        /// the pickers); the outro video the dialog's end enables (playing on enable) and the
+        /// thanks message it then shows, which holds the OutroLogic that fades, plays the closing
+        /// video and goes back to the disclaimer; the dialog box's choice list; the Stories choice
+        /// list (nothing in the code fills it).
         /// </summary>
         private static void Stories(GameObject[] roots, SceneWiring wiring)
         {
-            var movie = roots[0].GetComponent<IntroductionMoviePlayer>();
-            var intro = roots[1].GetComponent<NC.stories.IntroductionLogic>();
-            var characters = roots[2].GetComponent<CharacterChoiceDisplay>();
-            var dialog = roots[3].GetComponent<StoriesDialogDisplay>();
-            var choice_list = roots[4].GetComponent<UIChoiceController>();
+            var movie = roots[4].GetComponent<IntroductionMoviePlayer>();
+            var intro = roots[5].GetComponent<NC.stories.IntroductionLogic>();
+            var characters = roots[6].GetComponent<CharacterChoiceDisplay>();
+            var dialog = roots[7].GetComponent<StoriesDialogDisplay>();
+            var choice_list = roots[8].GetComponent<UIChoiceController>();
 
             UnityEngine.Video.VideoPlayer Screen(string name, Transform parent)
             {
@@ -164,14 +171,14 @@ namespace NC.Start
                 player.clip = (UnityEngine.Video.VideoClip)AssetStore.Load(typeof(UnityEngine.Video.VideoClip), name);
                 return player;
             }
-            var screens = UI("Intro screens", roots[0].transform, typeof(Canvas));
+            var screens = UI("Intro screens", roots[4].transform, typeof(Canvas));
             Set(movie, "_loop_player", Screen("stories_loop", screens.transform));
             Set(movie, "_intro_player", Screen("stories_intro", screens.transform));
-            var background = wiring.Use(UI("Background", roots[1].transform, typeof(Image)).AddComponent<IntroOutroBackground>());
+            var background = wiring.Use(UI("Background", roots[5].transform, typeof(Image)).AddComponent<IntroOutroBackground>());
             Set(movie, "_loop_music_ref", "event:/Stories/Music/intro_loop");
             Set(movie, "_loop_ambiant_ref", "event:/Stories/Ambiance/intro_loop");
             Set(movie, "_intro_music_ref", "event:/Stories/Music/intro");
-            Set(roots[5].GetComponent<NC.Stories.Sounds.MusicPlayer>(), "event_ref", "event:/Stories/Music/episode");
+            Set(roots[9].GetComponent<NC.Stories.Sounds.MusicPlayer>(), "event_ref", "event:/Stories/Music/episode");
 
             var outside = new GameObject("Outside");
             outside.SetActive(false);
@@ -180,8 +187,8 @@ namespace NC.Start
             Set(intro, "_go_to_destroy", new List<GameObject>());
             Set(intro, "_mb_to_disable", new List<MonoBehaviour>());
 
-            roots[2].AddComponent<Animator>();
-            var canvas = UI("Characters", roots[2].transform, typeof(Canvas)).transform;
+            roots[6].AddComponent<Animator>();
+            var canvas = UI("Characters", roots[6].transform, typeof(Canvas)).transform;
             foreach (string side in new[] { "a", "b" })
             {
                 var go = UI("Character " + side, canvas, typeof(Image), typeof(UnityEngine.EventSystems.EventTrigger));
@@ -202,22 +209,22 @@ namespace NC.Start
                 On(UnityEngine.EventSystems.EventTriggerType.PointerClick, choice.OnPointerClick);
             }
 
-            var outro = Screen("stories_outro", roots[3].transform);
+            var outro = Screen("stories_outro", roots[7].transform);
             outro.playOnAwake = true;
             outro.enabled = false;
             Set(dialog, "_outro_videoplayer", outro);
-            var thanks = UI("Thanks", roots[3].transform);
+            var thanks = UI("Thanks", roots[7].transform);
             thanks.SetActive(false);
             UI("Text", thanks.transform, typeof(Text)).GetComponent<Text>().text = "Thank you for playing.";
             Set(dialog, "_thanks_message", thanks);
             var outro_logic = thanks.AddComponent<NC.stories.OutroLogic>();
             Set(outro_logic, "_video_player", Screen("stories_credits", thanks.transform));
-            Set(outro_logic, "_music_handler", roots[5]);
+            Set(outro_logic, "_music_handler", roots[9]);
             Set(outro_logic, "_outside", outside);
             Set(outro_logic, "_background", background);
             wiring.Use(outro_logic);
 
-            var choices = UI("Choices", roots[3].transform).AddComponent<DialogChoiceAnimator>();
+            var choices = UI("Choices", roots[7].transform).AddComponent<DialogChoiceAnimator>();
             var buttons = new List<DialogChoiceButton>();
             for (int i = 0; i < 3; i++)
             {
@@ -229,12 +236,12 @@ namespace NC.Start
             // A field of the base class, which Set does not reach through the subclass.
             typeof(DialogDisplay).GetField("_choice_animator", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(dialog, wiring.Use(choices));
 
-            roots[4].AddComponent<Animator>();
+            roots[8].AddComponent<Animator>();
             var stories_choices = new List<StoriesChoiceDisplay>();
             var background_type = typeof(StoriesChoiceDisplay).GetNestedType("ChoiceBackground", System.Reflection.BindingFlags.NonPublic);
             for (int i = 0; i < 2; i++)
             {
-                var go = UI("Stories choice" + i, roots[4].transform, typeof(Animator));
+                var go = UI("Stories choice" + i, roots[8].transform, typeof(Animator));
                 var display = go.AddComponent<StoriesChoiceDisplay>();
                 var backgrounds = System.Array.CreateInstance(background_type, 1);
                 backgrounds.SetValue(System.Activator.CreateInstance(background_type, true), 0);

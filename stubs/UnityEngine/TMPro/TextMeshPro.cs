@@ -133,6 +133,8 @@ namespace TMPro
 				UIOutput.Shown(this, next);
 			}
 		}
+		/// <summary>A text that comes back on screen is shown again.</summary>
+		protected virtual void OnEnable() { if (started) UIOutput.Shown(this, m_text); }
 
 		public override Color color { get { return base.color; } set { base.color = value; m_textInfoDirty = true; } }
 		public float alpha { get { return color.a; } set { Color c = color; c.a = value; color = c; } }

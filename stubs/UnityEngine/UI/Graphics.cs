@@ -52,9 +52,11 @@ namespace UnityEngine.UI
 			}
 		}
 		public int fontSize { get; set; } = 14;
+		/// <summary>A text that comes back on screen is shown again.</summary>
+		protected virtual void OnEnable() { if (started) UIOutput.Shown(this, m_Text); }
 	}
 
-	/// <summary>What the UI shows is printed: one line per new text of an active text component.</summary>
+	/// <summary>What the UI shows is printed: one line per new text of an active text component, and per text that comes back on screen.</summary>
 	internal static class UIOutput
 	{
 		internal static void Shown(Behaviour text_component, string text)

@@ -127,6 +127,19 @@ namespace NC.Tests.Game
         }
 
         [Fact]
+        public void Holding_special_on_a_saved_slot_deletes_it()
+        {
+            SaveSlotOne(false);
+            Choose(1, false);
+            GameHarness.Until(() => GameHarness.Find<SlotSelectionPanel>() != null && Shown("Load game"), 3, "slot selection to load");
+            GameHarness.Press("hold special 1");
+            Assert.True(SaveSlot.Exists(1));
+            GameHarness.Press("hold special 3");
+            Assert.False(SaveSlot.Exists(1));
+            Assert.False(SaveManager.instance.HasUsedSlots());
+        }
+
+        [Fact]
         public void Slot_selection_cancel_returns_to_the_menu()
         {
             Choose(0);
@@ -168,6 +181,8 @@ namespace NC.Tests.Game
             var ada = Assert.Single(cards, c => c.has_been_met);
             Assert.Equal("Ada", ada.passenger_name);
             Assert.True(ada.passidex_save.ContainsReveal(1));
+            // One mark per reveal the passenger has: a check for the one found.
+            Assert.Contains(ada.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("reveal_check_prefab"));
             Pad("Action2", 3);
             Assert.Empty(Object.FindObjectsOfType<NC.Passengers.PassidexProfile>());
             Assert.True(Shown("Passidex"));
@@ -219,6 +234,77 @@ namespace NC.Tests.Game
             Pad("DPadLeft"); // master 100% -> 90%
             Assert.Equal(0.9f, MusicManager.instance.volume_master, 3);
             Assert.Equal(0.9f, CommonDataManager.config.master_volume, 3);
+        }
+
+        [Fact]
+        public void Credits_skip_to_the_end_on_the_pad_start_button()
+        {
+            Choose(4);
+            var roller = GameHarness.Find<CreditRoller>();
+            Pad("Command");
+            Assert.True(roller.is_over);
+        }
+
+        [Fact]
+        public void Settings_video_applies_a_new_resolution_by_reloading_the_menu()
+        {
+            try
+            {
+                Choose(3);
+                Pad("DPadDown");
+                Pad("Action1"); // video
+                Pad("DPadDown");
+                Pad("DPadLeft"); // resolution 1920x1080 -> 1280x720
+                Assert.True(Shown("1280x720"));
+                Assert.Equal(1920, Screen.width);
+                var menu = GameHarness.Find<MainMenuPanel>();
+                Pad("Action2");
+                Assert.Equal(1280, Screen.width);
+                GameHarness.Until(() => GameHarness.Find<MainMenuPanel>() != menu && Shown("Press any button"), 5, "the menu reloaded");
+            }
+            finally
+            {
+                Screen.SetResolution(1920, 1080, true);
+            }
+        }
+
+        private const string DEV = "dev-main-menu";
+
+        [Fact]
+        public void Developer_menu_builds_a_save_from_its_values_and_launches_the_car()
+        {
+            Boot(DEV);
+            GameHarness.Seconds(1);
+            GameHarness.Press("validate"); // the launch button, selected first
+            Assert.True(SaveSlot.Exists(0));
+            SaveSlot slot = SaveManager.instance.current_save;
+            Assert.Equal(Configurator.instance.game_props.investigation.investigations[0].id, slot.investigation.investigation_id);
+            Assert.Equal(Configurator.instance.game_props.investigation.difficulties[0].value, slot.investigation.difficulty);
+            Assert.Equal(1, slot.current_night.night_id);
+            Assert.Equal(Configurator.instance.game_props.money_props.starting_money_bank, slot.money);
+            Assert.Equal(Configurator.instance.game_props.gas_station_props.starting_gas, slot.gas);
+            GameHarness.Until(() => Loaded(NCScenes.eScenes.car), 20, "car");
+        }
+
+        [Fact]
+        public void Developer_menu_loads_the_character_test_scene()
+        {
+            Boot(DEV);
+            GameHarness.Seconds(1);
+            GameHarness.Press("down");
+            GameHarness.Press("validate");
+            GameHarness.Until(() => Loaded(NCScenes.eScenes.utils_character_integration), 10, "character-integration");
+            Assert.False(SaveManager.IsLoaded);
+        }
+
+        [Fact]
+        public void Developer_menu_back_shows_the_main_menu()
+        {
+            Boot(DEV);
+            Assert.False(Shown("Press any button"));
+            GameHarness.Press("cancel");
+            GameHarness.Until(() => Shown("Press any button"), 3, "title screen");
+            Assert.Null(GameHarness.Find<MenuTester>());
         }
     }
 }

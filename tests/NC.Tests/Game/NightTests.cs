@@ -22,6 +22,8 @@ namespace NC.Tests.Game
             return GameHarness.Find<GameFlow>();
         }
 
+        internal static GameFlow StartNightPublic() { var f = StartNight(); PlayIntro(f); return f; }
+
         private static EGameFlowState State(GameFlow flow)
         {
             return flow.current_state != null ? flow.current_state.GetStateType() : EGameFlowState.none;
