@@ -39,6 +39,9 @@ namespace NC.Start
         /// </summary>
         public const string SPLASH = "splashscreen";
 
+        /// <summary>The first scene of the Stories episode: its disclaimer.</summary>
+        public const string STORIES = "stories_volume1_intro";
+
         /// <summary>
         /// Registers one builder per scene the code loads. first_scene is what the boot scene's
         /// BootBehaviour loads.
@@ -69,7 +72,7 @@ namespace NC.Start
             Register(NCScenes.GetSceneName(NCScenes.eScenes.utils_character_integration), CharacterIntegration,
                 typeof(MapSettings), typeof(CameraHolder), typeof(CarManager), typeof(CarPassenger), typeof(DialogDisplay), typeof(CharacterTester), typeof(DriverTester));
             Register(NCScenes.GetSceneName(NCScenes.eScenes.utils_dev_mainmenu), DevMainMenu, typeof(MainMenuPanel), typeof(InvestigationManager), typeof(MenuTester));
-            Register("stories_volume1_intro", StoriesIntro, typeof(DisclaimerLogic));
+            Register(STORIES, StoriesIntro, typeof(DisclaimerLogic));
             Register("stories_volume1", Stories, typeof(Configurator), typeof(TimeManager), typeof(MusicManager), typeof(InputManager), typeof(IntroductionMoviePlayer), typeof(NC.stories.IntroductionLogic), typeof(CharacterChoiceDisplay),
                 typeof(StoriesDialogDisplay), typeof(UIChoiceController), typeof(NC.Stories.Sounds.MusicPlayer), typeof(NC.Stories.Sounds.SoundParameterManager));
         }
@@ -103,10 +106,14 @@ namespace NC.Start
             });
         }
 
+        /// <summary>Sets a serialized field, declared on the target's class or one of its bases.</summary>
         internal static void Set(object target, string field, object value)
         {
-            target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
-                .SetValue(target, value);
+            Type type = target.GetType();
+            System.Reflection.FieldInfo info;
+            while ((info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)) == null)
+                type = type.BaseType;
+            info.SetValue(target, value);
         }
     }
 }

@@ -28,8 +28,10 @@ namespace NC.Start
 
         public static int Main(string[] args)
         {
-            GameScenes.Register(args.Length > 0 ? args[0] : GameScenes.SPLASH);
-            SceneManager.LoadScene(NCScenes.GetSceneName(NCScenes.eScenes.boot));
+            string first_scene = args.Length > 0 ? args[0] : GameScenes.SPLASH;
+            GameScenes.Register(first_scene);
+            // The Stories episode is a build of its own: its first scene, the disclaimer, holds what it needs.
+            SceneManager.LoadScene(first_scene == GameScenes.STORIES ? first_scene : NCScenes.GetSceneName(NCScenes.eScenes.boot));
 
             var lines = new System.Collections.Concurrent.BlockingCollection<string>();
             new Thread(() =>

@@ -12,8 +12,8 @@ namespace NC.Start
     /// Gives every serialized field that a scene leaves empty what the scene would hold: a game
     /// component of the scene (one per type, made on a child object when the scene has none), an
     /// engine component or a GameObject of its own, a data asset of the data folder named after its
-    /// type, a blank prefab for a "prefab" field, a blank placeholder for art. Lists stay as the
-    /// builder sets them.
+    /// type, a blank prefab for a "prefab" field, a blank placeholder for art, an empty list. A
+    /// list holds what the builder puts in it.
     /// </summary>
     public class SceneWiring
     {
@@ -70,6 +70,11 @@ namespace NC.Start
             Type type = f.FieldType;
             if (type == typeof(string))
                 return string.Empty;
+            // A saved list or array is never null: empty unless the builder fills it.
+            if (type.IsArray)
+                return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                return Activator.CreateInstance(type);
             if (typeof(ScriptableObject).IsAssignableFrom(type))
                 return AssetStore.Load(type, type.Name);
             if (f.Name.ToLowerInvariant().Contains("prefab") && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))

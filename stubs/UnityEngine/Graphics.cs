@@ -185,7 +185,14 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour { }
 
-	public class Canvas : Behaviour { }
+	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+
+	/// <summary>A world-space canvas's graphics are pointed at through its event camera (the main one when unset).</summary>
+	public class Canvas : Behaviour
+	{
+		public RenderMode renderMode { get; set; }
+		public Camera worldCamera { get; set; }
+	}
 
 	public class CanvasGroup : Behaviour
 	{

@@ -41,6 +41,7 @@ namespace NC.Start
             canvas.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
             DialogBox(roots[11].GetComponent<DialogDisplay>(), canvas, wiring);
             ModalWindows(roots[12].GetComponent<DialogModalWindows>(), canvas, wiring);
+            GasStation(roots[16].GetComponent<NC.GasStation.UI.GasStationPanel>(), canvas, wiring);
             // The scene's UI events come through the game's input module (the game's cursor and buttons).
             System.Array.Find(UnityEngine.SceneManagement.SceneManager.sceneBeingBuilt.GetRootGameObjects(), go => go.name == "EventSystem").AddComponent<CustomInputModule>();
             wiring.Use(ActionBar(canvas));
@@ -129,6 +130,12 @@ namespace NC.Start
                 On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerEnter, () => roaming.Focus(button));
                 On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerExit, () => roaming.LoseFocus(button));
                 On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerClick, action == "radio" ? (UnityEngine.Events.UnityAction)roaming.ListenToRadio : roaming.ReadNewspaper);
+                var tooltip = UI(action + " tooltip", panel.transform, typeof(CanvasGroup)).AddComponent<RoamingActionPopUp>();
+                PopUp(tooltip);
+                Set(tooltip, "_title", Text("Title", tooltip.transform));
+                Set(button, "_tooltip", tooltip);
+                Set(button, "_key", "UI.ROAMING." + action.ToUpperInvariant());
+                Set(button, "_not_available_key", "UI.ROAMING." + action.ToUpperInvariant() + ".UNAVAILABLE");
                 Set(roaming, "_" + action, button);
             }
         }
@@ -216,6 +223,97 @@ namespace NC.Start
                 Set(end, field, UI(field.Trim('_'), root.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
             Set(end, "_prompt", UI("Prompt", root.transform, typeof(Image)).GetComponent<Image>());
             Set(windows, "_end_dialog", end);
+        }
+
+        /// <summary>
+        /// The gas station's screen: the pump, the shop and the way out, three areas the pointer
+        /// selects (the pump's details and pop-up; the shop's entrance pop-up and its five items,
+        /// each with its buy pop-up); the scratch ticket view with one ticket per kind.
+        /// </summary>
+        private static void GasStation(NC.GasStation.UI.GasStationPanel station, Transform canvas, SceneWiring wiring)
+        {
+            // The station's own screen-sized canvas, under the station, whose areas find it as their parent.
+            var panel = UI("Gas station", station.transform, typeof(Canvas));
+            ((RectTransform)panel.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            panel.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+            Set(station, "_panel", panel);
+
+            var pump = Area<NC.GasStation.UI.GasStationPumpArea>(station, "Pump", panel.transform, new Vector2(0.25f, 0.5f), wiring);
+            var details = UI("Details", pump.transform);
+            Set(pump, "_details_panel", details);
+            foreach (string field in new[] { "_price_info", "_volume_info" })
+            {
+                var scrolling = wiring.Use(UI(field.Trim('_'), details.transform).AddComponent<UIScrollingText>());
+                Set(scrolling, "text", UI("Text", scrolling.transform, typeof(Text)).GetComponent<Text>());
+                Set(pump, field, scrolling);
+            }
+            Set(pump, "_filler", UI("Filler", details.transform, typeof(Image)).GetComponent<Image>());
+            foreach (string field in new[] { "_fill_panel", "_full_panel", "_nomoney_panel" })
+                Set(pump, field, UI(field.Trim('_'), details.transform));
+
+            var shop = Area<NC.GasStation.UI.GasStationShopArea>(station, "Shop", panel.transform, new Vector2(0.7f, 0.5f), wiring);
+            SetBase(shop, "_enter_action", shop.GetComponentInChildren<NC.GasStation.UI.GasStationPopUp>(true));
+            Set(shop, "_fader", UI("Fader", panel.transform, typeof(Image)).GetComponent<Image>());
+            var items = UI("Items", panel.transform, typeof(CanvasGroup));
+            Set(shop, "_choices_panel", items);
+            var item = UI("Item", items.transform, typeof(Text), typeof(NC.I18N.LocalizedText)).GetComponent<Text>();
+            item.text = "NEWSPAPER";
+            Set(shop, "_current_choice_text", item);
+            Set(shop, "_current_choice_price_text", UI("Price", items.transform, typeof(Text)).GetComponent<Text>());
+            var kinds = new[] { NC.GasStation.EGasStationShopChoice.newspaper, NC.GasStation.EGasStationShopChoice.ticket_cash_cash_cash, NC.GasStation.EGasStationShopChoice.ticket_versailles,
+                NC.GasStation.EGasStationShopChoice.ticket_joyeux_sourire, NC.GasStation.EGasStationShopChoice.tips };
+            for (int i = 0; i < kinds.Length; i++)
+            {
+                var choice = wiring.Use(UI(kinds[i].ToString(), items.transform, typeof(Image), typeof(UnityEngine.EventSystems.EventTrigger)).AddComponent<NC.GasStation.UI.GasStationShopChoice>());
+                choice.choice = kinds[i];
+                choice.buy_action = GasPopUp("Buy", choice.transform, wiring);
+                ((RectTransform)choice.transform).sizeDelta = new Vector2(150, 150);
+                choice.transform.position = new Vector3(Screen.width * (0.15f + 0.15f * i), Screen.height * 0.85f, 0);
+                var trigger = choice.GetComponent<UnityEngine.EventSystems.EventTrigger>();
+                On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerEnter, () => shop.SelectChoice(choice));
+                On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerExit, () => shop.UnselectChoice(choice));
+            }
+
+            Area<NC.GasStation.UI.GasStationArea>(station, "Exit", panel.transform, new Vector2(0.85f, 0.15f), wiring);
+
+            var view = UI("Scratch ticket", panel.transform).AddComponent<NC.GasStation.UI.ScratchTicketViewPanel>();
+            var tickets = new List<NC.GasStation.UI.ScratchTicketPanel>();
+            foreach (var kind in new[] { kinds[1], kinds[2], kinds[3] })
+            {
+                var ticket = UI(kind.ToString(), view.transform).AddComponent<NC.GasStation.UI.ScratchTicketPanel>();
+                ticket._ticket_type = kind;
+                Set(ticket, "_price", UI("Price", ticket.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
+                Set(ticket, "_gain", UI("Gain", ticket.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
+                Set(ticket, "_scratch_zone", UI("Zone", ticket.transform).GetComponent<RectTransform>());
+                Set(ticket, "_raw", UI("Scratch", ticket.transform, typeof(RawImage)).GetComponent<RawImage>());
+                tickets.Add(ticket);
+            }
+            Set(view, "_tickets", tickets.ToArray());
+            Set(station, "_scratch_ticket_view", view);
+        }
+
+        /// <summary>A gas station area: a picture the pointer enters (selecting it) and leaves, with its action pop-up.</summary>
+        private static T Area<T>(NC.GasStation.UI.GasStationPanel station, string name, Transform parent, Vector2 at, SceneWiring wiring) where T : NC.GasStation.UI.GasStationArea
+        {
+            var area = wiring.Use(UI(name, parent, typeof(Image), typeof(UnityEngine.EventSystems.EventTrigger)).AddComponent<T>());
+            ((RectTransform)area.transform).sizeDelta = new Vector2(400, 300);
+            area.transform.position = new Vector3(Screen.width * at.x, Screen.height * at.y, 0);
+            SetBase(area, "_action_panel", GasPopUp(name + " pop-up", area.transform, wiring));
+            var trigger = area.GetComponent<UnityEngine.EventSystems.EventTrigger>();
+            On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerEnter, () => station.SelectArea(area));
+            On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerExit, () => station.LeaveArea(area));
+            return area;
+        }
+
+        private static NC.GasStation.UI.GasStationPopUp GasPopUp(string name, Transform parent, SceneWiring wiring)
+        {
+            var popup = UI(name, parent, typeof(CanvasGroup)).AddComponent<NC.GasStation.UI.GasStationPopUp>();
+            PopUp(popup);
+            // The pop-up's prompt is not pointed at: it does not catch the pointer.
+            popup.GetComponentInChildren<Image>(true).raycastTarget = false;
+            popup._not_buyable_panel = UI("Not buyable", popup.transform);
+            popup._not_enough_money = UI("Not enough money", popup.transform);
+            return popup;
         }
 
         private static void On(UnityEngine.EventSystems.EventTrigger trigger, UnityEngine.EventSystems.EventTriggerType type, UnityEngine.Events.UnityAction call)

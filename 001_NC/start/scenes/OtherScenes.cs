@@ -182,7 +182,12 @@ namespace NC.Start
 
             var outside = new GameObject("Outside");
             outside.SetActive(false);
-            Set(intro, "_go_to_activate", new List<GameObject> { outside });
+            // The episode's dialog box comes with the outside view, once the intro is over, and plays the episode.
+            var episode = new GameObject("Episode");
+            episode.SetActive(false);
+            roots[7].transform.SetParent(episode.transform, false);
+            Set(intro, "_go_to_activate", new List<GameObject> { outside, episode });
+            Set(dialog, "_start_dialog", AssetStore.Load(typeof(TextAsset), "stories_volume1"));
             Set(intro, "_go_to_deactivate", new List<GameObject> { screens });
             Set(intro, "_go_to_destroy", new List<GameObject>());
             Set(intro, "_mb_to_disable", new List<MonoBehaviour>());

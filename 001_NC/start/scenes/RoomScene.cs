@@ -9,6 +9,7 @@ using NC.Room;
 using NC.UI;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace NC.Start
@@ -53,13 +54,34 @@ namespace NC.Start
             // The board: one suspect slot per suspect of the largest investigation, the board zone,
             // the clue and guess templates (kept under an inactive holder, as hidden templates) and
             // the pop-ups.
+            // The cards are on a world-space canvas in front of the board camera; a suspect card's
+            // polaroid is what the pointer hits, and its event trigger focuses the card on pointer
+            // enter and releases it on exit.
+            board.transform.position = new Vector3(10f, 0f, 3f);
+            roots[3].transform.position = new Vector3(10f, 0f, 0f);
+            var board_canvas = new GameObject("Cards", typeof(RectTransform), typeof(Canvas));
+            board_canvas.transform.SetParent(board.transform, false);
+            board_canvas.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
+            Set(board, "_item_root", board_canvas.transform);
             int slots = Configurator.instance.game_props.investigation.investigations.Max(i => i.suspects.Length);
             var suspects = new List<BoardItemSuspect>();
             for (int i = 0; i < slots; i++)
             {
-                var slot = wiring.Use(RoomChild(board.transform, "Suspect" + i).AddComponent<BoardItemSuspect>());
+                var slot = wiring.Use(new GameObject("Suspect" + i, typeof(RectTransform)).AddComponent<BoardItemSuspect>());
+                slot.transform.SetParent(board_canvas.transform, false);
                 slot.transform.localPosition = new Vector3(-1.5f + 3f * i / Mathf.Max(1, slots - 1), 1f, 0f);
                 Set(slot, "_text", RoomText(slot.transform, "Name"));
+                var polaroid = new GameObject("Polaroid", typeof(RectTransform), typeof(Image));
+                polaroid.transform.SetParent(slot.transform, false);
+                ((RectTransform)polaroid.transform).sizeDelta = new Vector2(0.8f, 1f);
+                Set(slot, "_polaroid", polaroid.GetComponent<Image>());
+                var trigger = slot.gameObject.AddComponent<EventTrigger>();
+                var enter = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
+                enter.callback.AddListener(e => slot.GetFocus());
+                var exit = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
+                exit.callback.AddListener(e => slot.LoseFocus());
+                trigger.triggers.Add(enter);
+                trigger.triggers.Add(exit);
                 suspects.Add(slot);
             }
             Set(board, "_suspects_items", suspects);

@@ -52,7 +52,17 @@ namespace UnityEngine.EventSystems
 				if (!g.raycastTarget || rt == null) continue;
 				Rect r = rt.rect;
 				Vector3 s = rt.lossyScale, c = rt.position;
-				if (p.x >= c.x + r.xMin * s.x && p.x <= c.x + r.xMax * s.x && p.y >= c.y + r.yMin * s.y && p.y <= c.y + r.yMax * s.y) hit = g.gameObject;
+				Vector3 a = c + new Vector3(r.xMin * s.x, r.yMin * s.y), b = c + new Vector3(r.xMax * s.x, r.yMax * s.y);
+				// On a world-space canvas the rect is in the world, seen through the canvas's event camera.
+				Canvas canvas = g.GetComponentInParent<Canvas>();
+				Camera cam = canvas != null && canvas.renderMode == RenderMode.WorldSpace ? (canvas.worldCamera != null ? canvas.worldCamera : Camera.main) : null;
+				if (cam != null)
+				{
+					a = cam.ViewportToScreenPoint(cam.WorldToViewportPoint(a));
+					b = cam.ViewportToScreenPoint(cam.WorldToViewportPoint(b));
+					if (a.z <= 0f) continue;
+				}
+				if (p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y) hit = g.gameObject;
 			}
 			GameObject target = Handler<IPointerEnterHandler>(hit);
 			// A press of the pointer's button (for the game's module: validate) clicks what is under it.

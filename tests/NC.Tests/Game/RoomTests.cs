@@ -56,7 +56,7 @@ namespace NC.Tests.Game
             return SaveManager.instance.current_save;
         }
 
-        private static EGameFlowState State()
+        internal static EGameFlowState State()
         {
             return RoomFlow.instance.current_state == null ? EGameFlowState.none : RoomFlow.instance.current_state.GetStateType();
         }
@@ -79,7 +79,7 @@ namespace NC.Tests.Game
         }
 
         /// <summary>Plays the room intro (validate through the narrative) up to the first spot.</summary>
-        private static void PlayIntro()
+        internal static void PlayIntro()
         {
             GameHarness.Until(() => State() == EGameFlowState.room_intro, 5, "intro");
             for (int i = 0; i < 10 && State() == EGameFlowState.room_intro; i++)
@@ -88,13 +88,13 @@ namespace NC.Tests.Game
         }
 
         /// <summary>Holds cancel (1.5 s) to end the night, then validates through the dialogs until the state is left.</summary>
-        private static void EndNight()
+        internal static void EndNight()
         {
             Input.HoldAction("Cancel", 2 * GameHarness.FPS);
             GameHarness.Seconds(2.5f);
         }
 
-        private static void ValidateUntil(Func<bool> cond, int presses, string what)
+        internal static void ValidateUntil(Func<bool> cond, int presses, string what)
         {
             for (int i = 0; i < presses && !cond(); i++)
                 GameHarness.Press("validate");

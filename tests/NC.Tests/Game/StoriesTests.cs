@@ -91,8 +91,6 @@ namespace NC.Tests.Game
         /// $$ncs choice$$ shows the two characters instead of the choice list; the one the player
         /// points at and clicks picks the branch; the dialog's end plays the outro, shows the thanks
         /// message, whose OutroLogic plays the closing video and opens the disclaimer again.
-        /// Nothing in the code starts the episode's dialog, so the test starts it where the intro
-        /// leaves off.
         /// </summary>
         [Fact]
         public void The_character_picked_leads_its_branch_and_the_end_goes_back_to_the_disclaimer()
@@ -100,7 +98,6 @@ namespace NC.Tests.Game
             PlayIntro();
             var dialog = GameHarness.Find<StoriesDialogDisplay>();
             var characters = GameHarness.Find<CharacterChoiceDisplay>();
-            dialog.StartDialogExternal((TextAsset)AssetStore.Load(typeof(TextAsset), "stories_volume1"), string.Empty, null);
 
             ValidateUntil(() => characters.char_choice_b.has_choice, "characters shown");
             Assert.True(characters.char_choice_a.has_choice);

@@ -35,6 +35,11 @@ namespace NC.Dialogs.Display
         [SerializeField] private DialogTextAnimator _text_animator;
         [SerializeField] private DialogChoiceAnimator _choice_animator;
         [SerializeField] private Animator _camera_animator;
+        /// <summary>
+        /// A dialog the display plays as soon as it starts, when the scene gives it one (the Stories
+        /// episode's display, switched on by IntroductionLogic once the intro is over).
+        /// </summary>
+        [SerializeField] private TextAsset _start_dialog;
 
         public Action OnIntroDialogCompleted;
         public Action OnNextLine;
@@ -64,6 +69,10 @@ namespace NC.Dialogs.Display
             if (_triggers == null)
             {
                 RegisterTriggers();
+            }
+            if (_start_dialog != null)
+            {
+                StartDialogExternal(_start_dialog, string.Empty, null);
             }
         }
 
