@@ -133,6 +133,7 @@ namespace NC.Start
                 var tooltip = UI(action + " tooltip", panel.transform, typeof(CanvasGroup)).AddComponent<RoamingActionPopUp>();
                 PopUp(tooltip);
                 Set(tooltip, "_title", Text("Title", tooltip.transform));
+                NoPointer(tooltip.gameObject);
                 Set(button, "_tooltip", tooltip);
                 Set(button, "_key", "UI.ROAMING." + action.ToUpperInvariant());
                 Set(button, "_not_available_key", "UI.ROAMING." + action.ToUpperInvariant() + ".UNAVAILABLE");
@@ -309,11 +310,17 @@ namespace NC.Start
         {
             var popup = UI(name, parent, typeof(CanvasGroup)).AddComponent<NC.GasStation.UI.GasStationPopUp>();
             PopUp(popup);
-            // The pop-up's prompt is not pointed at: it does not catch the pointer.
-            popup.GetComponentInChildren<Image>(true).raycastTarget = false;
             popup._not_buyable_panel = UI("Not buyable", popup.transform);
             popup._not_enough_money = UI("Not enough money", popup.transform);
+            NoPointer(popup.gameObject);
             return popup;
+        }
+
+        /// <summary>A pop-up follows the cursor: its pictures and texts do not catch the pointer.</summary>
+        private static void NoPointer(GameObject popup)
+        {
+            foreach (var graphic in popup.GetComponentsInChildren<UnityEngine.UI.Graphic>(true))
+                graphic.raycastTarget = false;
         }
 
         private static void On(UnityEngine.EventSystems.EventTrigger trigger, UnityEngine.EventSystems.EventTriggerType type, UnityEngine.Events.UnityAction call)

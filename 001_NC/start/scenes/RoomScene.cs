@@ -53,10 +53,9 @@ namespace NC.Start
 
             // The board: one suspect slot per suspect of the largest investigation, the board zone,
             // the clue and guess templates (kept under an inactive holder, as hidden templates) and
-            // the pop-ups.
-            // The cards are on a world-space canvas in front of the board camera; a suspect card's
-            // polaroid is what the pointer hits, and its event trigger focuses the card on pointer
-            // enter and releases it on exit.
+            // the pop-ups. The cards are on a world-space canvas in front of the board camera (away
+            // from the desk); a suspect card's polaroid (a clue card's paper) is what the pointer
+            // hits, and its event trigger focuses the card on pointer enter and releases it on exit.
             board.transform.position = new Vector3(10f, 0f, 3f);
             roots[3].transform.position = new Vector3(10f, 0f, 0f);
             var board_canvas = new GameObject("Cards", typeof(RectTransform), typeof(Canvas));
@@ -75,13 +74,7 @@ namespace NC.Start
                 polaroid.transform.SetParent(slot.transform, false);
                 ((RectTransform)polaroid.transform).sizeDelta = new Vector2(0.8f, 1f);
                 Set(slot, "_polaroid", polaroid.GetComponent<Image>());
-                var trigger = slot.gameObject.AddComponent<EventTrigger>();
-                var enter = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
-                enter.callback.AddListener(e => slot.GetFocus());
-                var exit = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
-                exit.callback.AddListener(e => slot.LoseFocus());
-                trigger.triggers.Add(enter);
-                trigger.triggers.Add(exit);
+                RoomCardPointer(slot.gameObject);
                 suspects.Add(slot);
             }
             Set(board, "_suspects_items", suspects);
@@ -90,8 +83,14 @@ namespace NC.Start
             Set(board, "_board", zone);
             var templates = RoomChild(board.transform, "Templates");
             templates.SetActive(false);
-            var clue = RoomChild(templates.transform, "BoardItemClue").AddComponent<BoardItemClue>();
+            var clue = new GameObject("BoardItemClue", typeof(RectTransform)).AddComponent<BoardItemClue>();
+            clue.transform.SetParent(templates.transform, false);
             Set(clue, "_text", RoomText(clue.transform, "Title", true));
+            var paper = new GameObject("Paper", typeof(RectTransform), typeof(Image));
+            paper.transform.SetParent(clue.transform, false);
+            ((RectTransform)paper.transform).sizeDelta = new Vector2(0.5f, 0.35f);
+            Set(clue, "_paper", paper.GetComponent<Image>());
+            RoomCardPointer(clue.gameObject);
             wiring.Use(clue);
             Set(board, "_clue_prefabs", new[] { new RoomInvestigationBoard.CluePrefab { prefab = clue.gameObject, max_chars = int.MaxValue } });
             var guess = RoomChild(templates.transform, "BoardItemGuess").AddComponent<BoardItemGuess>();
@@ -101,11 +100,12 @@ namespace NC.Start
             Set(board, "_guess_prefab", guess.gameObject);
             var popup_clue = RoomPopUp<BoardItemPopUpClue>(board.transform, wiring);
             var popup_suspect = RoomPopUp<BoardItemPopUpSuspect>(board.transform, wiring);
+            // The texts the pop-ups localize: all three of the clue's, the suspect's bio.
             foreach (BoardItemPopUp popup in new BoardItemPopUp[] { popup_clue, popup_suspect, RoomPopUp<BoardItemPopUpConfirmSuspect>(board.transform, wiring) })
             {
-                Set(popup, "_title", RoomText(popup.transform, "Title"));
-                Set(popup, "_content1", RoomText(popup.transform, "Content1", true));
-                Set(popup, "_content2", RoomText(popup.transform, "Content2", true));
+                Set(popup, "_title", RoomText(popup.transform, "Title", popup == popup_clue));
+                Set(popup, "_content1", RoomText(popup.transform, "Content1", !(popup is BoardItemPopUpConfirmSuspect)));
+                Set(popup, "_content2", RoomText(popup.transform, "Content2", popup == popup_clue));
             }
 
             // The desk: in front of the camera, its three document slots and the point a document
@@ -142,6 +142,12 @@ namespace NC.Start
             Set(notebook, "_pages", pages);
             wiring.Use(notebook);
 
+            // The clue notice: its text is localized (the toast turns the localizer off to format it).
+            var toast = roots[7].GetComponent<NotificationToast>();
+            var toast_panel = RoomChild(toast.transform, "Notification");
+            Set(toast, "_panel", toast_panel);
+            Set(toast, "_text", RoomText(toast_panel.transform, "Text", true));
+
             // The dialog box's choice list (the reveal call asks a question), the action hints
             // and the pause menu's buttons.
             var dialog = roots[2].GetComponent<NC.Dialogs.Display.DialogDisplay>();
@@ -175,7 +181,11 @@ namespace NC.Start
             Set(actions, "_actions", action_list);
             Set(flow, "_actions_display", wiring.Use(actions));
 
-            var pause_choices = RoomChild(roots[8].transform, "Choices").AddComponent<PauseChoices>();
+            // The pause menu's panel stays hidden (inactive) until the game pauses; its choices are in it.
+            var pause_root = RoomChild(roots[8].transform, "Root");
+            pause_root.SetActive(false);
+            Set(roots[8].GetComponent<PausePanel>(), "_root", pause_root);
+            var pause_choices = RoomChild(pause_root.transform, "Choices").AddComponent<PauseChoices>();
             var pause_buttons = new List<NC.UI.Menu.ChoiceButton>();
             string[] labels = { "UI.MENU.CONTINUE", "UI.MENU.OPTIONS", "UI.MENU.PASSIDEX", "UI.BACK", "UI.MENU.QUIT" };
             foreach (string button in new[] { "_continue_button", "_options_button", "_passidex_button", "_back_to_menu_button", "_exit_button" })
@@ -190,6 +200,19 @@ namespace NC.Start
             }
             Set(pause_choices, "_menu_choices", pause_buttons);
             Set(roots[8].GetComponent<PausePanel>(), "_choices", wiring.Use(pause_choices));
+        }
+
+        /// <summary>A board card's event trigger: pointer enter focuses the card (the one it is on, also once copied), exit releases it.</summary>
+        private static void RoomCardPointer(GameObject card)
+        {
+            BoardItem Card(BaseEventData e) => ((PointerEventData)e).pointerEnter.GetComponentInParent<BoardItem>();
+            var trigger = card.AddComponent<EventTrigger>();
+            var enter = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
+            enter.callback.AddListener(e => Card(e).GetFocus());
+            var exit = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
+            exit.callback.AddListener(e => { if (Card(e) != null) Card(e).LoseFocus(); });
+            trigger.triggers.Add(enter);
+            trigger.triggers.Add(exit);
         }
 
         private static GameObject RoomChild(Transform parent, string name)

@@ -33,9 +33,11 @@ namespace NC.Tests.Game
         }
 
         /// <summary>A new game (docks) picked on the story board, its intro read, up to roaming with the map's icons shown.</summary>
-        internal static void StartNight(EDifficulty difficulty = EDifficulty.Normal)
+        internal static void StartNight(EDifficulty difficulty = EDifficulty.Normal, int seed = 1)
         {
             StorySelectTests.BootNewSlot();
+            // The same night each run: the passengers drawn and where they wait.
+            UnityEngine.Random.InitState(seed);
             StorySelectTests.PickStory(difficulty);
             PlayIntro();
         }
@@ -68,41 +70,46 @@ namespace NC.Tests.Game
             return icon.gameObject.activeInHierarchy && p.x > 40 && p.x < Screen.width - 200 && p.y > 40 && p.y < Screen.height - 40;
         }
 
-        /// <summary>An icon of the map the player can point at (zooming out while none is on the screen).</summary>
+        /// <summary>
+        /// An icon of the map the player can point at and single out (no other icon over it),
+        /// zooming out while none is on the screen. The map's camera comes to rest first (a few
+        /// seconds after the pointer or the zoom last moved it, it goes back to the car and to
+        /// its default zoom).
+        /// </summary>
         internal static T Icon<T>(Func<T, bool> which = null) where T : PointOfInterestIcon
         {
+            Camera cam = MapVisualizer.instance.cam_controller.camera;
+            for (int i = 0, still = 0; i < 30 && still < 4; i++)
+            {
+                Vector3 at = cam.transform.position;
+                float size = cam.orthographicSize;
+                GameHarness.Seconds(1);
+                still = (cam.transform.position - at).magnitude < 1f && Mathf.Abs(cam.orthographicSize - size) < 1f ? still + 1 : 0;
+            }
             for (int zoom = 0; zoom < 4; zoom++)
             {
-                // The map's camera comes to rest on the car first.
-                Transform cam = MapVisualizer.instance.cam_controller.camera.transform;
-                for (int i = 0; i < 20; i++)
-                {
-                    Vector3 at = cam.position;
-                    GameHarness.Seconds(0.5f);
-                    if ((cam.position - at).magnitude < 1f)
-                        break;
-                }
-                T icon = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(i => (which == null || which(i)) && Visible(i));
+                var all = UnityEngine.Object.FindObjectsOfType<PointOfInterestIcon>();
+                T icon = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(i => (which == null || which(i)) && Visible(i)
+                    && !all.Any(o => o != i && (o.transform.position - i.transform.position).magnitude < 450f));
                 if (icon != null)
                     return icon;
-                GameHarness.Press("zoom-out");
-                GameHarness.Seconds(1);
+                GameHarness.Press("hold zoom-out 1");
             }
-            throw new Xunit.Sdk.XunitException("no " + typeof(T).Name + " on the map");
+            throw new Xunit.Sdk.XunitException("no " + typeof(T).Name + " on the map: " + string.Join("; ", UnityEngine.Object.FindObjectsOfType<PointOfInterestIcon>()
+                .Select(i => (i is MapPassengerIcon ? ((MapPassengerIcon)i).passenger.display_name : i.GetType().Name) + " at " + OnScreen(i.transform.position))));
         }
 
-        /// <summary>The mouse moved onto the icon until it stays under it (the map's camera follows the car), then the path is shown.</summary>
+        /// <summary>The mouse moved onto the icon until it stays under it; the path to it is then shown.</summary>
         internal static void Point(PointOfInterestIcon icon)
         {
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i < 10; i++)
             {
                 Vector2 p = OnScreen(icon.transform.position);
                 Input.MoveMouseTo(p);
-                GameHarness.Seconds(0.5f);
+                GameHarness.Seconds(1);
                 if ((OnScreen(icon.transform.position) - p).magnitude < 1f)
                     break;
             }
-            GameHarness.Seconds(1.5f);
         }
 
         /// <summary>Points at the icon, validates, and waits for the car to get there.</summary>

@@ -34,9 +34,7 @@ namespace NC.Tests.Game
         private static BoardItemSuspect Accuse(bool killer, int nth = 0)
         {
             var card = GameHarness.Find<RoomInvestigationBoard>().suspects_items.Where(x => x.gameObject.activeSelf && x.suspect.is_killer == killer).ElementAt(nth);
-            var cam = Camera.main;
-            Input.MoveMouseTo(cam.ViewportToScreenPoint(cam.WorldToViewportPoint(card.transform.position)));
-            GameHarness.Seconds(0.5f);
+            RoomTests.PointAt(card.transform.position);
             GameHarness.Press("validate");
             GameHarness.Press("validate");
             return card;
@@ -52,7 +50,8 @@ namespace NC.Tests.Game
             GameHarness.Press("validate");
         }
 
-        private const int THINK_AGAIN = 0, SURE = 1;
+        /// <summary>The first answer to the cop's doubt: "Let me think again." (sets _Driver.LastChance).</summary>
+        private const int THINK_AGAIN = 0;
 
         [Fact]
         public void Accusation_TheKiller_IsKeptForTheLastNightInTheTempSlot()
@@ -103,7 +102,7 @@ namespace NC.Tests.Game
             Answer(THINK_AGAIN);
             // No second retry: the night moves on with the other innocent accused.
             RoomTests.ValidateUntil(() => SaveManager.instance.current_save.current_night.night_id == 7, 8, "next night");
-            Assert.NotEqual(first, second);
+            Assert.NotEqual(first.suspect.id, second.suspect.id);
             Assert.Equal(second.suspect.passenger.id, SaveManager.instance.current_save.investigation.accused_suspect_id);
         }
     }

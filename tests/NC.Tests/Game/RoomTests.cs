@@ -123,12 +123,12 @@ namespace NC.Tests.Game
         {
             BootRoom(3, s =>
             {
-                foreach (string key in new[] { "c_rumor", "c_docks", "c_gas" })
+                foreach (string key in new[] { "c_rumor", "c_docks", "c_gas", "c_radio" })
                     s.investigation.clues.Add(new InvestigationClueData { key = key, analyzed = true });
             });
             PlayIntro();
             var board = GameHarness.Find<RoomInvestigationBoard>();
-            Assert.Equal(3, board.clues_items.Count);
+            Assert.Equal(4, board.clues_items.Count);
             EndNight();
             Assert.Equal(EGameFlowState.room_copcall, State());
             ValidateUntil(() => State() == EGameFlowState.room_gotobed, 8, "back to bed after the call");
@@ -136,10 +136,12 @@ namespace NC.Tests.Game
             var inv = InvestigationManager.instance;
             var dismissed = inv.investigation.suspects.Single(x => inv.GetSuspectState(x.id) == EBoardItemState.DismissedByCop);
             Assert.False(dismissed.is_killer);
-            // A clue is greyed when its only scored links point to the dismissed suspect.
+            // A clue is greyed when its only scored links point to the dismissed suspect; one with
+            // no scored link (the radio news) is left as it is.
             foreach (BoardItemClue item in board.clues_items)
             {
-                bool only_dismissed = item.Clue.suspects_links.All(l => l.suspect_id == dismissed.id);
+                var scored = item.Clue.suspects_links.Where(l => l.score != 0);
+                bool only_dismissed = scored.Any() && scored.All(l => l.suspect_id == dismissed.id);
                 Assert.Equal(only_dismissed ? EBoardItemState.DismissedByCop : EBoardItemState.Normal, inv.GetClueState(item.Clue.id));
                 Assert.Equal(inv.GetClueState(item.Clue.id), item.state);
             }
@@ -172,6 +174,56 @@ namespace NC.Tests.Game
             Assert.Equal("c_rumor", clue.Clue.id);
             // Its place is kept in the save for the next load.
             Assert.NotEqual(Vector2.zero, InvestigationManager.instance.GetCluePosition("c_rumor"));
+        }
+
+        /// <summary>The mouse on a point of the world, as the main camera shows it.</summary>
+        internal static void PointAt(Vector3 world)
+        {
+            var cam = Camera.main;
+            Input.MoveMouseTo(cam.ViewportToScreenPoint(cam.WorldToViewportPoint(world)));
+            GameHarness.Seconds(0.5f);
+        }
+
+        [Fact]
+        public void Board_SpecialDismissesThePointedCardAndBack()
+        {
+            BootRoom(2, s => s.investigation.clues.Add(new InvestigationClueData { key = "c_docks", analyzed = true }));
+            PlayIntro();
+            GameHarness.Seconds(1);
+            var board = GameHarness.Find<RoomInvestigationBoard>();
+            var inv = InvestigationManager.instance;
+            var bruno = board.suspects_items.Single(x => x.gameObject.activeSelf && x.suspect.id == "s_bruno");
+            PointAt(bruno.transform.position);
+            Assert.True(board.popup_details_suspect.gameObject.activeSelf);
+            GameHarness.Press("special");
+            Assert.Equal(EBoardItemState.DismissedByPlayer, inv.GetSuspectState("s_bruno"));
+            Assert.Equal(EBoardItemState.DismissedByPlayer, bruno.state);
+            GameHarness.Press("special");
+            Assert.Equal(EBoardItemState.Normal, inv.GetSuspectState("s_bruno"));
+
+            var clue = Assert.Single(board.clues_items);
+            PointAt(clue.transform.position);
+            Assert.True(board.popup_clue.gameObject.activeSelf);
+            GameHarness.Press("special");
+            Assert.Equal(EBoardItemState.DismissedByPlayer, inv.GetClueState("c_docks"));
+            Assert.Equal(EBoardItemState.DismissedByPlayer, SaveManager.instance.current_save.investigation.clues.Single(c => c.key == "c_docks").state);
+        }
+
+        [Fact]
+        public void Board_CluesSharingATitleStackOnOneCard()
+        {
+            BootRoom(2, s =>
+            {
+                s.investigation.clues.Add(new InvestigationClueData { key = "c_rumor", analyzed = true });
+                s.investigation.clues.Add(new InvestigationClueData { key = "c_rumor2", analyzed = true });
+            });
+            PlayIntro();
+            var board = GameHarness.Find<RoomInvestigationBoard>();
+            var card = Assert.Single(board.clues_items);
+            Assert.Equal("c_rumor", card.Clue.id);
+            Assert.Equal("c_rumor2", Assert.Single(card.stacked_clues).id);
+            // The card links to each suspect its clues point to: Ada and Bruno.
+            Assert.Equal(2, board.GetComponentsInChildren<LineRenderer>().Length);
         }
 
         [Fact]
