@@ -10,13 +10,12 @@ namespace NC.Tests.Game
     /// Base of the rules tests: a fresh engine, fresh save folder and the game's own data
     /// (001_NC/data) for each test.
     /// </summary>
-    public abstract class RulesBase : IDisposable
+    public abstract class RulesBase : NC.Tests.Faults.FaultTestBase
     {
         protected GameProperties props;
 
         protected RulesBase()
         {
-            EngineLoop.Reset();
             // The flow data is cached in a static by the game: drop it so each test reads the data file afresh.
             UnityEngine.Object.DestroyImmediate(PassengersFlowData.Load());
             Environment.SetEnvironmentVariable("NC_SAVE_PATH", Path.Combine(Path.GetTempPath(), "nc-rules-" + Guid.NewGuid().ToString("N")));
@@ -25,26 +24,10 @@ namespace NC.Tests.Game
             CommonDataManager.Load(null, true);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             UnityEngine.Object.DestroyImmediate(PassengersFlowData.Load());
-            EngineLoop.Reset();
-        }
-
-        /// <summary>A component on an inactive object: configure sets its fields as the scene would, then the object wakes.</summary>
-        protected static T Make<T>(Action<T> configure = null) where T : Component
-        {
-            GameObject go = new GameObject(typeof(T).Name);
-            go.SetActive(false);
-            T c = go.AddComponent<T>();
-            if (configure != null) configure(c);
-            go.SetActive(true);
-            return c;
-        }
-
-        protected static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+            base.Dispose();
         }
 
         /// <summary>A story save in slot 0 (no file yet: a new slot, night 1), loaded as the game loads it.</summary>
