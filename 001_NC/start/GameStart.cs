@@ -28,6 +28,10 @@ namespace NC.Start
 
         public static int Main(string[] args)
         {
+            int seed;
+            // NC_SEED makes a run repeatable: the engine's random generator starts from it, not from the clock.
+            if (int.TryParse(Environment.GetEnvironmentVariable("NC_SEED"), out seed))
+                UnityEngine.Random.InitState(seed);
             string first_scene = args.Length > 0 ? args[0] : GameScenes.SPLASH;
             GameScenes.Register(first_scene);
             // The Stories episode is a build of its own: its first scene, the disclaimer, holds what it needs.

@@ -163,6 +163,7 @@ namespace UnityEngine.SceneManagement
 			try { registered[index].Value(new Scene(d)); }
 			finally { building = outer; }
 			d.loaded = true;
+			Console.WriteLine("[scene] " + name + " loaded");
 			foreach (GameObject go in new Scene(d).GetRootGameObjects())
 				if (go.activeInHierarchy) go.Activated();
 			if (mode == LoadSceneMode.Single || active == null) active = d;
@@ -174,6 +175,7 @@ namespace UnityEngine.SceneManagement
 			if (!loaded.Remove(d)) return;
 			foreach (GameObject go in new Scene(d).GetRootGameObjects()) go.DestroyNow();
 			d.loaded = false;
+			Console.WriteLine("[scene] " + d.name + " unloaded");
 			if (active == d) active = loaded.FirstOrDefault();
 			if (sceneUnloaded != null) sceneUnloaded(new Scene(d));
 		}

@@ -17,9 +17,12 @@ namespace NC.Start
     {
         /// <summary>
         /// What the scene holds beyond its root components and the wiring: the A* component beside
-        /// the navigator, the map camera, the dialog box (text and choice animators, three choice
-        /// buttons), the panels' action bars and buttons, the car's lights and the prefabs the flow
-        /// instantiates.
+        /// the navigator, the map camera (looking down on the map layer) and the car's camera, the
+        /// map's bounds, the map icons' prefabs, the dialog box (text and choice animators, three
+        /// choice buttons), the ride's windows, the gas station's screen, the end of shift's sheet,
+        /// the clue notice, the pause menu, the roaming actions, the game's UI input module, the
+        /// car's lights and the prefabs the flow instantiates. Everything the pointer reaches has
+        /// a place on the screen (1920×1080).
         /// </summary>
         private static void Car(GameObject[] roots, SceneWiring wiring)
         {
@@ -33,6 +36,11 @@ namespace NC.Start
             map_cam.transform.rotation = Quaternion.Euler(90, 0, 0);
             map_cam.cullingMask = 1 << map_layer;
             Set(roots[10].GetComponent<ViewportResizer>(), "cam_map", map_cam);
+            // The map camera stays over the map: its whole rect (12 800 map units square around
+            // the centre, as the map settings give it).
+            var distance_field = wiring.Use(new GameObject("Distance field").AddComponent<DistanceFieldGenerator>());
+            distance_field.transform.SetParent(roots[4].transform, false);
+            Set(distance_field, "_boundaries", new Bounds(Vector3.zero, new Vector3(12800, 0, 12800)));
             Set(roots[10].GetComponent<ViewportResizer>(), "cam_car", new GameObject("Car camera", typeof(Camera)).GetComponent<Camera>());
             foreach (var prefab in ((NC.Map.PointsOfInterestConfiguration)AssetStore.Load(typeof(NC.Map.PointsOfInterestConfiguration), "PointsOfInterestConfiguration")).prefabs)
                 MapIcon(prefab.prefab, prefab.poi_type, map_layer);
@@ -46,14 +54,30 @@ namespace NC.Start
             System.Array.Find(UnityEngine.SceneManagement.SceneManager.sceneBeingBuilt.GetRootGameObjects(), go => go.name == "EventSystem").AddComponent<CustomInputModule>();
             wiring.Use(ActionBar(canvas));
 
+            // The end of shift's sheet: its two pages are UI rects (the pop-up follows the second's
+            // size); the company cut line's text in the scene is the key the panel formats.
+            var shift = roots[18].GetComponent<EndShiftPanel>();
+            var shift_root = UI("Root", roots[18].transform);
+            Set(shift, "_root", shift_root);
+            Set(shift, "_panel1", UI("Page 1", shift_root.transform));
+            Set(shift, "_panel2", UI("Page 2", shift_root.transform));
+            var cut = UI("Company cut", shift_root.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>();
+            cut.text = "UI.ENDSHIFT.COMPANY.CUT";
+            Set(shift, "_company_cut_desc", cut);
+
             // The clue notice: its text is localized (the toast turns the localizer off to format it).
             var toast = roots[22].GetComponent<NotificationToast>();
             var toast_panel = UI("Notification", canvas);
             Set(toast, "_panel", toast_panel);
             Set(toast, "_text", Text("Text", toast_panel.transform));
 
-            // The pause menu's five choices, labelled with their keys.
-            var pause_choices = UI("Pause choices", roots[23].transform).AddComponent<PauseChoices>();
+            // The pause menu's five choices, labelled with their keys, under the menu's root (shown
+            // only while paused).
+            var pause_root = UI("Pause menu", roots[23].transform, typeof(CanvasGroup));
+            pause_root.SetActive(false);
+            Set(roots[23].GetComponent<PausePanel>(), "_root", pause_root);
+            Set(roots[23].GetComponent<PausePanel>(), "_canvas_group", pause_root.GetComponent<CanvasGroup>());
+            var pause_choices = UI("Pause choices", pause_root.transform).AddComponent<PauseChoices>();
             var pause_buttons = new List<NC.UI.Menu.ChoiceButton>();
             string[] labels = { "UI.MENU.CONTINUE", "UI.MENU.OPTIONS", "UI.MENU.PASSIDEX", "UI.BACK", "UI.MENU.QUIT" };
             foreach (string field in new[] { "_continue_button", "_options_button", "_passidex_button", "_back_to_menu_button", "_exit_button" })
@@ -79,9 +103,11 @@ namespace NC.Start
                 lights.GetType().GetField(part).SetValue(lights, renderer);
             }
 
-            // The characters' prefabs: a skeleton and its animation logic.
+            // The characters' prefabs: a skeleton, its animation logic and its animator's clips
+            // (the passengers' and the driver's, as the character test scene gives them).
             var characters = new List<NC.Passengers.PassengerObjectScript>(Configurator.instance.game_props.passengers.available_passengers);
-            characters.Add((NC.Passengers.PassengerObjectScript)AssetStore.Load(typeof(NC.Passengers.PassengerObjectScript), "PassengerObjectScript"));
+            var driver = (NC.Passengers.PassengerObjectScript)AssetStore.Load(typeof(NC.Passengers.PassengerObjectScript), "PassengerObjectScript");
+            characters.Add(driver);
             foreach (var character in characters)
                 foreach (string path in character.skeletons ?? new string[0])
                 {
@@ -90,6 +116,12 @@ namespace NC.Start
                     {
                         prefab.AddComponent<MM.SkeletalSystem.UnitySkeleton>();
                         prefab.AddComponent<MM.Animation.AnimationLogic>();
+                        new GameObject("camtrack").transform.SetParent(prefab.transform, false);
+                        string[] clips = character == driver ? new[] { "idle_car_rd_00_12", "idle_fix_rd_00_24", "thinking", "thinking_rev", "looking_mirror", "looking_mirror_rev" }
+                            : new[] { "idle", "talk", "laugh", "look_window", "look_window_rev" };
+                        var controller = new RuntimeAnimatorController { name = prefab.name };
+                        controller.animationClips = System.Array.ConvertAll(clips, c => new AnimationClip { name = c });
+                        prefab.AddComponent<Animator>().runtimeAnimatorController = controller;
                     }
                 }
 
@@ -119,8 +151,10 @@ namespace NC.Start
             Set(houses, "roofPixels", new List<Vector2>());
 
             // The roaming actions: two buttons, each on a panel of its own, at the screen's right
-            // edge; the pointer focuses them and a click picks the action.
+            // edge; the pointer focuses them and a click picks the action. The panel fades in and
+            // out with its canvas group.
             var roaming = roots[15].GetComponent<RoamingPanel>();
+            roots[15].AddComponent<CanvasGroup>();
             foreach (string action in new[] { "radio", "newspaper" })
             {
                 var panel = UI(action + " panel", canvas);

@@ -22,8 +22,6 @@ namespace NC.Tests.Game
             return GameHarness.Find<GameFlow>();
         }
 
-        internal static GameFlow StartNightPublic() { var f = StartNight(); PlayIntro(f); return f; }
-
         private static EGameFlowState State(GameFlow flow)
         {
             return flow.current_state != null ? flow.current_state.GetStateType() : EGameFlowState.none;
