@@ -11,7 +11,7 @@ namespace NC.Dialogs
     /// One encounter's dialog: a .prompt file per language, compiled when first asked for. The
     /// asset's name is the encounter id.
     /// </summary>
-    [CreateAssetMenu(fileName = "DialogObjectScript", menuName = "Night Call/Dialogs/Dialog Object")]
+    [CreateAssetMenu(fileName = "DialogObjectScript", menuName = "Dialogs/Dialog Object")]
     public class DialogObjectScript : ScriptableObject
     {
         public List<DialogTextI18N> dialogs;
