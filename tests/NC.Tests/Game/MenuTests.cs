@@ -60,7 +60,7 @@ namespace NC.Tests.Game
             for (int i = 0; i < index; i++)
             {
                 Pad("DPadDown");
-                }
+            }
             Pad("Action1");
         }
 
