@@ -34,8 +34,9 @@ namespace NC.Start
 
             var popup = UI("Card pop-up", board, typeof(CanvasGroup)).AddComponent<StoryItemPopUp>();
             PopUp(popup);
-            Set(popup, "_title", Text("Title", popup.transform));
-            Set(popup, "_desc", Text("Description", popup.transform));
+            // The pop-up shows the card's texts, already localized: plain texts.
+            Set(popup, "_title", UI("Title", popup.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+            Set(popup, "_desc", UI("Description", popup.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
             Set(select, "_select_popup", popup);
 
             // The polaroid: a card the cursor points at (pointer enter and exit focus it).
