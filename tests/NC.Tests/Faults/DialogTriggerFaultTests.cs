@@ -9,7 +9,7 @@ using Xunit;
 
 namespace NC.Tests.Faults
 {
-    /// <summary>F15: "!anim" and "!anim-link" play the animation and lock the dialog.</summary>
+    /// <summary>F15: "!anim" and "!anim-link" play the animation and lock the dialog until the queue has played.</summary>
     [Collection("engine")]
     public class DialogTriggerFaultTests : FaultTestBase
     {
@@ -39,6 +39,11 @@ namespace NC.Tests.Faults
 
             Assert.True(triggers.Parse(new NCActionTrigger { raw = "!anim-link greet", action = "!anim-link", parameters = new[] { "greet" } }));
             Assert.Equal(3, passenger.GetAnimQueueCount());
+
+            // The dialog waits while the queue plays: three one-second clips, then it is free.
+            EngineLoop.RunFrames(60);
+            Assert.True(dialog_lock() > 0);
+            Assert.True(EngineLoop.RunUntil(() => dialog_lock() == 0, 60));
         }
     }
 }
