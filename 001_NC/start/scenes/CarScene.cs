@@ -89,7 +89,7 @@ namespace NC.Start
                 Set(pause_choices, field, b);
                 pause_buttons.Add(b);
             }
-            SetBase(pause_choices, "_menu_choices", pause_buttons);
+            Set(pause_choices, "_menu_choices", pause_buttons);
             Set(roots[23].GetComponent<PausePanel>(), "_choices", wiring.Use(pause_choices));
 
             // The car's lights, with the materials of the renderers they light.
@@ -191,23 +191,23 @@ namespace NC.Start
             Type kind = type == NC.Map.EPoIType.Passenger ? typeof(NC.Map.UI.MapPassengerIcon) : type == NC.Map.EPoIType.GasStation ? typeof(NC.Map.UI.GasStationIcon)
                 : type == NC.Map.EPoIType.Investigation ? typeof(NC.Investigation.InvestigationIcon) : typeof(NC.Map.UI.PointOfInterestIcon);
             var icon = prefab.AddComponent(kind);
-            SetBase(icon, "_box_collider", collider);
-            SetBase(icon, "_icon_renderer", Sprite("Icon", prefab.transform));
+            Set(icon, "_box_collider", collider);
+            Set(icon, "_icon_renderer", Sprite("Icon", prefab.transform));
             var arrow = Sprite("Arrow", prefab.transform);
             arrow.gameObject.SetActive(false);
-            SetBase(icon, "_arrow", arrow.gameObject);
-            SetBase(icon, "_arrow_link_sprite_renderer", arrow);
-            SetBase(icon, "_arrow_link_sprite", AssetStore.Load(typeof(Sprite), "map_arrow_link"));
+            Set(icon, "_arrow", arrow.gameObject);
+            Set(icon, "_arrow_link_sprite_renderer", arrow);
+            Set(icon, "_arrow_link_sprite", AssetStore.Load(typeof(Sprite), "map_arrow_link"));
             if (icon is NC.Map.UI.MapPassengerIcon)
             {
                 var passenger = new GameObject("Passenger");
                 passenger.transform.SetParent(prefab.transform, false);
-                SetBase(icon, "_passenger", passenger);
-                SetBase(icon, "_passenger_renderer", Sprite("Picture", passenger.transform));
-                SetBase(icon, "_unknow_passenger", Sprite("Unknown", prefab.transform).gameObject);
+                Set(icon, "_passenger", passenger);
+                Set(icon, "_passenger_renderer", Sprite("Picture", passenger.transform));
+                Set(icon, "_unknow_passenger", Sprite("Unknown", prefab.transform).gameObject);
                 var mask = new GameObject("Mask", typeof(SpriteMask));
                 mask.transform.SetParent(prefab.transform, false);
-                SetBase(icon, "_mask", mask.GetComponent<SpriteMask>());
+                Set(icon, "_mask", mask.GetComponent<SpriteMask>());
             }
         }
 
@@ -287,7 +287,7 @@ namespace NC.Start
                 Set(pump, field, UI(field.Trim('_'), details.transform));
 
             var shop = Area<NC.GasStation.UI.GasStationShopArea>(station, "Shop", panel.transform, new Vector2(0.7f, 0.5f), wiring);
-            SetBase(shop, "_enter_action", shop.GetComponentInChildren<NC.GasStation.UI.GasStationPopUp>(true));
+            Set(shop, "_enter_action", shop.GetComponentInChildren<NC.GasStation.UI.GasStationPopUp>(true));
             Set(shop, "_fader", UI("Fader", panel.transform, typeof(Image)).GetComponent<Image>());
             var items = UI("Items", panel.transform, typeof(CanvasGroup));
             Set(shop, "_choices_panel", items);
@@ -333,7 +333,7 @@ namespace NC.Start
             var area = wiring.Use(UI(name, parent, typeof(Image), typeof(UnityEngine.EventSystems.EventTrigger)).AddComponent<T>());
             ((RectTransform)area.transform).sizeDelta = new Vector2(400, 300);
             area.transform.position = new Vector3(Screen.width * at.x, Screen.height * at.y, 0);
-            SetBase(area, "_action_panel", GasPopUp(name + " pop-up", area.transform, wiring));
+            Set(area, "_action_panel", GasPopUp(name + " pop-up", area.transform, wiring));
             var trigger = area.GetComponent<UnityEngine.EventSystems.EventTrigger>();
             On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerEnter, () => station.SelectArea(area));
             On(trigger, UnityEngine.EventSystems.EventTriggerType.PointerExit, () => station.LeaveArea(area));
@@ -379,10 +379,10 @@ namespace NC.Start
             for (int i = 0; i < 3; i++)
             {
                 var button = wiring.Use(UI("Choice " + (i + 1), choices.transform, typeof(Image)).AddComponent<DialogChoiceButton>());
-                SetBase(button, "_raycast_image", button.GetComponent<Image>());
-                SetBase(button, "_background_image", UI("Background", button.transform, typeof(Image)).GetComponent<Image>());
-                SetBase(button, "_choice_text", UI("Text", button.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
-                SetBase(button, "_emoticon", UI("Emoticon", button.transform, typeof(Image)).GetComponent<Image>());
+                Set(button, "_raycast_image", button.GetComponent<Image>());
+                Set(button, "_background_image", UI("Background", button.transform, typeof(Image)).GetComponent<Image>());
+                Set(button, "_choice_text", UI("Text", button.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
+                Set(button, "_emoticon", UI("Emoticon", button.transform, typeof(Image)).GetComponent<Image>());
                 buttons.Add(button);
             }
             Set(choices, "_dialog_choices", buttons);

@@ -114,16 +114,7 @@ namespace NC.Start
             event_system.firstSelectedGameObject = play;
 
             var dialog = roots[4].GetComponent<DialogDisplay>();
-            var choices = UI("Choices", dialog.transform).AddComponent<DialogChoiceAnimator>();
-            var buttons = new List<DialogChoiceButton>();
-            for (int i = 0; i < 3; i++)
-            {
-                var button = UI("Choice" + i, choices.transform).AddComponent<DialogChoiceButton>();
-                Set(button, "_choice_text", UI("Text", button.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
-                buttons.Add(wiring.Use(button));
-            }
-            Set(choices, "_dialog_choices", buttons);
-            Set(dialog, "_choice_animator", wiring.Use(choices));
+            DialogBox(dialog, dialog.transform, wiring);
         }
 
         /// <summary>
@@ -229,17 +220,7 @@ namespace NC.Start
             Set(outro_logic, "_background", background);
             wiring.Use(outro_logic);
 
-            var choices = UI("Choices", roots[7].transform).AddComponent<DialogChoiceAnimator>();
-            var buttons = new List<DialogChoiceButton>();
-            for (int i = 0; i < 3; i++)
-            {
-                var button = UI("Choice" + i, choices.transform).AddComponent<DialogChoiceButton>();
-                Set(button, "_choice_text", UI("Text", button.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
-                buttons.Add(wiring.Use(button));
-            }
-            Set(choices, "_dialog_choices", buttons);
-            // A field of the base class, which Set does not reach through the subclass.
-            typeof(DialogDisplay).GetField("_choice_animator", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(dialog, wiring.Use(choices));
+            DialogBox(dialog, roots[7].transform, wiring);
 
             roots[8].AddComponent<Animator>();
             var stories_choices = new List<StoriesChoiceDisplay>();

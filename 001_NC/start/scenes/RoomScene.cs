@@ -151,18 +151,7 @@ namespace NC.Start
             // The dialog box's choice list (the reveal call asks a question), the action hints
             // and the pause menu's buttons.
             var dialog = roots[2].GetComponent<NC.Dialogs.Display.DialogDisplay>();
-            var choices = new GameObject("Choices", typeof(RectTransform)).AddComponent<NC.Dialogs.Display.DialogChoiceAnimator>();
-            choices.transform.SetParent(dialog.transform, false);
-            var choice_buttons = new List<NC.Dialogs.Display.DialogChoiceButton>();
-            for (int i = 0; i < 3; i++)
-            {
-                var button = new GameObject("Choice" + i, typeof(RectTransform)).AddComponent<NC.Dialogs.Display.DialogChoiceButton>();
-                button.transform.SetParent(choices.transform, false);
-                Set(button, "_choice_text", RoomText(button.transform, "Text"));
-                choice_buttons.Add(wiring.Use(button));
-            }
-            Set(choices, "_dialog_choices", choice_buttons);
-            Set(dialog, "_choice_animator", wiring.Use(choices));
+            DialogBox(dialog, dialog.transform, wiring);
 
             var actions = RoomChild(flow.transform, "Actions").AddComponent<ActionDisplayPanel>();
             actions.gameObject.AddComponent<CanvasGroup>();

@@ -120,23 +120,8 @@ namespace NC.Start
         /// <summary>A pop-up's inner panel and action prompt.</summary>
         internal static void PopUp(UIPopUp popup)
         {
-            SetBase(popup, "_root_panel", UI("Panel", popup.transform));
-            SetBase(popup, "_action_prompt", UI("Prompt", popup.transform, typeof(Image)).GetComponent<Image>());
-        }
-
-        /// <summary>Sets a private field declared by the target's class or one of its bases.</summary>
-        internal static void SetBase(object target, string field, object value)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new ArgumentException(target.GetType().Name + " has no field " + field);
+            Set(popup, "_root_panel", UI("Panel", popup.transform));
+            Set(popup, "_action_prompt", UI("Prompt", popup.transform, typeof(Image)).GetComponent<Image>());
         }
     }
 }
