@@ -71,26 +71,7 @@ namespace NC.Start
             Set(toast, "_panel", toast_panel);
             Set(toast, "_text", Text("Text", toast_panel.transform));
 
-            // The pause menu's five choices, labelled with their keys, under the menu's root (shown
-            // only while paused).
-            var pause_root = UI("Pause menu", roots[23].transform, typeof(CanvasGroup));
-            pause_root.SetActive(false);
-            Set(roots[23].GetComponent<PausePanel>(), "_root", pause_root);
-            Set(roots[23].GetComponent<PausePanel>(), "_canvas_group", pause_root.GetComponent<CanvasGroup>());
-            var pause_choices = UI("Pause choices", pause_root.transform).AddComponent<PauseChoices>();
-            var pause_buttons = new List<NC.UI.Menu.ChoiceButton>();
-            string[] labels = { "UI.MENU.CONTINUE", "UI.MENU.OPTIONS", "UI.MENU.PASSIDEX", "UI.BACK", "UI.MENU.QUIT" };
-            foreach (string field in new[] { "_continue_button", "_options_button", "_passidex_button", "_back_to_menu_button", "_exit_button" })
-            {
-                var b = wiring.Use(UI(field.Trim('_'), pause_choices.transform).AddComponent<NC.UI.Menu.ChoiceButton>());
-                var label = Text("Text", b.transform);
-                label.text = labels[pause_buttons.Count];
-                Set(b, "_choice_text", label);
-                Set(pause_choices, field, b);
-                pause_buttons.Add(b);
-            }
-            Set(pause_choices, "_menu_choices", pause_buttons);
-            Set(roots[23].GetComponent<PausePanel>(), "_choices", wiring.Use(pause_choices));
+            PauseMenu(roots[23].GetComponent<PausePanel>(), wiring);
 
             // The car's lights, with the materials of the renderers they light.
             var lights = wiring.Use(new GameObject("Car lights").AddComponent<CarLightsController>());
@@ -362,6 +343,32 @@ namespace NC.Start
             var entry = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = type };
             entry.callback.AddListener(e => call());
             trigger.triggers.Add(entry);
+        }
+
+        /// <summary>
+        /// The pause menu's five choices, labelled with their keys, under the menu's root (shown
+        /// only while paused).
+        /// </summary>
+        internal static void PauseMenu(PausePanel panel, SceneWiring wiring)
+        {
+            var pause_root = UI("Pause menu", panel.transform, typeof(CanvasGroup));
+            pause_root.SetActive(false);
+            Set(panel, "_root", pause_root);
+            Set(panel, "_canvas_group", pause_root.GetComponent<CanvasGroup>());
+            var pause_choices = UI("Pause choices", pause_root.transform).AddComponent<PauseChoices>();
+            var pause_buttons = new List<NC.UI.Menu.ChoiceButton>();
+            string[] labels = { "UI.MENU.CONTINUE", "UI.MENU.OPTIONS", "UI.MENU.PASSIDEX", "UI.BACK", "UI.MENU.QUIT" };
+            foreach (string field in new[] { "_continue_button", "_options_button", "_passidex_button", "_back_to_menu_button", "_exit_button" })
+            {
+                var b = wiring.Use(UI(field.Trim('_'), pause_choices.transform).AddComponent<NC.UI.Menu.ChoiceButton>());
+                var label = Text("Text", b.transform);
+                label.text = labels[pause_buttons.Count];
+                Set(b, "_choice_text", label);
+                Set(pause_choices, field, b);
+                pause_buttons.Add(b);
+            }
+            Set(pause_choices, "_menu_choices", pause_buttons);
+            Set(panel, "_choices", wiring.Use(pause_choices));
         }
 
         /// <summary>The dialog box: the text animator and the choice animator with its buttons.</summary>

@@ -170,25 +170,7 @@ namespace NC.Start
             Set(actions, "_actions", action_list);
             Set(flow, "_actions_display", wiring.Use(actions));
 
-            // The pause menu's panel stays hidden (inactive) until the game pauses; its choices are in it.
-            var pause_root = RoomChild(roots[8].transform, "Root");
-            pause_root.SetActive(false);
-            Set(roots[8].GetComponent<PausePanel>(), "_root", pause_root);
-            var pause_choices = RoomChild(pause_root.transform, "Choices").AddComponent<PauseChoices>();
-            var pause_buttons = new List<NC.UI.Menu.ChoiceButton>();
-            string[] labels = { "UI.MENU.CONTINUE", "UI.MENU.OPTIONS", "UI.MENU.PASSIDEX", "UI.BACK", "UI.MENU.QUIT" };
-            foreach (string button in new[] { "_continue_button", "_options_button", "_passidex_button", "_back_to_menu_button", "_exit_button" })
-            {
-                var b = wiring.Use(new GameObject(button.Trim('_'), typeof(RectTransform)).AddComponent<NC.UI.Menu.ChoiceButton>());
-                b.transform.SetParent(pause_choices.transform, false);
-                var label = RoomText(b.transform, "Text", true);
-                label.text = labels[pause_buttons.Count];
-                Set(b, "_choice_text", label);
-                Set(pause_choices, button, b);
-                pause_buttons.Add(b);
-            }
-            Set(pause_choices, "_menu_choices", pause_buttons);
-            Set(roots[8].GetComponent<PausePanel>(), "_choices", wiring.Use(pause_choices));
+            PauseMenu(roots[8].GetComponent<PausePanel>(), wiring);
         }
 
         /// <summary>A board card's event trigger: pointer enter focuses the card (the one it is on, also once copied), exit releases it.</summary>
