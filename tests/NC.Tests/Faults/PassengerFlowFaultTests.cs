@@ -34,7 +34,7 @@ namespace NC.Tests.Faults
         public void ForcedUnseenInLastN_LooksAtTheNewestPassengers()
         {
             Configure();
-            FreshSaveFolder();
+            NC.Tests.Game.GameHarness.FreshSaves();
             CommonDataManager.Load(null, true);
             PassengersFlowPriority rule = new PassengersFlowPriority(PassengersFlowPriority.eType.forced_unseen_in_last_N_encounters, new IntRange(0, 0), 0) { priority = 1 };
             PassengerObject candidate = new PassengerObject(Passenger());

@@ -19,14 +19,18 @@ namespace NC.Tests.Game
         {
             EngineLoop.Reset();
             if (fresh_saves)
-            {
-                string dir = Path.Combine(Path.GetTempPath(), "nc-tests-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(dir);
-                Environment.SetEnvironmentVariable("NC_SAVE_PATH", dir);
-            }
+                FreshSaves();
             GameScenes.Register(first_scene);
             SceneManager.LoadScene("boot");
             Until(() => SceneManager.GetSceneByName(first_scene).isLoaded, 30, "scene " + first_scene + " loaded");
+        }
+
+        /// <summary>Points the saves at a new, empty folder, as on a first run of the program.</summary>
+        public static void FreshSaves()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "nc-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("NC_SAVE_PATH", dir);
         }
 
         /// <summary>Runs frames until cond holds; fails the test after the given seconds of play.</summary>

@@ -52,9 +52,7 @@ namespace NC.Tests.Game
         internal static SaveSlot BootCar(int night, Action<SaveSlot> extra = null, int seed = 1)
         {
             EngineLoop.Reset();
-            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "nc-tests-" + Guid.NewGuid().ToString("N"));
-            System.IO.Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable("NC_SAVE_PATH", dir);
+            GameHarness.FreshSaves();
             GameScenes.Register(NCScenes.GetSceneName(NCScenes.eScenes.car));
             SceneManager.LoadScene("boot");
             GameHarness.Until(() => SaveManager.instance != null, 1, "the boot scene");

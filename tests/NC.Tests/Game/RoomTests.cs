@@ -30,9 +30,7 @@ namespace NC.Tests.Game
         internal static SaveSlot BootRoom(int night, Action<SaveSlot> extra = null, EDifficulty difficulty = EDifficulty.Normal)
         {
             EngineLoop.Reset();
-            string dir = Path.Combine(Path.GetTempPath(), "nc-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable("NC_SAVE_PATH", dir);
+            GameHarness.FreshSaves();
             GameScenes.Register("ingame-room");
             SceneManager.LoadScene("boot");
             GameHarness.Until(() => SaveManager.instance != null, 1, "the boot scene");

@@ -18,7 +18,7 @@ namespace NC.Tests.Game
         {
             // The flow data is cached in a static by the game: drop it so each test reads the data file afresh.
             UnityEngine.Object.DestroyImmediate(PassengersFlowData.Load());
-            Environment.SetEnvironmentVariable("NC_SAVE_PATH", Path.Combine(Path.GetTempPath(), "nc-rules-" + Guid.NewGuid().ToString("N")));
+            GameHarness.FreshSaves();
             props = (GameProperties)AssetStore.Load(typeof(GameProperties), "GameProperties");
             Make<Configurator>(c => c.game_props = props);
             CommonDataManager.Load(null, true);

@@ -30,9 +30,7 @@ namespace NC.Tests.Game
         static void Open()
         {
             EngineLoop.Reset();
-            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "nc-tests-" + System.Guid.NewGuid().ToString("N"));
-            System.IO.Directory.CreateDirectory(dir);
-            System.Environment.SetEnvironmentVariable("NC_SAVE_PATH", dir);
+            GameHarness.FreshSaves();
             NC.Start.GameScenes.Register("stories_volume1_intro");
             SceneManager.LoadScene("stories_volume1_intro");
             GameHarness.Seconds(1);
