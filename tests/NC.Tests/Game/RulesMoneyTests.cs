@@ -104,6 +104,29 @@ namespace NC.Tests.Game
         }
 
         [Fact]
+        public void EndOfShiftBalance_TakesTheBonusAndTheInvestigationCostsTheSheetShows()
+        {
+            // The last minutes of a night from 300 €: fares and tips, a 5 € bonus and 20 € paid in
+            // dialogs; a drive ends the shift, and its sheet is read on to the room.
+            NightPlay.BootCar(2, s =>
+            {
+                s.EarnMoney(10.2f, NC.EMoneyCategory.Fare);
+                s.EarnMoney(1.02f, NC.EMoneyCategory.Tips);
+                s.EarnMoney(5f, NC.EMoneyCategory.Investigation);
+                s.SpendMoney(20f, NC.EMoneyCategory.Investigation);
+                s.current_night.taxi_block_count = Configurator.instance.game_props.taxi_max_blocks - 0.02f;
+            });
+            NightPlay.DriveTo(NightPlay.Icon<NC.Map.UI.GasStationIcon>());
+            float costs = SaveManager.instance.current_save.current_night.GetCosts().total;
+            string room = NC.Utils.NCScenes.GetSceneName(NC.Utils.NCScenes.eScenes.room);
+            for (int i = 0; i < 20 && !UnityEngine.SceneManagement.SceneManager.GetSceneByName(room).isLoaded; i++)
+                GameHarness.Press("validate");
+
+            Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName(room).isLoaded);
+            Assert.Equal(300f + 10.2f + 1.02f + 5f - 20f - costs, SaveManager.instance.current_save.money, 2);
+        }
+
+        [Fact]
         public void BankLowVariable_FollowsTheBalance()
         {
             SaveSlot save = EasySave();

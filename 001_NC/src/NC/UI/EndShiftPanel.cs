@@ -275,7 +275,7 @@ namespace NC.UI
             _maintenance_text.text = _data.costs.car.ToString("-0.##€");
             _spending_text.text = _data.costs.rent_food_cigs_shop.ToString("-0.##€");
             _investigation_text.text = _data.investigation_cost.ToString("-0.##€");
-            _losses_text.text = _data.costs.total.ToString("-0.##€");
+            _losses_text.text = _data.losses.ToString("-0.##€");
 
             _start_text.text = _data.start_balance.ToString("0.##€");
             if (_data.start_balance < 0)
@@ -458,11 +458,11 @@ namespace NC.UI
             float end = SaveManager.instance.current_save.money;
             float current = start;
 
-            // If the saved money does not equal start + profits - costs, the save is set to that
+            // If the saved money does not equal start + profits - losses, the save is set to that
             // sum, so the shown result always matches the computed one.
-            if (end != (start + _data.profits - _data.costs.total))
+            if (end != _data.end_balance)
             {
-                SaveManager.instance.current_save.money = start + _data.profits - _data.costs.total;
+                SaveManager.instance.current_save.money = _data.end_balance;
                 end = SaveManager.instance.current_save.money;
             }
 

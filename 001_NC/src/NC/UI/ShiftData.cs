@@ -5,8 +5,8 @@ using UnityEngine;
 namespace NC.UI
 {
     /// <summary>
-    /// Totals for one shift. Profit is fare plus tips; total subtracts night costs; the end balance
-    /// adds that to the start balance.
+    /// Totals for one shift. Profit is fare plus bonus plus tips; losses are the night costs plus the
+    /// investigation cost; total subtracts the losses; the end balance adds that to the start balance.
     /// </summary>
     public struct ShiftData
     {
@@ -15,11 +15,9 @@ namespace NC.UI
         public float cigs;
 
         public float start_balance;
-        public float profits { get { return fare + tips; } }
-        /// <summary>
-        /// Bonus and investigation cost are not part of the total or the end balance.
-        /// </summary>
-        public float total { get { return profits - costs.total; } }
+        public float profits { get { return fare + bonus + tips; } }
+        public float losses { get { return costs.total + investigation_cost; } }
+        public float total { get { return profits - losses; } }
         public float end_balance { get { return start_balance + total; } }
 
         public float fare;
