@@ -58,6 +58,18 @@ namespace NC.Tests.Game
         }
 
         [Fact]
+        public void SystemReveals_GrantedEarlier_DoNotRaiseTheShare()
+        {
+            // One passenger reveal of five (20 %), then two rides saved: each save rebuilds the
+            // system reveals, and the ones it granted are not counted as found.
+            CommonDataManager.SaveReveal(1, 1);
+            CommonDataManager.SaveEncounter(2, "002_bruno_01");
+            CommonDataManager.SaveEncounter(3, "003_chloe_01");
+
+            Assert.Equal(new[] { 1, 2 }, SystemReveals());
+        }
+
+        [Fact]
         public void SystemReveal11_OnceEveryPassengerOfTheRosterWasDriven()
         {
             string[] encounters = { "001_ada_01", "002_bruno_01", "003_chloe_01", "004_dimitri_01", "005_cop_01" };

@@ -249,8 +249,8 @@ namespace NC.Passengers
 				"999_00", "999_01", "999_02", "999_03", "999_04", "999_05", "999_06", "999_07", "999_08",
 			};
 			// The ratio's denominator counts only catalogue reveals of passengers 1 to 899 that
-			// are not in special_ids. The numerator counts every stored reveal, including system
-			// ones, so the ratio can go past 1. If the denominator is 0, the division gives
+			// are not in special_ids. The numerator counts the stored reveals among them, so
+			// system reveals never count. If the denominator is 0, the division gives
 			// infinity or NaN.
 			Reveal[] possible_reveals = reveals.reveals
 				.Where(r => r.passenger_id > 0 && r.passenger_id < 900)
@@ -259,7 +259,7 @@ namespace NC.Passengers
 			int max_reveals = possible_reveals.Length;
 			// Example: 12 stored reveals out of 400 possible gives 0.03, which passes only the
 			// 0.02 threshold, so only system reveal 1 is added.
-			float passidex_ratio = (float)all_revels.Count / max_reveals;
+			float passidex_ratio = (float)all_revels.Count(id => possible_reveals.Any(r => r.reveal_id == id)) / max_reveals;
 			if (passidex_ratio >= 0.02f)
 				AddSystemReveal(1);
 			if (passidex_ratio >= 0.1f)
