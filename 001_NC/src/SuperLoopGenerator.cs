@@ -34,6 +34,7 @@ public class SuperLoopGenerator : MonoBehaviour
     bool drawLines = true;
     [SerializeField]
     bool drawTriangles = true;
+    [SerializeField]
     SuperLoopData data;
 
     int superCount
@@ -410,6 +411,9 @@ public class SuperLoopGenerator : MonoBehaviour
         UnityEngine.Debug.Log("Count " + superCount);
         UnityEngine.Debug.Log("maxVerCount " + superLoops.Max(x => x.count));
         UnityEngine.Debug.Log("SuperLoops.Count " + superLoops.Count);
+
+        // Copies are handed on, as SetContent takes the loops it places out of its lists.
+        data.SetContent(new List<SuperLoop>(superLoops), new List<SuperLoop>(invertedLoops), (Vector2)extractor.extents + extractor.maxExtents, extractor.bounds.center);
     }
 
     /// <summary>
