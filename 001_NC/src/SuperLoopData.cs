@@ -48,9 +48,9 @@ public class SuperLoopData : ScriptableObject
             // minimum, so division gives the column and row.
             newPos -= s.bounds.center - s.bounds.size / 2;
             int index = (int)(newPos.y / s.bounds.size.y) * (int)_grid_size.x + (int)(newPos.x / s.bounds.size.x);
-            // A point exactly on the grid's max edge passes Contains but can compute an index past
-            // the end, so it is skipped.
-            if (index < 0 || index >= _grid_size.x * _grid_size.y)
+            // A point exactly on the grid's max edge passes Contains but gives a column or an index
+            // past the last, so it is skipped.
+            if (index < 0 || index >= _grid_size.x * _grid_size.y || (int)(newPos.x / s.bounds.size.x) >= _grid_size.x)
                 continue;
 
             superLoops.AddRange(_loop_sectors[index].loops);
