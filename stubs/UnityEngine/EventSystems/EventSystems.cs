@@ -143,9 +143,10 @@ namespace UnityEngine.EventSystems
 
 	/// <summary>
 	/// Keyboard and pad navigation, as the engine's module: with nothing selected, the event system's first selected
-	/// object is; the arrows (the "Move Up/Down/Left/Right" actions) move the selection to the previous or next active,
-	/// interactable selectable (nothing is laid out here: in the order they were made); Submit (the validate button)
-	/// goes to the selected object's submit handlers.
+	/// object is; a move (the "Move Up/Down/Left/Right" actions) goes to the selected object first: left/right step a
+	/// slider's value (by one for whole numbers, else by a tenth of its range), the arrows go along a drop-down's open
+	/// list; otherwise they move the selection to the previous or next active, interactable selectable (nothing is laid
+	/// out here: in the order they were made); Submit (the validate button) goes to the selected object's submit handlers.
 	/// </summary>
 	public class StandaloneInputModule : PointerInputModule
 	{
@@ -155,9 +156,15 @@ namespace UnityEngine.EventSystems
 			if (es == null || !es.sendNavigationEvents) return;
 			GameObject selected = es.currentSelectedGameObject;
 			if (selected == null || !selected.activeInHierarchy) es.SetSelectedGameObject(selected = es.firstSelectedGameObject);
-			int step = Input.WasActionPressed("Move Down") || Input.WasActionPressed("Move Right") ? 1
-				: Input.WasActionPressed("Move Up") || Input.WasActionPressed("Move Left") ? -1 : 0;
-			if (step != 0)
+			int across = Input.WasActionPressed("Move Right") ? 1 : Input.WasActionPressed("Move Left") ? -1 : 0;
+			int step = Input.WasActionPressed("Move Down") ? 1 : Input.WasActionPressed("Move Up") ? -1 : across;
+			UI.Slider slider = selected != null ? selected.GetComponent<UI.Slider>() : null;
+			UI.Dropdown dropdown = selected != null ? selected.GetComponent<UI.Dropdown>() : null;
+			if (step != 0 && dropdown != null && dropdown.listed >= 0)
+				dropdown.listed = Mathf.Clamp(dropdown.listed + step, 0, dropdown.options.Count - 1);
+			else if (across != 0 && slider != null && slider.IsActive() && slider.interactable)
+				slider.value += across * (slider.wholeNumbers ? 1f : (slider.maxValue - slider.minValue) * 0.1f);
+			else if (step != 0)
 			{
 				var all = new System.Collections.Generic.List<UI.Selectable>(FindObjectsOfType<UI.Selectable>()).FindAll(s => s.enabled && s.interactable);
 				int i = all.FindIndex(s => s.gameObject == selected);

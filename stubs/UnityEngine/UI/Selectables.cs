@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.UI): selectables (Selectable, Button, Toggle, Slider, Scrollbar, Dropdown). Not the engine; it lets the scripts run outside it: they hold their values and raise their events.
+// Stand-in for the Unity engine (UnityEngine.UI): selectables (Selectable, Button, Toggle, Slider, Scrollbar, Dropdown). Not the engine; it lets the scripts run outside it: they hold their values and raise their events; a slider steps and a drop-down opens its list as StandaloneInputModule tells them.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -71,7 +71,8 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Dropdown : Selectable
+	/// <summary>Submit opens its list on its option (the options come on screen); the moves go along the list, and Submit sets the value to the option reached.</summary>
+	public class Dropdown : Selectable, ISubmitHandler
 	{
 		public class OptionData
 		{
@@ -87,6 +88,8 @@ namespace UnityEngine.UI
 		public List<OptionData> options { get; set; } = new List<OptionData>();
 
 		private int m_Value;
+		/// <summary>Stand-in only: the option reached in the open list; -1 while the list is closed.</summary>
+		internal int listed = -1;
 		public int value
 		{
 			get { return m_Value; }
@@ -98,6 +101,14 @@ namespace UnityEngine.UI
 				m_Value = v;
 				onValueChanged.Invoke(v);
 			}
+		}
+
+		public virtual void OnSubmit(BaseEventData eventData)
+		{
+			if (!IsActive() || !interactable || options.Count == 0) return;
+			if (listed >= 0) { int picked = listed; listed = -1; value = picked; return; }
+			listed = m_Value;
+			foreach (OptionData o in options) UIOutput.Shown(this, o.text);
 		}
 
 		public void RefreshShownValue() { }

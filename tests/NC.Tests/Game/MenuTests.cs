@@ -270,20 +270,26 @@ namespace NC.Tests.Game
 
         private const string DEV = "dev-main-menu";
 
+        /// <summary>
+        /// From the launch button, selected first: up to the nights slider, two nights more; down to
+        /// the scenes' drop-down, open, its second option (Room) picked; back up to the launch button.
+        /// </summary>
         [Fact]
-        public void Developer_menu_builds_a_save_from_its_values_and_launches_the_car()
+        public void Developer_menu_builds_a_save_from_its_values_and_launches_the_room()
         {
             Boot(DEV);
             GameHarness.Seconds(1);
-            GameHarness.Press("validate"); // the launch button, selected first
+            foreach (string line in "up up up up right right down down down down down down down down down validate down validate up up up up up up validate".Split(' '))
+                GameHarness.Press(line);
             Assert.True(SaveSlot.Exists(0));
             SaveSlot slot = SaveManager.instance.current_save;
             Assert.Equal(Configurator.instance.game_props.investigation.investigations[0].id, slot.investigation.investigation_id);
             Assert.Equal(Configurator.instance.game_props.investigation.difficulties[0].value, slot.investigation.difficulty);
-            Assert.Equal(1, slot.current_night.night_id);
+            Assert.Equal(3, slot.current_night.night_id);
+            Assert.Equal(NC.Save.ENightScene.Room, slot.current_night.scene);
             Assert.Equal(Configurator.instance.game_props.money_props.starting_money_bank, slot.money);
             Assert.Equal(Configurator.instance.game_props.gas_station_props.starting_gas, slot.gas);
-            GameHarness.Until(() => Loaded(NCScenes.eScenes.car), 20, "car");
+            GameHarness.Until(() => Loaded(NCScenes.eScenes.room), 20, "room");
         }
 
         [Fact]

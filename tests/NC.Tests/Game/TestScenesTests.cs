@@ -9,7 +9,7 @@ using Xunit;
 
 namespace NC.Tests.Game
 {
-    /// <summary>P: the character test scene, driven with the arrows and validate.</summary>
+    /// <summary>P: the character test scene, driven with the arrows and validate (which opens a drop-down and picks its option).</summary>
     [Collection("engine")]
     public class TestScenesTests
     {
@@ -35,17 +35,22 @@ namespace NC.Tests.Game
             return logic.EnqueuedCount();
         }
 
+        /// <summary>
+        /// From the Play button, selected first: up to the passengers' drop-down, open, the second
+        /// (Bruno) picked; down to the encounters' drop-down, open, the first encounter picked; down
+        /// past the camera focus to Play.
+        /// </summary>
         [Fact]
         public void Playing_a_passenger_then_an_animation_button_plays_its_clip()
         {
             GameHarness.Boot(NCScenes.GetSceneName(NCScenes.eScenes.utils_character_integration));
             GameHarness.Seconds(1);
 
-            // The Play button is selected first: it seats the first passenger, with no encounter.
-            GameHarness.Press("validate");
+            foreach (string line in "up up up validate down validate down validate down validate down down validate".Split(' '))
+                GameHarness.Press(line);
             PassengerInstance passenger = CarPassenger.instance.passenger_instance;
-            Assert.Equal("Ada", CarPassenger.instance.current_passenger.display_name);
-            Assert.False(GameHarness.Find<NC.Dialogs.Display.DialogDisplay>().has_dialog);
+            Assert.Equal("Bruno", CarPassenger.instance.current_passenger.display_name);
+            Assert.True(GameHarness.Find<NC.Dialogs.Display.DialogDisplay>().has_dialog);
 
             SelectDown("character_anim_button_prefab");
             Assert.Equal(1, Click(passenger.GetMainGameObject().GetComponent<AnimationLogic>()));
