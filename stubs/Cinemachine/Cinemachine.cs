@@ -1,4 +1,4 @@
-// Stand-in for Cinemachine (part of the renderer): virtual cameras, brain, noise and blend settings hold their values; nothing moves a camera.
+// Stand-in for Cinemachine (part of the renderer): virtual cameras, noise and blend settings hold their values; the brain puts its camera where the live virtual camera is.
 using System;
 using UnityEngine;
 
@@ -40,9 +40,17 @@ namespace Cinemachine
 		}
 	}
 
-	/// <summary>The live camera is the enabled virtual camera of highest priority.</summary>
+	/// <summary>The live camera is the enabled virtual camera of highest priority; each frame the brain's camera is put where it is (as after a blend).</summary>
 	public class CinemachineBrain : MonoBehaviour
 	{
+		void LateUpdate()
+		{
+			CinemachineVirtualCameraBase live = ActiveVirtualCamera;
+			if (live == null) return;
+			transform.position = live.transform.position;
+			transform.rotation = live.transform.rotation;
+		}
+
 		public CinemachineVirtualCameraBase ActiveVirtualCamera
 		{
 			get
