@@ -56,7 +56,7 @@ namespace UnityEngine
 			coroutines.RemoveAll(c => c.done);
 		}
 
-		/// <summary>One frame: pending scene loads, Start, Update, coroutines, FrameUpdate, LateUpdate, end of frame (WaitForEndOfFrame, destroys), then Time advances.</summary>
+		/// <summary>One frame: pending scene loads, Start, Update, coroutines, FrameUpdate, LateUpdate, end of frame (WaitForEndOfFrame, destroys, the texts come on screen shown), then Time advances.</summary>
 		public static void RunFrame()
 		{
 			Input.BeginFrame();
@@ -72,6 +72,7 @@ namespace UnityEngine
 			Object[] doomed = to_destroy.ToArray();
 			to_destroy.Clear();
 			foreach (Object d in doomed) if (d) d.DestroyNow();
+			UI.UIOutput.Drawn();
 			Input.EndFrame();
 			Time.now += Time.deltaTime;
 			Time.frameCount++;

@@ -130,11 +130,10 @@ namespace TMPro
 				if (next == m_text) return;
 				m_text = next;
 				m_textInfoDirty = true;
-				UIOutput.Shown(this, next);
+				Show();
 			}
 		}
-		/// <summary>A text that comes back on screen is shown again.</summary>
-		protected virtual void OnEnable() { if (started) UIOutput.Shown(this, m_text); }
+		internal override string shownText { get { return m_text; } }
 
 		public override Color color { get { return base.color; } set { base.color = value; m_textInfoDirty = true; } }
 		public float alpha { get { return color.a; } set { Color c = color; c.a = value; color = c; } }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.UI): graphics (Graphic, Image, RawImage, Text). Not the engine; it lets the scripts run outside it: they hold their values and draw nothing.
 using System;
+using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -14,6 +15,15 @@ namespace UnityEngine.UI
 		public RectTransform rectTransform { get { return transform as RectTransform ?? gameObject.AddComponent<RectTransform>(); } }
 		public static Material defaultGraphicMaterial { get { return s_DefaultMaterial ?? (s_DefaultMaterial = new Material(Shader.Find("UI/Default"))); } }
 		public virtual Material material { get { return m_Material ?? defaultGraphicMaterial; } set { m_Material = value; } }
+
+		[NonSerialized] private bool m_Shown;
+		/// <summary>Stand-in only: the text it shows (none but for texts).</summary>
+		internal virtual string shownText { get { return null; } }
+		/// <summary>Stand-in only: a new text is printed if it is on screen.</summary>
+		internal void Show() { m_Shown = UIOutput.Shown(this, shownText); }
+		/// <summary>A text that comes back on screen is shown again; one that comes on screen for the first time is shown at the end of the frame, if it is still there.</summary>
+		protected virtual void OnEnable() { if (started) Show(); else if (!m_Shown) UIOutput.unseen.Add(this); }
+		internal void Drawn() { if (!m_Shown) Show(); }
 	}
 
 	public abstract class MaskableGraphic : Graphic { }
@@ -48,21 +58,31 @@ namespace UnityEngine.UI
 				string next = value ?? string.Empty;
 				if (next == m_Text) return;
 				m_Text = next;
-				UIOutput.Shown(this, next);
+				Show();
 			}
 		}
+		internal override string shownText { get { return m_Text; } }
 		public int fontSize { get; set; } = 14;
-		/// <summary>A text that comes back on screen is shown again.</summary>
-		protected virtual void OnEnable() { if (started) UIOutput.Shown(this, m_Text); }
 	}
 
-	/// <summary>What the UI shows is printed: one line per new text of an active text component, and per text that comes back on screen.</summary>
+	/// <summary>What the UI shows is printed: one line per new text of an active text component, and per text that comes on screen; true if printed.</summary>
 	internal static class UIOutput
 	{
-		internal static void Shown(Behaviour text_component, string text)
+		internal static bool Shown(Behaviour text_component, string text)
 		{
-			if (string.IsNullOrEmpty(text) || !text_component.isActiveAndEnabled) return;
+			if (string.IsNullOrEmpty(text) || !text_component.isActiveAndEnabled) return false;
 			Console.WriteLine("[UI] " + text.Replace("\r\n", " ").Replace('\n', ' ').Replace('\r', ' '));
+			return true;
+		}
+
+		/// <summary>The graphics that came on screen during the frame.</summary>
+		internal static readonly List<Graphic> unseen = new List<Graphic>();
+		/// <summary>The end of the frame, when the screen is drawn: a text come on screen is shown once it has started (its object's
+		/// scripts have set its text by then), if it is still there and not shown yet.</summary>
+		internal static void Drawn()
+		{
+			foreach (Graphic g in unseen.ToArray())
+				if (g.started || !g.isActiveAndEnabled) { unseen.Remove(g); g.Drawn(); }
 		}
 	}
 }
