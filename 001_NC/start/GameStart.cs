@@ -10,9 +10,9 @@ namespace NC.Start
 {
     /// <summary>
     /// Registers the scenes, loads the boot scene and runs frames until the game quits or standard
-    /// input ends. Each line of standard input is the player's input: one action (see ACTIONS), then
-    /// one second of play; an empty line lets one second pass, "wait N" lets N seconds pass, "hold ACTION N"
-    /// keeps the action pressed for N seconds, "mouse X Y" moves the mouse.
+    /// input ends. Each line of standard input is the player's input: one action (see ACTIONS), gamepad
+    /// control or key, then one second of play; an empty line lets one second pass, "wait N" lets N seconds
+    /// pass, "hold ACTION N" keeps the action pressed for N seconds, "mouse X Y" moves the mouse.
     /// </summary>
     public static class GameStart
     {
@@ -86,13 +86,17 @@ namespace NC.Start
                 return seconds;
             }
             InControl.InputControlType control;
+            KeyCode key;
             if (ACTIONS.TryGetValue(line, out action))
                 Input.QueueAction(action);
             else if (Enum.TryParse(line, false, out control) && control != InControl.InputControlType.None)
                 // A gamepad control (DPadDown, Action1…): the actions bound to it are pressed.
                 Input.QueueAction(control.ToString());
+            else if (Enum.TryParse(line, false, out key) && key != KeyCode.None)
+                // A key (Escape, Return…): pressed, with the actions bound to it.
+                Input.QueueAction(key.ToString());
             else if (line.Length > 0)
-                Console.WriteLine("[start] unknown action \"" + line + "\"; actions: " + string.Join(", ", ACTIONS.Keys) + ", or a gamepad control (DPadDown, Action1...)");
+                Console.WriteLine("[start] unknown action \"" + line + "\"; actions: " + string.Join(", ", ACTIONS.Keys) + ", a gamepad control (DPadDown, Action1...) or a key (Escape...)");
             return 1;
         }
     }

@@ -123,7 +123,8 @@ namespace InControl
 
         int _checked_frame = -1;
 
-        /// <summary>As InControl: the source type of the last binding pressed (a control fed by its name); an action fed by its own name keeps it.</summary>
+        /// <summary>As InControl: the source type of the last binding pressed (a control fed by its name); an action fed by its
+        /// own name is a key of the keyboard, and a move of the mouse is the mouse.</summary>
         public BindingSourceType LastInputType
         {
             get
@@ -132,9 +133,15 @@ namespace InControl
                 {
                     _checked_frame = Time.frameCount;
                     BindingSource pressed = null;
+                    bool key = false;
                     foreach (PlayerAction a in _actions)
+                    {
                         pressed = pressed ?? a.Bindings.Find(b => Input.WasActionPressed(b.Control.ToString()));
+                        key |= Input.WasActionPressed(a.Name);
+                    }
                     if (pressed != null) LastInputType = pressed.BindingSourceType;
+                    else if (key) LastInputType = BindingSourceType.KeyBindingSource;
+                    else if (Input.mouseMoved) LastInputType = BindingSourceType.MouseBindingSource;
                 }
                 return _last_input_type;
             }

@@ -119,15 +119,20 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			previous = current;
+			mouseMoved = mouse_moving;
+			mouse_moving = false;
 			if (held_frames > 0) { held_frames--; current = held; return; }
 			// the same action twice in a row gets a frame up between the two presses
 			current = queue.Count > 0 && !Same(previous, queue.Peek()) ? queue.Dequeue() : null;
 		}
 		internal static void EndFrame() { }
-		internal static void Clear() { queue.Clear(); current = previous = held = null; held_frames = 0; mouse = Vector3.zero; }
+		internal static void Clear() { queue.Clear(); current = previous = held = null; held_frames = 0; mouse = Vector3.zero; mouseMoved = mouse_moving = false; }
 		static Vector3 mouse;
-		/// <summary>Stand-in only: the mouse moves to this screen position.</summary>
-		public static void MoveMouseTo(Vector2 screenPosition) { mouse = screenPosition; }
+		static bool mouse_moving;
+		/// <summary>Stand-in only: the mouse moves to this screen position (during the next frame).</summary>
+		public static void MoveMouseTo(Vector2 screenPosition) { mouse = screenPosition; mouse_moving = true; }
+		/// <summary>Stand-in only: the mouse was moved for this frame.</summary>
+		internal static bool mouseMoved { get; private set; }
 
 		public static bool GetKey(KeyCode key) { return IsActionPressed(key.ToString()); }
 		public static bool GetKeyDown(KeyCode key) { return WasActionPressed(key.ToString()); }

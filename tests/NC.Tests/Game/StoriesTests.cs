@@ -66,7 +66,7 @@ namespace NC.Tests.Game
             EngineLoop.RunFrames(2);
             Assert.True(Screen("stories_intro").isPlaying);
 
-            Input.QueueAction("Escape");
+            NC.Start.GameStart.Play("Escape");
             EngineLoop.RunFrames(3);
             Assert.False(Screen("stories_intro").isPlaying);
             Assert.True(Named("Outside").activeSelf);
