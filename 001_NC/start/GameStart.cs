@@ -10,9 +10,10 @@ namespace NC.Start
 {
     /// <summary>
     /// Registers the scenes, loads the boot scene and runs frames until the game quits or standard
-    /// input ends. Each line of standard input is the player's input: one action (see ACTIONS), gamepad
-    /// control or key, then one second of play; an empty line lets one second pass, "wait N" lets N seconds
-    /// pass, "hold ACTION N" keeps the action pressed for N seconds, "mouse X Y" moves the mouse.
+    /// input ends, then quits as the engine does. Each line of standard input is the player's input: one
+    /// action (see ACTIONS), gamepad control or key, then one second of play; an empty line lets one second
+    /// pass, "wait N" lets N seconds pass, "hold ACTION N" keeps the action pressed for N seconds, "mouse X Y"
+    /// moves the mouse.
     /// </summary>
     public static class GameStart
     {
@@ -60,6 +61,7 @@ namespace NC.Start
                     Thread.Sleep(1000 / FramesPerSecond);
                 }
             }
+            EngineLoop.Quit();
             return 0;
         }
 

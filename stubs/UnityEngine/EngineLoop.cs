@@ -104,10 +104,22 @@ namespace UnityEngine
 			if (quitRequested) Call("OnApplicationQuit", false);
 		}
 
+		/// <summary>The end of the program, as when the player quits: OnApplicationQuit, then every object is destroyed (OnDisable, OnDestroy).</summary>
+		public static void Quit()
+		{
+			Call("OnApplicationQuit", false);
+			DestroyAll();
+		}
+
+		static void DestroyAll()
+		{
+			foreach (GameObject go in GameObject.all.ToArray()) if (go.transform.parent == null) go.DestroyNow();
+		}
+
 		/// <summary>Destroys every object and clears scenes, assets, PlayerPrefs cache, input and time; raises OnReset.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in GameObject.all.ToArray()) if (go.transform.parent == null) go.DestroyNow();
+			DestroyAll();
 			GameObject.all.Clear();
 			coroutines.Clear();
 			to_destroy.Clear();
