@@ -56,7 +56,7 @@ namespace UnityEngine
 			coroutines.RemoveAll(c => c.done);
 		}
 
-		/// <summary>One frame: pending scene loads, Start, Update, coroutines, FrameUpdate, LateUpdate, end of frame (WaitForEndOfFrame, destroys), then Time advances.</summary>
+		/// <summary>One frame: pending scene loads, Start, Update, coroutines, FrameUpdate, LateUpdate, end of frame (WaitForEndOfFrame, destroys, the texts come on screen shown), then Time advances.</summary>
 		public static void RunFrame()
 		{
 			Input.BeginFrame();
@@ -72,6 +72,7 @@ namespace UnityEngine
 			Object[] doomed = to_destroy.ToArray();
 			to_destroy.Clear();
 			foreach (Object d in doomed) if (d) d.DestroyNow();
+			UI.UIOutput.Drawn();
 			Input.EndFrame();
 			Time.now += Time.deltaTime;
 			Time.frameCount++;
@@ -103,10 +104,22 @@ namespace UnityEngine
 			if (quitRequested) Call("OnApplicationQuit", false);
 		}
 
+		/// <summary>The end of the program, as when the player quits: OnApplicationQuit, then every object is destroyed (OnDisable, OnDestroy).</summary>
+		public static void Quit()
+		{
+			Call("OnApplicationQuit", false);
+			DestroyAll();
+		}
+
+		static void DestroyAll()
+		{
+			foreach (GameObject go in GameObject.all.ToArray()) if (go.transform.parent == null) go.DestroyNow();
+		}
+
 		/// <summary>Destroys every object and clears scenes, assets, PlayerPrefs cache, input and time; raises OnReset.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in GameObject.all.ToArray()) if (go.transform.parent == null) go.DestroyNow();
+			DestroyAll();
 			GameObject.all.Clear();
 			coroutines.Clear();
 			to_destroy.Clear();
