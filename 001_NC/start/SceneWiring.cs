@@ -10,7 +10,7 @@ namespace NC.Start
 {
     /// <summary>
     /// Gives every serialized field that a scene leaves empty what the scene would hold: a game
-    /// component of the scene (one per type, made on a child object when the scene has none), an
+    /// component of the scene being built (one per type, made on a child object when the scene has none), an
     /// engine component or a GameObject of its own, a data asset of the data folder named after its
     /// type, a blank prefab for a "prefab" field, a blank placeholder for art, an empty list. A
     /// list holds what the builder puts in it.
@@ -111,7 +111,9 @@ namespace NC.Start
             Component found;
             if (type.Assembly == _game && (_shared.TryGetValue(type, out found) && found))
                 return found;
-            if (type.Assembly == _game && (found = UnityEngine.Object.FindObjectsOfType<Component>().FirstOrDefault(type.IsInstanceOfType)) != null)
+            // Only the scene being built: a saved scene holds no reference into another scene.
+            if (type.Assembly == _game && (found = UnityEngine.SceneManagement.SceneManager.sceneBeingBuilt.GetRootGameObjects()
+                .SelectMany(go => go.GetComponentsInChildren<Component>(true)).FirstOrDefault(type.IsInstanceOfType)) != null)
                 return found;
             var component = Child(owner, name).AddComponent(type);
             if (type.Assembly == _game)

@@ -20,6 +20,21 @@ namespace NC.Tests.Game
         public void Ending_CreditsRollThenEpilogueThenMenu()
         {
             GameHarness.Boot("ingame-ending");
+            CreditsThenEpilogueThenMenu();
+        }
+
+        [Fact]
+        public void Ending_LoadedOverTheLastNight_ShowsTheEpilogueInItsOwnDialogBox()
+        {
+            // As the climax's outro loads it, while the car scene (with its dialog box) is still there.
+            NightPlay.BootCar(7, s => s.investigation.accused_suspect_id = 1);
+            NC.Utils.LoadingTransition.instance.LoadScene(NC.Utils.NCScenes.eScenes.ending_scene);
+            GameHarness.Until(() => SceneManager.GetSceneByName("ingame-ending").isLoaded && !SceneManager.GetSceneByName("ingame-car").isLoaded, 20, "the ending in place of the car");
+            CreditsThenEpilogueThenMenu();
+        }
+
+        private static void CreditsThenEpilogueThenMenu()
+        {
             var roller = GameHarness.Find<CreditRoller>();
             GameHarness.Seconds(5);
             Assert.False(roller.is_over);
@@ -28,6 +43,7 @@ namespace NC.Tests.Game
             GameHarness.Until(() => roller.is_over, 14, "credits over");
             GameHarness.Seconds(2);
             Assert.Contains("The case is closed", LastDialogText());
+            Assert.Contains(GameHarness.Find<NC.Dialogs.Display.DialogDisplay>().GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text.Contains("The case is closed"));
             for (int i = 0; i < 10 && !SceneManager.GetSceneByName("ingame-main-menu").isLoaded; i++)
                 GameHarness.Press("validate");
             GameHarness.Until(() => SceneManager.GetSceneByName("ingame-main-menu").isLoaded, 10, "the menu");
