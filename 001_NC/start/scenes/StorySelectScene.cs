@@ -34,9 +34,11 @@ namespace NC.Start
 
             var popup = UI("Card pop-up", board, typeof(CanvasGroup)).AddComponent<StoryItemPopUp>();
             PopUp(popup);
-            // The pop-up shows the card's texts, already localized: plain texts.
-            Set(popup, "_title", UI("Title", popup.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
-            Set(popup, "_desc", UI("Description", popup.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+            // The pop-up shows the card's title and description, keys of the tables (as the data
+            // gives them). It is saved hidden: its texts wake with their first keys.
+            Set(popup, "_title", Text("Title", popup.transform));
+            Set(popup, "_desc", Text("Description", popup.transform));
+            popup.gameObject.SetActive(false);
             Set(select, "_select_popup", popup);
 
             // The polaroid: a card the cursor points at (pointer enter and exit focus it).

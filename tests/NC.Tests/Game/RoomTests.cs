@@ -193,6 +193,8 @@ namespace NC.Tests.Game
             var bruno = board.suspects_items.Single(x => x.gameObject.activeSelf && x.suspect.id == "s_bruno");
             PointAt(bruno.transform.position);
             Assert.True(board.popup_details_suspect.gameObject.activeSelf);
+            Assert.Contains(bruno.GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text == "Bruno");
+            Assert.Contains(board.popup_details_suspect.GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text == "Bruno");
             GameHarness.Press("special");
             Assert.Equal(EBoardItemState.DismissedByPlayer, inv.GetSuspectState("s_bruno"));
             Assert.Equal(EBoardItemState.DismissedByPlayer, bruno.state);
@@ -202,6 +204,11 @@ namespace NC.Tests.Game
             var clue = Assert.Single(board.clues_items);
             PointAt(clue.transform.position);
             Assert.True(board.popup_clue.gameObject.activeSelf);
+            // The clue's source and title, from the tables.
+            var texts = board.popup_clue.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
+            Assert.Contains(NC.I18N.LocalizationManager.instance.GetLocalizedString("c_docks.source"), texts);
+            Assert.Contains(NC.I18N.LocalizationManager.instance.GetLocalizedString("c_docks.title"), texts);
+            Assert.DoesNotContain(texts, t => t.StartsWith("__"));
             GameHarness.Press("special");
             Assert.Equal(EBoardItemState.DismissedByPlayer, inv.GetClueState("c_docks"));
             Assert.Equal(EBoardItemState.DismissedByPlayer, SaveManager.instance.current_save.investigation.clues.Single(c => c.key == "c_docks").state);
