@@ -53,6 +53,7 @@ namespace NC.Start
                     Set(objects[objects.Length - 1].GetComponent<BootBehaviour>(), "_first_scene", new SceneField(first_scene));
                     // The cursor is a UI element, placed on the canvas.
                     objects[7].AddComponent<RectTransform>();
+                    CutsceneMedia(objects[8].GetComponent<CutscenePlayer>());
                 },
                 typeof(Configurator), typeof(TimeManager), typeof(PersistentContent), typeof(SaveManager), typeof(LocalizationManager),
                 typeof(MusicManager), typeof(InputManager), typeof(CursorBehaviour), typeof(CutscenePlayer), typeof(SaveLoadWidget), typeof(LoadingTransition), typeof(BootBehaviour));
@@ -75,6 +76,26 @@ namespace NC.Start
             Register(STORIES, StoriesIntro, typeof(DisclaimerLogic));
             Register("stories_volume1", Stories, typeof(Configurator), typeof(TimeManager), typeof(MusicManager), typeof(InputManager), typeof(IntroductionMoviePlayer), typeof(NC.stories.IntroductionLogic), typeof(CharacterChoiceDisplay),
                 typeof(StoriesDialogDisplay), typeof(UIChoiceController), typeof(NC.Stories.Sounds.MusicPlayer), typeof(NC.Stories.Sounds.SoundParameterManager));
+        }
+
+        /// <summary>
+        /// The cutscene player (kept from boot on, whichever scene comes next) plays on its own
+        /// video player, drawing into the cutscene render texture; the video player prefab draws
+        /// into it too, and the raw image prefab shows it.
+        /// </summary>
+        private static void CutsceneMedia(CutscenePlayer cutscenes)
+        {
+            var texture = (RenderTexture)AssetStore.Load(typeof(RenderTexture), "cutscene_texture");
+            var player = new GameObject("video_player").AddComponent<UnityEngine.Video.VideoPlayer>();
+            player.transform.SetParent(cutscenes.transform, false);
+            player.targetTexture = texture;
+            cutscenes._video_player = player;
+            var video = (GameObject)AssetStore.Load(typeof(GameObject), "video_player_prefab");
+            (video.GetComponent<UnityEngine.Video.VideoPlayer>() ?? video.AddComponent<UnityEngine.Video.VideoPlayer>()).targetTexture = texture;
+            var raw = (GameObject)AssetStore.Load(typeof(GameObject), "raw_image_prefab");
+            if (raw.GetComponent<RectTransform>() == null)
+                raw.AddComponent<RectTransform>();
+            (raw.GetComponent<UnityEngine.UI.RawImage>() ?? raw.AddComponent<UnityEngine.UI.RawImage>()).texture = texture;
         }
 
         /// <summary>

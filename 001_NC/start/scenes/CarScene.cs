@@ -64,6 +64,10 @@ namespace NC.Start
             var cut = UI("Company cut", shift_root.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>();
             cut.text = "UI.ENDSHIFT.COMPANY.CUT";
             Set(shift, "_company_cut_desc", cut);
+            // The night's reveals, shown over the sheet: a passidex card and the reveal's text.
+            var reveals = wiring.Use(UI("Reveals", shift_root.transform).AddComponent<NC.Passengers.UI.PassidexRevealEndDayPanel>());
+            Set(reveals, "_profile", PassidexCard(reveals.transform, wiring));
+            Set(shift, "_reveal_panel", reveals);
 
             // The clue notice: its text is localized (the toast turns the localizer off to format it).
             var toast = roots[22].GetComponent<NotificationToast>();
@@ -105,24 +109,6 @@ namespace NC.Start
                         prefab.AddComponent<Animator>().runtimeAnimatorController = controller;
                     }
                 }
-
-            // The cutscene player's prefabs (made at the first cutscene): a video player drawing
-            // into a render texture, and the raw image showing it.
-            var texture = (RenderTexture)AssetStore.Load(typeof(RenderTexture), "cutscene_texture");
-            var video = (GameObject)AssetStore.Load(typeof(GameObject), "video_player_prefab");
-            var player = video.GetComponent<UnityEngine.Video.VideoPlayer>() ?? video.AddComponent<UnityEngine.Video.VideoPlayer>();
-            if (player.targetTexture == null)
-                player.targetTexture = texture;
-            var raw = (GameObject)AssetStore.Load(typeof(GameObject), "raw_image_prefab");
-            raw.AddComponent<RectTransform>();
-            var image = raw.GetComponent<RawImage>() ?? raw.AddComponent<RawImage>();
-            if (image.texture == null)
-                image.texture = texture;
-            // The boot's wiring already gave the player's runtime field a video player: it draws
-            // into the same texture.
-            var boot_player = NC.Cutscenes.CutscenePlayer.instance != null ? NC.Cutscenes.CutscenePlayer.instance._video_player : null;
-            if (boot_player != null && boot_player.targetTexture == null)
-                boot_player.targetTexture = texture;
 
             // The houses along the road: none queued when the scene starts.
             var houses = wiring.Use(new GameObject("Houses").AddComponent<HouseGenerator>());
@@ -347,12 +333,19 @@ namespace NC.Start
 
         /// <summary>
         /// The pause menu's five choices, labelled with their keys, under the menu's root (shown
-        /// only while paused).
+        /// only while paused); the options panel prefab (kept under an inactive holder) and the
+        /// album. The album stands under the menu's root, so that it wakes at the first pause:
+        /// the album keeps the first copy that wakes, and the menu the game came from has gone by then.
         /// </summary>
         internal static void PauseMenu(PausePanel panel, SceneWiring wiring)
         {
             var pause_root = UI("Pause menu", panel.transform, typeof(CanvasGroup));
             pause_root.SetActive(false);
+            var prefabs = UI("Prefabs", panel.transform);
+            prefabs.SetActive(false);
+            Set(panel, "_options_panel_prefab", MenuOptions(prefabs.transform, wiring));
+            Set(panel, "_passidex", UI("Passidex animator", pause_root.transform).AddComponent<NC.UI.MainMenu.MainMenuPassidexAnimator>());
+            MenuPassidex(pause_root.transform, prefabs.transform, wiring);
             Set(panel, "_root", pause_root);
             Set(panel, "_canvas_group", pause_root.GetComponent<CanvasGroup>());
             var pause_choices = UI("Pause choices", pause_root.transform).AddComponent<PauseChoices>();

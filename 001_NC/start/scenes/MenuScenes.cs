@@ -9,6 +9,7 @@ using NC.UI.MainMenu;
 using NC.UI.Menu;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace NC.Start
@@ -178,14 +179,42 @@ namespace NC.Start
             return wiring.Use(card);
         }
 
-        /// <summary>The passidex: a grid root and an example card (one photo per layout, a name, reveal marks), the reveal detail panel.</summary>
-        private static void MenuPassidex(Transform parent, Transform prefabs, SceneWiring wiring)
+        /// <summary>
+        /// The passidex, over the whole screen: its grid root (the cards side by side across the
+        /// screen's middle), its example card, the reveal detail panel with its example row (whose
+        /// text localizes the locked reveals' key only).
+        /// </summary>
+        internal static void MenuPassidex(Transform parent, Transform prefabs, SceneWiring wiring)
         {
             var passidex = wiring.Use(MenuNode(parent, "Passidex").AddComponent<Passidex>());
-            Set(passidex, "_grid_root", MenuNode(passidex.transform, "Grid").transform);
+            ((RectTransform)passidex.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            passidex.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+            var grid = MenuNode(passidex.transform, "Grid");
+            grid.AddComponent<HorizontalLayoutGroup>().spacing = 20;
+            Set(passidex, "_grid_root", grid.transform);
             Set(passidex, "_canvas_group", passidex.gameObject.AddComponent<CanvasGroup>());
+            Set(passidex, "_thumbnail_prefab", PassidexCard(prefabs, wiring).gameObject);
 
-            var card = wiring.Use(MenuNode(prefabs, "PassidexProfile").AddComponent<PassidexProfile>());
+            var detail = wiring.Use(MenuNode(passidex.transform, "RevealDetail").AddComponent<PassidexRevealDetailPanel>());
+            var row = wiring.Use(MenuNode(prefabs, "RevealDetail").AddComponent<PassidexRevealDetail>());
+            var text = MenuNode(row.transform, "Text").AddComponent<TextMeshProUGUI>();
+            text.gameObject.AddComponent<LocalizedText>().is_active = false;
+            Set(row, "_reveal_text", text);
+            Set(detail, "_reveal_prefab", row.gameObject);
+            Set(passidex, "_reveal_detail_ui", detail);
+        }
+
+        /// <summary>
+        /// A passidex card: its polaroid, which the pointer points at (the card's event trigger
+        /// calls its pointer callbacks), one photo per layout, a name and the reveal marks.
+        /// </summary>
+        internal static PassidexProfile PassidexCard(Transform parent, SceneWiring wiring)
+        {
+            var card = wiring.Use(MenuNode(parent, "PassidexProfile").AddComponent<PassidexProfile>());
+            ((RectTransform)card.transform).sizeDelta = new Vector2(200, 260);
+            var polaroid = MenuNode(card.transform, "Polaroid").AddComponent<Image>();
+            ((RectTransform)polaroid.transform).sizeDelta = new Vector2(200, 260);
+            Set(card, "_polaroid_renderer", polaroid);
             for (int n = 1; n <= 4; n++)
             {
                 var layout = new PassidexProfile.ProfileLayout { _root = MenuNode(card.transform, "Layout" + n), _thumbnail_renderer = new Image[n] };
@@ -194,11 +223,20 @@ namespace NC.Start
                 Set(card, "_layout" + n, layout);
             }
             Set(card, "_max_random_angle", 5f);
-            Set(passidex, "_thumbnail_prefab", card.gameObject);
-
-            var detail = wiring.Use(MenuNode(passidex.transform, "RevealDetail").AddComponent<PassidexRevealDetailPanel>());
-            Set(detail, "_reveal_prefab", wiring.Use(MenuNode(prefabs, "RevealDetail").AddComponent<PassidexRevealDetail>()).gameObject);
-            Set(passidex, "_reveal_detail_ui", detail);
+            var trigger = card.gameObject.AddComponent<EventTrigger>();
+            foreach (var type in new[] { EventTriggerType.PointerEnter, EventTriggerType.PointerExit })
+            {
+                var entry = new EventTrigger.Entry { eventID = type };
+                // The card left may be on its way out (hidden, or its scene unloading).
+                entry.callback.AddListener(e =>
+                {
+                    var profile = ((PointerEventData)e).pointerEnter.GetComponentInParent<PassidexProfile>();
+                    if (profile != null && type == EventTriggerType.PointerEnter) profile.OnPointerEnter();
+                    else if (profile != null) profile.OnPointerExit();
+                });
+                trigger.triggers.Add(entry);
+            }
+            return card;
         }
 
         /// <summary>
@@ -220,7 +258,7 @@ namespace NC.Start
         }
 
         /// <summary>The options panel prefab: the top level's three buttons and a section for each, with its example option row.</summary>
-        private static OptionsMenu MenuOptions(Transform prefabs, SceneWiring wiring)
+        internal static OptionsMenu MenuOptions(Transform prefabs, SceneWiring wiring)
         {
             var options = wiring.Use(MenuNode(prefabs, "OptionsMenu").AddComponent<OptionsMenu>());
             GameObject top = MenuNode(options.transform, "TopLevel");

@@ -3,6 +3,9 @@ using NC.Game.Flow;
 using NC.Investigation;
 using NC.Map.UI;
 using NC.Music;
+using NC.Dialogs.Triggers;
+using NC.Passengers;
+using NC.Passengers.UI;
 using NC.Save;
 using NC.Utils;
 using UnityEngine;
@@ -144,8 +147,8 @@ namespace NC.Tests.Game
             Assert.Equal(money - Save.money, Save.current_night.gas_money_spent, 2);
         }
 
-        /// <summary>The last minutes of a shift (a fare earned): a drive ends it.</summary>
-        private static void EndShift(float money)
+        /// <summary>The last minutes of a shift (a fare earned; extra adds what the night found): a drive ends it.</summary>
+        private static void EndShift(float money, System.Action<SaveSlot> extra = null)
         {
             NightPlay.BootCar(2, s =>
             {
@@ -154,6 +157,7 @@ namespace NC.Tests.Game
                 s.current_night.fares = 20;
                 s.current_night.kms = 10;
                 s.current_night.taxi_block_count = Configurator.instance.game_props.taxi_max_blocks - 0.02f;
+                extra?.Invoke(s);
             });
             DriveToward(NightPlay.Icon<GasStationIcon>());
             GameHarness.Until(() => NightPlay.State() == EGameFlowState.day_outro, 10, "the day's outro");
@@ -174,6 +178,32 @@ namespace NC.Tests.Game
             var props = Configurator.instance.game_props.money_props;
             Assert.Equal(20 * props.company_fares_ratio + props.car_maintenance_fixed + 10 * props.car_maintenance_ratio + props.rent_food_cigs, costs.total, 2);
             Assert.False(MusicManager.instance.IsSoundPlaying("endshift_music"));
+        }
+
+        [Fact]
+        public void A_reveal_gained_in_the_night_is_shown_on_the_end_of_shift_sheet_then_the_room_loads()
+        {
+            // Ada's ride gains her reveal, as her dialog's trigger names it.
+            string id = System.Text.RegularExpressions.Regex.Match(((TextAsset)AssetStore.Load(typeof(TextAsset), "001_ada_01_eng")).text, @"\$\$reveal (\S+)\$\$").Groups[1].Value;
+            EndShift(100, s =>
+            {
+                CommonDataManager.Load(null);
+                CommonDataManager.SaveEncounter(1, "001_ada_01");
+                Assert.True(new DialogTriggerReveal().Parse(new NCActionTrigger { raw = "reveal " + id, action = "reveal", parameters = new[] { id } }));
+            });
+            Reveal reveal = Configurator.instance.game_props.reveals.GetRevealByName(id);
+            Assert.NotNull(reveal);
+
+            string text = reveal.text[(int)CommonDataManager.config.lang];
+            PassidexRevealEndDayPanel panel = null;
+            GameHarness.Until(() => (panel = GameHarness.Find<PassidexRevealEndDayPanel>()) != null
+                && panel.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text == text), 10, "the reveal on the sheet");
+            var card = panel.GetComponentInChildren<PassidexProfile>();
+            Assert.Equal("Ada", card.passenger_name);
+            Assert.Contains(card.GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text == "Ada");
+            for (int i = 0; i < 20 && !Loaded(NCScenes.eScenes.room); i++)
+                GameHarness.Press("validate");
+            GameHarness.Until(() => Loaded(NCScenes.eScenes.room), 20, "the room");
         }
 
         [Fact]

@@ -76,6 +76,17 @@ namespace NC.Tests.Game
             Assert.Equal(ENightScene.Room, SaveManager.instance.current_save.current_night.scene);
         }
 
+        [Fact]
+        public void RoomIntro_WithNoNightPlayedSinceBoot_EndsItsCutsceneAndNarrativeCleanly()
+        {
+            // As the menu's Continue into a saved room: the room is the first game scene after boot.
+            BootRoom(2);
+            Assert.NotNull(NC.Cutscenes.CutscenePlayer.instance._video_player.targetTexture);
+            PlayIntro();
+            Assert.Null(NC.Cutscenes.CutscenePlayer.instance.current_cutscene);
+            Assert.False(GameHarness.Find<NC.Dialogs.Display.DialogDisplay>().has_dialog);
+        }
+
         /// <summary>Plays the room intro (validate through the narrative) up to the first spot.</summary>
         internal static void PlayIntro()
         {
