@@ -54,6 +54,12 @@ namespace NC.Start
                     // The cursor is a UI element, placed on the canvas.
                     objects[7].AddComponent<RectTransform>();
                     CutsceneMedia(objects[8].GetComponent<CutscenePlayer>());
+                    // The album: one for every scene (the menu and the pause menus open the one
+                    // instance, which keeps the first copy that wakes), on its own canvas.
+                    var album = UI("Passidex canvas", null, typeof(Canvas));
+                    var prefabs = UI("Prefabs", album.transform);
+                    prefabs.SetActive(false);
+                    MenuPassidex(album.transform, prefabs.transform, wiring);
                 },
                 typeof(Configurator), typeof(TimeManager), typeof(PersistentContent), typeof(SaveManager), typeof(LocalizationManager),
                 typeof(MusicManager), typeof(InputManager), typeof(CursorBehaviour), typeof(CutscenePlayer), typeof(SaveLoadWidget), typeof(LoadingTransition), typeof(BootBehaviour));
@@ -125,6 +131,12 @@ namespace NC.Start
                 foreach (var go in objects)
                     go.SetActive(true);
             });
+        }
+
+        /// <summary>The root object of that name in the scene being built (its main camera, its event system...).</summary>
+        internal static GameObject SceneRoot(string name)
+        {
+            return Array.Find(SceneManager.sceneBeingBuilt.GetRootGameObjects(), go => go.name == name);
         }
 
         /// <summary>Sets a serialized field, declared on the target's class or one of its bases.</summary>

@@ -51,7 +51,7 @@ namespace NC.Start
             ModalWindows(roots[12].GetComponent<DialogModalWindows>(), canvas, wiring);
             GasStation(roots[16].GetComponent<NC.GasStation.UI.GasStationPanel>(), canvas, wiring);
             // The scene's UI events come through the game's input module (the game's cursor and buttons).
-            System.Array.Find(UnityEngine.SceneManagement.SceneManager.sceneBeingBuilt.GetRootGameObjects(), go => go.name == "EventSystem").AddComponent<CustomInputModule>();
+            SceneRoot("EventSystem").AddComponent<CustomInputModule>();
             wiring.Use(ActionBar(canvas));
 
             // The end of shift's sheet: its two pages are UI rects (the pop-up follows the second's
@@ -334,8 +334,7 @@ namespace NC.Start
         /// <summary>
         /// The pause menu's five choices, labelled with their keys, under the menu's root (shown
         /// only while paused); the options panel prefab (kept under an inactive holder) and the
-        /// album. The album stands under the menu's root, so that it wakes at the first pause:
-        /// the album keeps the first copy that wakes, and the menu the game came from has gone by then.
+        /// animator that opens the album (the boot scene's).
         /// </summary>
         internal static void PauseMenu(PausePanel panel, SceneWiring wiring)
         {
@@ -345,7 +344,6 @@ namespace NC.Start
             prefabs.SetActive(false);
             Set(panel, "_options_panel_prefab", MenuOptions(prefabs.transform, wiring));
             Set(panel, "_passidex", UI("Passidex animator", pause_root.transform).AddComponent<NC.UI.MainMenu.MainMenuPassidexAnimator>());
-            MenuPassidex(pause_root.transform, prefabs.transform, wiring);
             Set(panel, "_root", pause_root);
             Set(panel, "_canvas_group", pause_root.GetComponent<CanvasGroup>());
             var pause_choices = UI("Pause choices", pause_root.transform).AddComponent<PauseChoices>();

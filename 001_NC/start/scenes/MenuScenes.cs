@@ -81,7 +81,6 @@ namespace NC.Start
             Set(panel, "_actions_display", actions);
 
             Set(panel, "_passidex_animator", MenuNode(root_menu.transform, "PassidexAnimator").AddComponent<MainMenuPassidexAnimator>());
-            MenuPassidex(root_menu.transform, prefabs, wiring);
 
             var credits = wiring.Use(MenuNode(root_menu.transform, "Credits").AddComponent<MainMenuCreditsAnimator>());
             Set(credits, "_credits", MenuCreditRoller(credits.transform, prefabs, wiring));
@@ -116,7 +115,7 @@ namespace NC.Start
             intro.transform.SetParent(tester.transform, false);
             intro.isOn = true;
             Set(tester, "_watch_intro", intro);
-            var events = System.Array.Find(UnityEngine.SceneManagement.SceneManager.sceneBeingBuilt.GetRootGameObjects(), g => g.GetComponent<UnityEngine.EventSystems.EventSystem>() != null);
+            var events = SceneRoot("EventSystem");
             events.AddComponent<CustomInputModule>();
             foreach (string call in new[] { "LaunchGame", "LoadCharacterTester", "ResetData", "Back" })
             {

@@ -109,7 +109,7 @@ namespace NC.Start
             Set(houses, "roofPixels", new List<Vector2>());
             wiring.Use(houses.gameObject.AddComponent<NC.Car.OutsideLandscape>());
 
-            var event_system = System.Array.Find(UnityEngine.SceneManagement.SceneManager.sceneBeingBuilt.GetRootGameObjects(), go => go.name == "EventSystem").GetComponent<UnityEngine.EventSystems.EventSystem>();
+            var event_system = SceneRoot("EventSystem").GetComponent<UnityEngine.EventSystems.EventSystem>();
             event_system.gameObject.AddComponent<CustomInputModule>();
             event_system.firstSelectedGameObject = play;
 
@@ -131,7 +131,7 @@ namespace NC.Start
             UI("Text", canvas, typeof(Text)).GetComponent<Text>().text = "This story is a work of fiction.";
             var button = UI("Continue", canvas, typeof(Image), typeof(Button));
             button.GetComponent<Button>().onClick.AddPersistentListener(disclaimer, nameof(DisclaimerLogic.OnDisclaimerOver));
-            var event_system = System.Array.Find(UnityEngine.SceneManagement.SceneManager.sceneBeingBuilt.GetRootGameObjects(), go => go.name == "EventSystem").GetComponent<UnityEngine.EventSystems.EventSystem>();
+            var event_system = SceneRoot("EventSystem").GetComponent<UnityEngine.EventSystems.EventSystem>();
             event_system.gameObject.AddComponent<UnityEngine.EventSystems.StandaloneInputModule>();
             event_system.firstSelectedGameObject = button;
         }
@@ -160,6 +160,8 @@ namespace NC.Start
                 var go = UI(name, parent, typeof(RawImage), typeof(AudioSource), typeof(UnityEngine.Video.VideoPlayer));
                 var player = go.GetComponent<UnityEngine.Video.VideoPlayer>();
                 player.clip = (UnityEngine.Video.VideoClip)AssetStore.Load(typeof(UnityEngine.Video.VideoClip), name);
+                // A blank clip of a few seconds, as a video lasts: the intro can be skipped while it plays.
+                player.clip.length = 3;
                 return player;
             }
             var screens = UI("Intro screens", roots[4].transform, typeof(Canvas));
@@ -237,7 +239,7 @@ namespace NC.Start
             }
             Set(choice_list, "_choices", stories_choices);
 
-            var event_system = System.Array.Find(UnityEngine.SceneManagement.SceneManager.sceneBeingBuilt.GetRootGameObjects(), go => go.name == "EventSystem").GetComponent<UnityEngine.EventSystems.EventSystem>();
+            var event_system = SceneRoot("EventSystem").GetComponent<UnityEngine.EventSystems.EventSystem>();
             event_system.gameObject.AddComponent<CustomInputModule>();
         }
 

@@ -28,8 +28,8 @@ namespace NC.Start
             var flow = roots[9].GetComponent<RoomFlow>();
             var room_props = AssetStore.Load(typeof(RoomProperties), nameof(RoomProperties)) as RoomProperties;
 
-            // Cameras: the main camera follows the spots' virtual cameras through its brain.
-            var brain = Camera.main.gameObject.AddComponent<CinemachineBrain>();
+            // Cameras: the room's main camera follows the spots' virtual cameras through its brain.
+            var brain = SceneRoot("Main Camera").AddComponent<CinemachineBrain>();
             Set(flow, "_cinemachine_brain", brain);
             var board_cam = roots[3].AddComponent<CinemachineVirtualCamera>();
             var desk_cam = new GameObject("DeskCamera", typeof(CinemachineVirtualCamera)).GetComponent<CinemachineVirtualCamera>();

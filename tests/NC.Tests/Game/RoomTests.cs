@@ -185,11 +185,13 @@ namespace NC.Tests.Game
             Assert.NotEqual(Vector2.zero, InvestigationManager.instance.GetCluePosition("c_rumor"));
         }
 
-        /// <summary>The mouse on a point of the world, as the main camera shows it.</summary>
+        /// <summary>The mouse on a point of the world, as the main camera shows it (on the screen: the camera is at the spot).</summary>
         internal static void PointAt(Vector3 world)
         {
             var cam = Camera.main;
-            Input.MoveMouseTo(cam.ViewportToScreenPoint(cam.WorldToViewportPoint(world)));
+            Vector3 screen = cam.ViewportToScreenPoint(cam.WorldToViewportPoint(world));
+            Assert.True(screen.x >= 0 && screen.x <= Screen.width && screen.y >= 0 && screen.y <= Screen.height, "on the screen: " + screen);
+            Input.MoveMouseTo(screen);
             GameHarness.Seconds(0.5f);
         }
 
