@@ -16,14 +16,12 @@ namespace UnityEngine.UI
 		public static Material defaultGraphicMaterial { get { return s_DefaultMaterial ?? (s_DefaultMaterial = new Material(Shader.Find("UI/Default"))); } }
 		public virtual Material material { get { return m_Material ?? defaultGraphicMaterial; } set { m_Material = value; } }
 
-		[NonSerialized] private bool m_Shown;
 		/// <summary>Stand-in only: the text it shows (none but for texts).</summary>
 		internal virtual string shownText { get { return null; } }
-		/// <summary>Stand-in only: a new text is printed if it is on screen.</summary>
-		internal void Show() { m_Shown = UIOutput.Shown(this, shownText); }
-		/// <summary>A text that comes back on screen is shown again; one that comes on screen for the first time is shown at the end of the frame, if it is still there.</summary>
-		protected virtual void OnEnable() { if (started) Show(); else if (!m_Shown) UIOutput.unseen.Add(this); }
-		internal void Drawn() { if (!m_Shown) Show(); }
+		/// <summary>Stand-in only: a new text is printed at the end of the frame, if it is on screen then.</summary>
+		internal void Show() { if (!UIOutput.drawn.Contains(this)) UIOutput.drawn.Add(this); }
+		/// <summary>A text that comes on screen, or back on screen, is shown at the end of the frame.</summary>
+		protected virtual void OnEnable() { Show(); }
 	}
 
 	public abstract class MaskableGraphic : Graphic { }
@@ -65,24 +63,24 @@ namespace UnityEngine.UI
 		public int fontSize { get; set; } = 14;
 	}
 
-	/// <summary>What the UI shows is printed: one line per new text of an active text component, and per text that comes on screen; true if printed.</summary>
+	/// <summary>What the UI shows is printed: at the end of each frame, when the screen is drawn, one line per active text component
+	/// whose text changed or that came on screen during the frame.</summary>
 	internal static class UIOutput
 	{
-		internal static bool Shown(Behaviour text_component, string text)
+		internal static void Shown(Behaviour text_component, string text)
 		{
-			if (string.IsNullOrEmpty(text) || !text_component.isActiveAndEnabled) return false;
+			if (string.IsNullOrEmpty(text) || !text_component.isActiveAndEnabled) return;
 			Console.WriteLine("[UI] " + text.Replace("\r\n", " ").Replace('\n', ' ').Replace('\r', ' '));
-			return true;
 		}
 
-		/// <summary>The graphics that came on screen during the frame.</summary>
-		internal static readonly List<Graphic> unseen = new List<Graphic>();
-		/// <summary>The end of the frame, when the screen is drawn: a text come on screen is shown once it has started (its object's
-		/// scripts have set its text by then), if it is still there and not shown yet.</summary>
+		/// <summary>The graphics to draw at the end of the frame.</summary>
+		internal static readonly List<Graphic> drawn = new List<Graphic>();
+		/// <summary>The end of the frame: each text to draw is shown once it has started (its object's scripts have set its text by then),
+		/// if it is still on screen.</summary>
 		internal static void Drawn()
 		{
-			foreach (Graphic g in unseen.ToArray())
-				if (g.started || !g.isActiveAndEnabled) { unseen.Remove(g); g.Drawn(); }
+			foreach (Graphic g in drawn.ToArray())
+				if (g.started || !g.isActiveAndEnabled) { drawn.Remove(g); Shown(g, g.shownText); }
 		}
 	}
 }
