@@ -16,10 +16,10 @@ namespace UnityEngine.UI
 		public static Material defaultGraphicMaterial { get { return s_DefaultMaterial ?? (s_DefaultMaterial = new Material(Shader.Find("UI/Default"))); } }
 		public virtual Material material { get { return m_Material ?? defaultGraphicMaterial; } set { m_Material = value; } }
 
-		/// <summary>Stand-in only: the text it shows (none but for texts).</summary>
+		/// <summary>Stand-in only: the text it shows (null but for texts, which are the only graphics queued to be drawn).</summary>
 		internal virtual string shownText { get { return null; } }
 		/// <summary>Stand-in only: a new text is printed at the end of the frame, if it is on screen then.</summary>
-		internal void Show() { if (!UIOutput.drawn.Contains(this)) UIOutput.drawn.Add(this); }
+		internal void Show() { if (shownText != null && !UIOutput.drawn.Contains(this)) UIOutput.drawn.Add(this); }
 		/// <summary>A text that comes on screen, or back on screen, is shown at the end of the frame.</summary>
 		protected virtual void OnEnable() { Show(); }
 	}
