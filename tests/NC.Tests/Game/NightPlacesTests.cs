@@ -181,6 +181,22 @@ namespace NC.Tests.Game
         }
 
         [Fact]
+        public void Skipped_as_soon_as_each_step_allows_the_sheet_saves_its_own_end_balance()
+        {
+            // The gas paid in the night was taken from the money then, and is among the sheet's costs.
+            EndShift(100, s => s.current_night.gas_money_spent = 20);
+            NightCosts costs = Save.current_night.GetCosts();
+            for (int i = 0; i < 300 && !Loaded(NCScenes.eScenes.room); i++)
+            {
+                NC.Start.GameStart.Play("validate");
+                EngineLoop.RunFrames(2);
+            }
+
+            GameHarness.Until(() => Loaded(NCScenes.eScenes.room), 20, "the room");
+            Assert.Equal(100 + 20 - costs.total, Save.money, 2);
+        }
+
+        [Fact]
         public void A_reveal_gained_in_the_night_is_shown_on_the_end_of_shift_sheet_then_the_room_loads()
         {
             // Ada's ride gains her reveal, as her dialog's trigger names it.

@@ -447,6 +447,16 @@ namespace NC.UI
 
             _losses_rect.gameObject.SetActive(true);
 
+            // If the saved money does not equal start + profits - losses, the save is set to that
+            // sum, so the shown result always matches the computed one. This is done before the
+            // first wait, so a skip can't stop the step before it.
+            float end = SaveManager.instance.current_save.money;
+            if (end != _data.end_balance)
+            {
+                SaveManager.instance.current_save.money = _data.end_balance;
+                end = SaveManager.instance.current_save.money;
+            }
+
             yield return new WaitForSeconds(0.75f);
 
             // ---
@@ -455,16 +465,7 @@ namespace NC.UI
 
             // The animation counts up from the starting balance to the final balance.
             float start = _data.start_balance;
-            float end = SaveManager.instance.current_save.money;
             float current = start;
-
-            // If the saved money does not equal start + profits - losses, the save is set to that
-            // sum, so the shown result always matches the computed one.
-            if (end != _data.end_balance)
-            {
-                SaveManager.instance.current_save.money = _data.end_balance;
-                end = SaveManager.instance.current_save.money;
-            }
 
             _bank_text.text = start.ToString("0.##€");
 
