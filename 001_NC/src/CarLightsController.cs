@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -84,23 +85,23 @@ public class CarLightsController : MonoBehaviour {
                     Match match = leftLitFinder.Match(childName);
 
                     if (match.Success) {
-                        // The parse uses the current culture, so a locale with comma decimals can
-                        // misread "0.5".
-                        rightLit = float.Parse(match.Groups[1].Value);
+                        // The parse uses the invariant culture, so "0.5" reads the same in any
+                        // locale.
+                        rightLit = float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
                         rightLitUsed = true;
                     }
 
                     match = rightLitFinder.Match(childName);
 
                     if (match.Success) {
-                        leftLit = float.Parse(match.Groups[1].Value);
+                        leftLit = float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
                         leftLitUsed = true;
                     }
 
                     match = bothLitFinder.Match(childName);
 
                     if (match.Success) {
-                        leftLit = rightLit = float.Parse(match.Groups[1].Value);
+                        leftLit = rightLit = float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
                         leftLitUsed = true;
                         rightLitUsed = true;
                     }
