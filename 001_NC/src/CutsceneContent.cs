@@ -29,16 +29,20 @@ public class CutsceneContent
 
         for (int ii = 0; ii < _snapshot_ref.Count; ++ii)
         {
+            if (ii >= _snapshot_instance.Count)
+            {
+                _snapshot_instance.Add(new FMOD.Studio.EventInstance());
+            }
             if (!string.IsNullOrEmpty(_snapshot_ref[ii]))
             {
-                // Missing or invalid instances are appended, so an index only lines up while
-                // earlier entries stay valid.
-                if (ii >= _snapshot_instance.Count || !_snapshot_instance[ii].isValid())
+                // Missing or invalid instances are created in place, so each index lines up
+                // with its ref.
+                if (!_snapshot_instance[ii].isValid())
                 {
-                    _snapshot_instance.Add(FMODUnity.RuntimeManager.CreateInstance(_snapshot_ref[ii]));
+                    _snapshot_instance[ii] = FMODUnity.RuntimeManager.CreateInstance(_snapshot_ref[ii]);
                 }
             }
-            // An empty ref adds no instance, so a later index can go out of range.
+            // An empty ref keeps an invalid placeholder, which is skipped here.
             if (_snapshot_instance[ii].isValid())
             {
                 _snapshot_instance[ii].start();
