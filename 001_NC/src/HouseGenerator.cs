@@ -223,7 +223,7 @@ public class HouseGenerator : MonoBehaviour
                 Vector3 v0 = loop.verts[i % loop.count];
                 Vector3 v1 = loop.verts[(i + 1) % loop.count];
 
-                Vector3 normal = Vector3.Cross(v1 - v0, up).normalized;
+                Vector3 normal = Vector3.Cross(matrix.MultiplyVector(v1 - v0), up).normalized;
                 float mag = (v0 - v1).magnitude;
 
                 // Indices are taken before the Add calls below, so they point at the 4 vertices
