@@ -61,10 +61,10 @@ public class MeshGenerator : MonoBehaviour
                     float cRadius = Vector2.Distance(cP1, cP2) / 2f;
 
                     // this is the angle offset
-                    float cAngleOffset_sign = Mathf.Atan2(cC.y, cC.x) - Mathf.Atan2(cP1.y, cP1.x);
-                    // Start angle of the arc, in degrees, measured from the left direction;
-                    // converted to radians below.
-                    float cAngleOffset_value_deg = Vector2.Angle(cP2 - cC, Vector2.left);
+                    float cAngleOffset_sign = (cP1.x - cC.x) * (v1.y - cC.y) - (cP1.y - cC.y) * (v1.x - cC.x);
+                    // Start angle of the arc at the first fillet point, in degrees, measured from
+                    // the +x direction; converted to radians below.
+                    float cAngleOffset_value_deg = Mathf.Atan2(cP1.y - cC.y, cP1.x - cC.x) * Mathf.Rad2Deg;
                     // Half a turn split into _curve_count steps; the sign picks the sweep
                     // direction, e.g. 10 steps give PI/10 each.
                     float cAngleOffset_increment = ((cAngleOffset_sign >= 0 ? 1 : -1) * Mathf.PI) / _curve_count;
@@ -222,17 +222,16 @@ public class MeshGenerator : MonoBehaviour
     }
 
     /// <summary>
-    /// Intersects two infinite lines using slope-intercept form; vertical or parallel lines divide
+    /// Intersects two infinite lines using a determinant form; parallel lines divide
     /// by zero.
     /// </summary>
     public static Vector3 LineIntersection(Vector3 p1, Vector3 p2, Vector3 p3, Vector3 p4)
     {
-        float a1 = (p2.y - p1.y) / (p2.x - p1.x);
-        float a2 = (p4.y - p3.y) / (p4.x - p3.x);
-        float b1 = p1.y - (p1.x * a1);
-        float b2 = p3.y - (p3.x * a2);
-        float X = -(b1 - b2) / (a1 - a2);
-        float Y = a1 * X + b1;
+        float a1 = p1.x * p2.y - p1.y * p2.x;
+        float a2 = p3.x * p4.y - p3.y * p4.x;
+        float d = (p1.x - p2.x) * (p3.y - p4.y) - (p1.y - p2.y) * (p3.x - p4.x);
+        float X = (a1 * (p3.x - p4.x) - (p1.x - p2.x) * a2) / d;
+        float Y = (a1 * (p3.y - p4.y) - (p1.y - p2.y) * a2) / d;
 
         return new Vector3(X, Y);
     }
