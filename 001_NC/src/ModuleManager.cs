@@ -171,6 +171,14 @@ public class ModuleManager : MonoBehaviour
 				newMesh.SetUVs(0, uvs);
 				newMesh.SetTriangles(tris, 0);
 			}
+			else
+			{
+				// None of this node's own triangles is in the bounds: its renderer and filter go,
+				// so that only its children's geometry is placed.
+				MeshRenderer mr = t.GetComponent<MeshRenderer>();
+				if (mr) DestroyImmediate(mr);
+				DestroyImmediate(mf);
+			}
 
 			vertices.ReturnToListPool();
 			normals.ReturnToListPool();
