@@ -184,10 +184,10 @@ public class ModulePlacer : MonoBehaviour
 						
 						Vector3 normal = srcNormals[k];
 						Vector3 n = Vector3.zero;
-						n += (tm.m * m0).MultiplyVector(normal) * m0Lerp;
-						n += (tm.m * m1).MultiplyVector(normal) * m1Lerp;
-						n += (tm.m * m2).MultiplyVector(normal) * m2Lerp;
-						n += (tm.m * m3).MultiplyVector(normal) * m3Lerp;
+						n += (m0 * tm.m).MultiplyVector(normal) * m0Lerp;
+						n += (m1 * tm.m).MultiplyVector(normal) * m1Lerp;
+						n += (m2 * tm.m).MultiplyVector(normal) * m2Lerp;
+						n += (m3 * tm.m).MultiplyVector(normal) * m3Lerp;
 						n.Normalize();
 
 						meshLists.normals.Add(n);
