@@ -395,7 +395,7 @@ namespace NC.Car {
 
                 if (next_point != null && last_point != null) {
                     // The current segment is cut in both directions so the new route cannot make a
-                    // U-turn on it; PathFoundComplete reconnects it.
+                    // U-turn on it; the path callback reconnects it.
                     _path_cut_nodes = new Node[] { last_point.map_node, next_point.map_node };
 
                     MapNavigator.instance.CutNodeConnection(_path_cut_nodes[0], _path_cut_nodes[1]);
@@ -403,9 +403,19 @@ namespace NC.Car {
                 }
             }
 
-            // Only the PathFoundComplete callback restores the cut nodes, so a custom callback
-            // leaves the segment cut.
-            MapNavigator.instance.FindPath(start_position, point, callback);
+            // The cut nodes are restored before the given callback runs.
+            MapNavigator.instance.FindPath(start_position, point, delegate (Pathfinding.Path p) {
+                if (_path_cut_nodes != null) {
+                    MapNavigator.instance.ConnectNodes(_path_cut_nodes[0], _path_cut_nodes[1]);
+                    MapNavigator.instance.ConnectNodes(_path_cut_nodes[1], _path_cut_nodes[0]);
+
+                    _path_cut_nodes = null;
+                }
+
+                if (callback != null) {
+                    callback(p);
+                }
+            });
         }
 
         public void FindPathToPoint(Vector3 point) {
@@ -413,13 +423,6 @@ namespace NC.Car {
         }
 
         private void PathFoundComplete(Pathfinding.Path p) {
-            if (_path_cut_nodes != null) {
-                MapNavigator.instance.ConnectNodes(_path_cut_nodes[0], _path_cut_nodes[1]);
-                MapNavigator.instance.ConnectNodes(_path_cut_nodes[1], _path_cut_nodes[0]);
-
-                _path_cut_nodes = null;
-            }
-
             if (OnPathFound != null) {
                 OnPathFound(p.ToNavigationPath());
             }
