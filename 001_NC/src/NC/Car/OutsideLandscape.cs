@@ -68,9 +68,8 @@ namespace NC.Car
             euler.x = 0;
             euler.y = Mathf.Round(-(euler.y - 90) + 90);
             euler.z = 0;
-            // Unlike LateUpdate, this composes with the inverse of the current rotation rather
-            // than assigning the target.
-            cam_pivot.rotation = Quaternion.Inverse(cam_pivot.rotation) * Quaternion.Euler(euler);
+            // Unlike LateUpdate, this assigns the target directly rather than easing toward it.
+            cam_pivot.rotation = Quaternion.Euler(euler);
         }
     }
 }
