@@ -90,7 +90,7 @@ namespace NC.Cutscenes
         // Start is called before the first frame update
         void Start()
         {
-            _cutscene_queue = new Queue<CutsceneDef>();
+            if (_cutscene_queue == null) _cutscene_queue = new Queue<CutsceneDef>();
             _video_scale = new Vector3(1, 1, 1);
         }
 
@@ -111,7 +111,7 @@ namespace NC.Cutscenes
                 {
                     // Reaching ready means prepare has finished (video) or the image is set; the
                     // renderer for the other media type is hidden.
-                    if (_static_renderer != null && !_current_cutscene.is_video)
+                    if (_static_renderer != null)
                         _static_renderer.transform.localScale = _current_cutscene.is_video ? Vector3.zero : Vector3.one;
 
                     if(_current_cutscene._platform_cutscene_player.GetIsMediaRendererObject() != null)
