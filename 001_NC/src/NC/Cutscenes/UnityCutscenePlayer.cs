@@ -83,7 +83,8 @@ namespace NC.Cutscenes
         /// </summary>
         public override bool Stop()
         {
-            if (CutscenePlayer.instance._video_player != null)
+            bool stopped = CutscenePlayer.instance._video_player != null;
+            if (stopped)
             {
                 if (this.over_event != null)
                 {
@@ -98,25 +99,24 @@ namespace NC.Cutscenes
                 
                 CutscenePlayer.instance._video_player.frame = 0;
                 CutscenePlayer.instance._video_player.targetTexture.DiscardContents();
-
-                if (MusicManager.instance != null)
-                {
-                    // A specific music ref takes priority and always stops immediately; otherwise
-                    // the cutscene's own event uses its stop mode.
-                    if(!string.IsNullOrEmpty(this.specific_music_ref))
-                    {
-                        MusicManager.instance.StopEventRef(this.specific_music_ref, FMOD.Studio.STOP_MODE.IMMEDIATE);
-                    }
-                    else if(!string.IsNullOrEmpty(this.cutscene.event_ref))
-                    {
-                        MusicManager.instance.StopEventRef(this.cutscene.event_ref, cutscene.music_stop_mode);
-                    }
-                }
-
-                return true;
             }
 
-            return false;
+            // Music starts with a still image as with a video, so it is stopped for both.
+            if (MusicManager.instance != null)
+            {
+                // A specific music ref takes priority and always stops immediately; otherwise
+                // the cutscene's own event uses its stop mode.
+                if(!string.IsNullOrEmpty(this.specific_music_ref))
+                {
+                    MusicManager.instance.StopEventRef(this.specific_music_ref, FMOD.Studio.STOP_MODE.IMMEDIATE);
+                }
+                else if(!string.IsNullOrEmpty(this.cutscene.event_ref))
+                {
+                    MusicManager.instance.StopEventRef(this.cutscene.event_ref, cutscene.music_stop_mode);
+                }
+            }
+
+            return stopped;
         }
 
         public virtual void StartCutscene()
@@ -149,6 +149,17 @@ namespace NC.Cutscenes
             {
                 SetState(eState.ready);
                 CutscenePlayer.instance.ConfigureStaticRenderer(cutscene.media_static, Vector3.one);
+                if (MusicManager.instance != null)
+                {
+                    if(!string.IsNullOrEmpty(this.specific_music_ref))
+                    {
+                        MusicManager.instance.PlayEventRef(this.specific_music_ref);
+                    }
+                    else if(!string.IsNullOrEmpty(this.cutscene.event_ref))
+                    {
+                        MusicManager.instance.PlayEventRef(this.cutscene.event_ref);
+                    }
+                }
             }
         }
 
