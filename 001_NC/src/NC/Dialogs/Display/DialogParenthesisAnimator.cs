@@ -26,6 +26,9 @@ namespace NC.Dialogs.Display
 
         private DialogSpeaker _current_speaker;
 
+        // brackets rest at the hide offset instead of their origins
+        private bool _parenthesis_offset;
+
         // currently running dialog animation speed
         private float _anim_speed;
 
@@ -54,8 +57,9 @@ namespace NC.Dialogs.Display
                 _current_sequence.Complete();
             }
 
-            _lparenthesis_origin = _lparenthesis_img.rectTransform.position;
-            _rparenthesis_origin = _rparenthesis_img.rectTransform.position;
+            var offset = _parenthesis_offset ? Vector3.left * 20.0f : Vector3.zero;
+            _lparenthesis_origin = _lparenthesis_img.rectTransform.position - offset;
+            _rparenthesis_origin = _rparenthesis_img.rectTransform.position + offset;
         }
 
         void Start()
@@ -122,6 +126,7 @@ namespace NC.Dialogs.Display
         void ShowParenthesis()
         {
             var speed = _anim_speed * _game_props.dialog_fadein_factor;
+            _parenthesis_offset = false;
 
             _lparenthesis_img.rectTransform.position = _lparenthesis_origin + Vector3.right * 20.0f;
             _rparenthesis_img.rectTransform.position = _rparenthesis_origin + Vector3.right * -20.0f;
@@ -140,6 +145,7 @@ namespace NC.Dialogs.Display
         void HideParenthesis()
         {
             var speed = _anim_speed * _game_props.dialog_fadeout_factor;
+            _parenthesis_offset = true;
 
             _current_sequence.Join(_lparenthesis_img.DOFade(0.0f, speed));
             _current_sequence.Join(_lparenthesis_img.rectTransform.DOMove(_lparenthesis_origin + Vector3.left * 20.0f, speed));
