@@ -264,6 +264,8 @@ namespace NC.Dialogs.Display
                                             _anim_speed * _configurator.game_props.dialog_fadeout_factor));
 
             _background_img.enabled = false;
+            // The name fades out with the rest, so the next passenger line fades it back in.
+            _previous_speaker = DialogSpeaker.driver;
         }
 
         public void SetSpeed(float new_speed)
