@@ -31,7 +31,7 @@ namespace NC.Dialogs.Triggers
         {
             if (trigger.action == "travel")
             {
-                if (trigger.parameters[0] == "start")
+                if (trigger.parameters != null && trigger.parameters.Length >= 1 && trigger.parameters[0] == "start")
                 {
                     if (NC.Car.CarManager.instance != null)
                     {
