@@ -264,6 +264,11 @@ namespace NC.Game.Flow
 
         public void Exit()
         {
+            PointsOfInterestManager.instance.OnPoISelected -= OnPoISelected;
+            PointsOfInterestManager.instance.OnPoIFocused -= OnPoIFocused;
+            PointsOfInterestManager.instance.OnPoILostFocus -= OnPoILostFocus;
+            CarManager.instance.OnPathFound -= OnPathFound;
+
             if (_path_mesh_generator != null)
             {
                 _path_mesh_generator.Clear();
