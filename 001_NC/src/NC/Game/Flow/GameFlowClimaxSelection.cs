@@ -37,7 +37,7 @@ namespace NC.Game.Flow {
         /// <summary>
         /// Uses the first encounter flagged is_climax. On a null passenger or no climax encounter
         /// it logs and returns early, so Enter does nothing and Update leaves for
-        /// GameFlowClimaxRoaming when the passenger is null.
+        /// GameFlowClimaxRoaming.
         /// </summary>
         public GameFlowClimaxSelection (PassengerObject selected_passenger) {
             _potential_passenger = selected_passenger;
@@ -160,7 +160,7 @@ namespace NC.Game.Flow {
         }
 
         public IGameFlowState Update () {
-            if (_potential_passenger == null || _failed_path >= 10) {
+            if (_potential_passenger == null || _potential_encounter == null || _failed_path >= 10) {
                 if (_failed_path >= 10) {
                     Debug.LogError("Unable to find path for climax.");
                 }
