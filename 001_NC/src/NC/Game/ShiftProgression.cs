@@ -35,7 +35,7 @@ namespace NC.Game
         public static ShiftProgression instance { get; private set; }
 
 
-        void Awakes()
+        void Awake()
         {
             instance = instance == null ? this : instance;
             _start_time = -1f;
