@@ -264,6 +264,7 @@ namespace NC.GasStation.UI
         {
             CanvasGroup panel = _choices_panel.GetComponent<CanvasGroup>();
             panel.transform.DOKill();
+            panel.DOKill();
             // The panel is deactivated only once the fade to 0 completes.
             panel.DOFade(0, 0.5f).SetEase(Ease.InOutSine).OnComplete(new TweenCallback( ()=> { _choices_panel.SetActive(false); }));
         }
