@@ -104,13 +104,13 @@ namespace NC.GasStation.UI
                     var index_downleft = (ny * _scratch.width) + nx;
 
                     // Indices outside the pixel array are dropped.
-                    if (index_upright >= 0 && index_upright < s_col_s.Length)
+                    if (px < _scratch.width && index_upright >= 0 && index_upright < s_col_s.Length)
                         s_col_s[index_upright] = col;
-                    if (index_upleft >= 0 && index_upleft < s_col_s.Length)
+                    if (nx >= 0 && index_upleft >= 0 && index_upleft < s_col_s.Length)
                         s_col_s[index_upleft] = col;
-                    if (index_downright >= 0 && index_downright < s_col_s.Length)
+                    if (px < _scratch.width && index_downright >= 0 && index_downright < s_col_s.Length)
                         s_col_s[index_downright] = col;
-                    if (index_downleft >= 0 && index_downleft < s_col_s.Length)
+                    if (nx >= 0 && index_downleft >= 0 && index_downleft < s_col_s.Length)
                         s_col_s[index_downleft] = col;
                 }
             }
