@@ -33,8 +33,8 @@ namespace NC.I18N
         {
             if (LocalizationManager.instance != null)
             {
-                // Subscribes only if the manager already exists at Awake; a manager created later
-                // never notifies this text.
+                // Subscribes here if the manager already exists at Awake; Start subscribes again
+                // once every Awake in the scene has run.
                 LocalizationManager.instance.OnLangChanged += OnLangChanged;
             }
 
@@ -64,6 +64,12 @@ namespace NC.I18N
 
         private void Start()
         {
+            if (LocalizationManager.instance != null)
+            {
+                LocalizationManager.instance.OnLangChanged -= OnLangChanged;
+                LocalizationManager.instance.OnLangChanged += OnLangChanged;
+            }
+
             if (_is_active)
             {
                 if (LocalizationManager.instance != null)
