@@ -94,6 +94,11 @@ namespace NC.Investigation
             _locked = true;
 
             UIAnimations.RadialClear(_outline);
+            if (_focused)
+            {
+                _focused = false;
+                OnSpotTransitionLostFocus?.Invoke(_next_spot);
+            }
         }
 
         public void UnlockWarper()
