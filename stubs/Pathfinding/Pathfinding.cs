@@ -53,6 +53,11 @@ namespace Pathfinding
         {
             return new Vector3(v.x / (float)Precision, v.y / (float)Precision, v.z / (float)Precision);
         }
+
+        public static Int3 operator -(Int3 a, Int3 b) { return new Int3(a.x - b.x, a.y - b.y, a.z - b.z); }
+
+        /// <summary>The length, rounded to a whole number, as a connection cost.</summary>
+        public int costMagnitude { get { return (int)Math.Round(Math.Sqrt((double)x * x + (double)y * y + (double)z * z)); } }
     }
 
     public struct Connection

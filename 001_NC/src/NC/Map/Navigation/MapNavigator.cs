@@ -206,13 +206,13 @@ namespace NC.Map.Navigation
         }
 
         /// <summary>
-        /// A cost of -1 means the truncated world-space distance, for example 12.9 becomes 12. Both
+        /// A cost of -1 means the distance between the graph node positions in A* integer units. Both
         /// nodes must already be in the dictionary.
         /// </summary>
         public void ConnectNodes(GraphNode a, GraphNode b, int cost = -1)
         {
             if (cost == -1)
-                cost = (int)Vector2.Distance(_node_dict[a].position, _node_dict[b].position);
+                cost = (a.position - b.position).costMagnitude;
 
             UpdateConnectionCost(a, b, cost);
         }
