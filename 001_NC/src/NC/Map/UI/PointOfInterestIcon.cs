@@ -68,6 +68,7 @@ namespace NC.Map.UI
 
 			// Starts from zero so the spawn tween always grows from nothing to the zoom-derived
 			// scale.
+			if ( _spawn_tween != null ) { _spawn_tween.Kill(); }
 			transform.localScale = Vector3.zero;
 			_spawn_tween = transform.DOScale(base_scale, duration).SetEase(Ease.OutQuart);
 		}
