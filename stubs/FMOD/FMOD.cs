@@ -51,6 +51,9 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
+        /// <summary>Nothing is held natively, so there is nothing to free; the state stays as it is.</summary>
+        public RESULT release() { return _state == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK; }
+
         public RESULT getPlaybackState(out PLAYBACK_STATE state)
         {
             state = _state == null ? PLAYBACK_STATE.STOPPED : _state.state;

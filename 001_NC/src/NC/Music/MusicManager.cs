@@ -202,7 +202,9 @@ namespace NC.Music
                 }
                 else
                 {
-                    _event_instances[name] = RuntimeManager.CreateInstance(fmod_ref);
+                    EventInstance created = RuntimeManager.CreateInstance(fmod_ref);
+                    _event_instances[name].release();
+                    _event_instances[name] = created;
                 }
             }
             catch (Exception e)
@@ -261,28 +263,29 @@ namespace NC.Music
 
             if (_event_instances.ContainsKey(music_name))
             {
+                string trigger_key = music_name + "|" + param_name;
+
                 // Register a trigger param on our FMOD event. Not sure this is the right place to do this...?
-                if (!_triggers_dict.ContainsKey(param_name))
                 {
-                    // Handles are cached by parameter name only, not per event. A later call with
-                    // the same name on another music event sets the handle cached from the first
-                    // event.
+                    // Handles are stored per event and parameter name, and fetched again from the
+                    // current instance on every call.
                     _event_instances[music_name].getParameter(param_name, out param);
 
                     if (param.isValid())
                     {
-                        _triggers_dict.Add(param_name, param);
+                        _triggers_dict[trigger_key] = param;
                     }
                     else
                     {
+                        _triggers_dict.Remove(trigger_key);
                         Debug.LogError("FMOD - Invalid param [" + param_name + "] for [" + music_name + "]");
                     }
                 }
 
                 // Set the param for this trigger.
-                if (_triggers_dict.ContainsKey(param_name))
+                if (_triggers_dict.ContainsKey(trigger_key))
                 {
-                    _triggers_dict[param_name].setValue(value);
+                    _triggers_dict[trigger_key].setValue(value);
                 }
             }
         }
