@@ -165,7 +165,7 @@ namespace NC.Passengers
             bool isFirstNightPassenger = prevMetPassengersThisNight == null || prevMetPassengersThisNight.Count == 0;
             bool doesntHaveLastPassengerThisNight = lastPlayedPassengerThisNight == null;
             int currTimeInt = (int)currNightTime;
-            bool hasSeenForcedPassengerThisNight = prevMetPassengersThisNight.Where(c => { return c.is_forced_passenger == true; }).FirstOrDefault() != null;
+            bool hasSeenForcedPassengerThisNight = prevMetPassengersThisNight != null && prevMetPassengersThisNight.Where(c => { return c.is_forced_passenger == true; }).FirstOrDefault() != null;
 
             // Encounter/forced passenger info
             ePassengerTone lastTone = ePassengerTone.dramatic;
