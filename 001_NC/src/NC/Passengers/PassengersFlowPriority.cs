@@ -210,9 +210,9 @@ public class PassengersFlowPriority {
                 break;
 
             case eType.completion_less_than:
-                // Matches when completion is above value_int percent, for example 0.6 completion
-                // and value_int 50 gives 60 > 50.
-                res = completion_percent * 100 > (float)value_int;
+                // Matches when completion is below value_int percent, for example 0.4 completion
+                // and value_int 50 gives 40 < 50.
+                res = completion_percent * 100 < (float)value_int;
                 break;
 
             case eType.completion_complete:
@@ -293,7 +293,7 @@ public class PassengersFlowPriority {
             return (float)priority / priority_range.max;
         }
         
-        return -((float)priority / -priority_range.min);
+        return (float)priority / -priority_range.min;
     }
 
     static bool IsNewPassenger(PassengerObject passenger, List<PassengerObject> prevPlayedPassengers) {
