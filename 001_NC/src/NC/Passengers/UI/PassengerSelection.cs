@@ -43,6 +43,8 @@ public class PassengerSelection : MonoBehaviour {
 
     bool                _climax;
 
+    bool                _answered;
+
     void Start() {
         _canvas_group = GetComponent<CanvasGroup>();
         _root_panel.SetActive(false);
@@ -56,7 +58,7 @@ public class PassengerSelection : MonoBehaviour {
             return;
         }
 
-        if(InputManager.instance.Actions.IsController()) {
+        if(InputManager.instance.Actions.IsController() && !_answered) {
             if(InputManager.instance.Actions.validate.IsPressed) {
                 AcceptPassenger();
             }
@@ -72,6 +74,7 @@ public class PassengerSelection : MonoBehaviour {
 
         _encounter = encounter;
         _climax = climax;
+        _answered = false;
 
         _price_text.text = string.Format("{0:0.##}", encounter.travel_data.fare) + " €";
         _distance_text.text = string.Format("{0:0.##}", encounter.travel_data.distance) + " km";
@@ -100,6 +103,7 @@ public class PassengerSelection : MonoBehaviour {
 
     public void AcceptPassenger() {
         Debug.Log("Accept passenger");
+        _answered = true;
         UIAnimations.BlinkAction(_accept_button, () => {
             _encounter.AcceptEncounter();
             HideSelectionProperties();
@@ -109,6 +113,7 @@ public class PassengerSelection : MonoBehaviour {
     public void RefusePassenger() {
         Debug.Log("Refuse passenger");
         if(!_climax) {
+            _answered = true;
             UIAnimations.BlinkAction(_refuse_button, () => {
                 _encounter.RefuseEncounter();
                 HideSelectionProperties();
