@@ -35,9 +35,8 @@ namespace NC.Save
                 try
                 {
                     string input = File.ReadAllText(path);
-                    // JsonUtility can yield null for empty text; config is dereferenced below
-                    // without a check.
-                    data = JsonUtility.FromJson<CommonData>(input);
+                    // JsonUtility can yield null for empty text; fresh data is used in that case.
+                    data = JsonUtility.FromJson<CommonData>(input) ?? new CommonData();
                     success = true;
                     Debug.Log("CONFIG - Loading: success");
                 }
@@ -67,6 +66,12 @@ namespace NC.Save
                 {
                     _data.passidex = new PassidexSave();
                     Debug.LogWarning($"PASSIDEX - Missing data: initializing ");
+                }
+
+                if (_data.config == null)
+                {
+                    _data.config = new GameConfig();
+                    _data.config.Init();
                 }
                 
                 // Settings are applied on every successful load, before reveals and achievements.
@@ -132,9 +137,11 @@ namespace NC.Save
         {
             if (_data != null)
             {
-                // Only resets when data was loaded. The new object has no passidex or config,
-                // which config and passidex_save do not check.
+                // Only resets when data was loaded. The new object gets a fresh passidex and config.
                 _data = new CommonData();
+                _data.passidex = new PassidexSave();
+                _data.config = new GameConfig();
+                _data.config.Init();
                 Save(null);
             }               
         }
