@@ -83,8 +83,7 @@ namespace NC.Tests.Game
             GameConfig config = CommonDataManager.config;
             Assert.Equal(1f, config.master_volume);
             Assert.True(config.vsync);
-            // The vsync mapping is inverted.
-            Assert.Equal(0, QualitySettings.vSyncCount);
+            Assert.Equal(1, QualitySettings.vSyncCount);
             Assert.False(File.Exists(CommonDataManager.GetFilepath()));
 
             config.music_volume = 0.3f;
@@ -94,7 +93,7 @@ namespace NC.Tests.Game
 
             Boot(false);
             Assert.Equal(0.3f, MusicManager.instance.volume_music, 3);
-            Assert.Equal(1, QualitySettings.vSyncCount);
+            Assert.Equal(0, QualitySettings.vSyncCount);
             Assert.Equal(eLanguage.fra, LocalizationManager.instance.current_localization.lang);
         }
 

@@ -49,8 +49,8 @@ namespace NC.Save
 
 		public void ApplyVideo()
 		{
-			// The mapping is inverted: vsync true sets vSyncCount to 0 and false sets it to 1.
-			QualitySettings.vSyncCount = vsync ? 0 : 1;
+			// vsync true sets vSyncCount to 1 and false sets it to 0.
+			QualitySettings.vSyncCount = vsync ? 1 : 0;
 		}
 
 		public void ApplyAudio()
