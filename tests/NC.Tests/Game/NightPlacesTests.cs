@@ -234,6 +234,9 @@ namespace NC.Tests.Game
 
             GameHarness.Until(() => Loaded(NCScenes.eScenes.mainmenu) && !Loaded(NCScenes.eScenes.car), 30, "the main menu in place of the car");
             Assert.False(Loaded(NCScenes.eScenes.room));
+            // The save is rolled back to the night before, to be played again from its start.
+            Assert.Empty(Save.passed_nights);
+            Assert.Equal(1, Save.current_night.night_id);
         }
 
         [Fact]

@@ -615,10 +615,10 @@ namespace NC.Save
 				this._passed_nights.Remove( previous_day );
 				this._money_in_bank = previous_day.starting_bank_account_balance;
 				this._gas_in_tank = previous_day.starting_gas;
-				// Restoring the previous night and then calling InitNextNight pushes it back into
-				// the passed list and starts a fresh current night with the same id, using the
+				// Clearing the current night before calling InitNextNight keeps the removed night
+				// out of the passed list and starts a fresh current night with its id, using the
 				// restored money and gas.
-				this._current_night = previous_day;
+				this._current_night = null;
 				InitNextNight();
 			}
 		}
