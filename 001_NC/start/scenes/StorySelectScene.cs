@@ -28,8 +28,13 @@ namespace NC.Start
             var row = UI("Polaroids", board, typeof(HorizontalLayoutGroup));
             row.GetComponent<HorizontalLayoutGroup>().spacing = 20;
             Set(select, "_polaroids_root", row.transform);
-            Set(select, "_validated_investigation_position", UI("Investigation slot", board).transform);
-            Set(select, "_validated_difficulty_position", UI("Difficulty slot", board).transform);
+            // The validated cards go to the board's upper corners, off the row of cards to pick.
+            Transform investigation_slot = UI("Investigation slot", board).transform;
+            investigation_slot.localPosition = new Vector3(-700, 350, 0);
+            Set(select, "_validated_investigation_position", investigation_slot);
+            Transform difficulty_slot = UI("Difficulty slot", board).transform;
+            difficulty_slot.localPosition = new Vector3(700, 350, 0);
+            Set(select, "_validated_difficulty_position", difficulty_slot);
             Set(select, "_actions", ActionBar(board));
 
             var popup = UI("Card pop-up", board, typeof(CanvasGroup)).AddComponent<StoryItemPopUp>();

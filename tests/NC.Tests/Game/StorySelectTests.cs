@@ -59,6 +59,25 @@ namespace NC.Tests.Game
         }
 
         [Fact]
+        public void Validating_the_chosen_investigation_again_leaves_the_difficulty_to_pick()
+        {
+            BootNewSlot();
+            Pick(c => c.data is InvestigationScript, "investigation");
+            GameHarness.Until(() => Object.FindObjectsOfType<StoryItem>().Count(c => c.data is EDifficulty && c.GetComponent<CanvasGroup>().alpha >= 1f) == 3,
+                10, "the three difficulty cards shown");
+            StoryItem chosen = Object.FindObjectsOfType<StoryItem>().First(c => c.locked);
+            Input.MoveMouseTo(chosen.transform.position);
+            GameHarness.Seconds(0.5f);
+            GameHarness.Press("validate");
+            GameHarness.Seconds(2);
+            Pick(c => c.data is EDifficulty && (EDifficulty)c.data == EDifficulty.Easy, "difficulty");
+
+            string car = NCScenes.GetSceneName(NCScenes.eScenes.car);
+            GameHarness.Until(() => SceneManager.GetSceneByName(car).isLoaded, 20, "car scene loaded");
+            Assert.Equal(EDifficulty.Easy, SaveManager.instance.current_save.investigation.difficulty);
+        }
+
+        [Fact]
         public void Cancel_on_the_difficulty_step_goes_back_to_the_investigations()
         {
             BootNewSlot();

@@ -106,15 +106,17 @@ namespace NC.StorySelect
             // step cannot change mid-build.
             if (!_displaying_polaroids)
             {
-                if (!_wait && _focused_item != null && InputManager.instance.Actions.validate.WasPressed)
+                if (!_wait && _focused_item != null && !_focused_item.locked && InputManager.instance.Actions.validate.WasPressed)
                 {
                     // _wait blocks further validate and cancel presses until the popup blink ends
                     // and the step advances.
                     _wait = true;
+                    StoryItem confirmed_item = _focused_item;
                     _select_popup.BlinkAction(() =>
                     {
                         _wait = false;
                         _change_step = true;
+                        _focused_item = confirmed_item;
                         _step++;
                     });
                 }
