@@ -46,10 +46,11 @@ namespace NC.Test.CharacterAnimTester
                 {
                     _current_line = null;
                     Init(_story);
-                    // Handlers are added on every Play call without removing earlier ones, so
-                    // replaying on the same display stacks subscriptions.
                     _story.OnActionTriggered += BounceActionTrigger;
                     _story.StartDialog(null);
+                    // The answer handler is removed before being added, so replaying on the same
+                    // display keeps a single subscription.
+                    OnAnswerSelection -= LocalOnChoiceSelection;
                     OnAnswerSelection += LocalOnChoiceSelection;
 
                     return _story;
