@@ -193,12 +193,14 @@ namespace NC.Tests.Game
         {
             Choose(4);
             Assert.True(Shown("The development team", true));
+            Assert.Null(GameHarness.Find<MainMenuButtonAnimator>());
             var roller = GameHarness.Find<CreditRoller>();
             Assert.False(roller.is_over);
             GameHarness.Seconds(119);
             Assert.False(roller.is_over);
             GameHarness.Until(() => roller.is_over, 3, "credits over");
             GameHarness.Until(() => GameHarness.Find<CreditRoller>() == null, 3, "credits closed");
+            Assert.NotNull(GameHarness.Find<MainMenuButtonAnimator>());
             Assert.True(Shown("Credits"));
         }
 

@@ -504,7 +504,7 @@ namespace NC.UI.MainMenu
 
         public bool ShowCredits(ChoiceButton button)
         {
-            _menu_animator.Open();
+            _menu_animator.Close();
             _credits_animator.Open();
             _credits_animator.OnCloseRequested += HideCredits;
             return true;
