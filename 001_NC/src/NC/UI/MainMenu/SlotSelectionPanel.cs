@@ -156,18 +156,19 @@ namespace NC.UI.MainMenu {
 							index = Array.FindIndex(_slots, (SlotSelection w) => { return w == _selected_slot; });
 							UnselectSlot(_selected_slot);
 						}
+						int steps = 0;
 						if (up) {
 							// Wraps around the ends. In load mode, slots without data are skipped.
 							do {
 								index--;
 								index = index < 0 ? _slots.Length - 1 : index;
-							} while (!_new_mode && !_slots[index].has_data);
+							} while (!_new_mode && !_slots[index].has_data && ++steps < _slots.Length);
 							SelectSlot(_slots[index]);
 						} else if (down) {
 							do {
 								index++;
 								index = index >= _slots.Length ? 0 : index;
-							} while (!_new_mode && !_slots[index].has_data);
+							} while (!_new_mode && !_slots[index].has_data && ++steps < _slots.Length);
 							SelectSlot(_slots[index]);
 						}
 					}
