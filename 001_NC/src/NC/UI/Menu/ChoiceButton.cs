@@ -188,7 +188,7 @@ namespace NC.UI.Menu
                 if (_appear_sequence != null)
                 {
                     // Jumps the appear fade to 0.2 seconds after a container resize.
-                    _appear_sequence.Goto(0.2f);
+                    _appear_sequence.Goto(0.2f, true);
                 }
             }
         }
