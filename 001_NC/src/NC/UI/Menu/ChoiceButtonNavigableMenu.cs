@@ -112,19 +112,24 @@ namespace NC.UI.Menu
                     _menu_choices[_selection_id].PointerExit();
                 }
 
-                // Skips inactive choices and wraps at both ends; if no choice is active this loop
-                // never ends.
+                // Skips inactive choices and wraps at both ends; if no choice is active the selection
+                // is cleared.
+                int tries = 0;
                 do
                 {
                     _selection_id += increment;
+                    ++tries;
 
                     if (_selection_id < 0)
                         _selection_id = _menu_choices.Count - 1;
                     if (_selection_id >= _menu_choices.Count)
                         _selection_id = 0;
-                } while (!_menu_choices[_selection_id].gameObject.activeInHierarchy);
+                } while (tries < _menu_choices.Count && !_menu_choices[_selection_id].gameObject.activeInHierarchy);
 
-                _menu_choices[_selection_id].PointerEnter();
+                if (_menu_choices.Count > 0 && _menu_choices[_selection_id].gameObject.activeInHierarchy)
+                    _menu_choices[_selection_id].PointerEnter();
+                else
+                    _selection_id = -1;
             }
 
             // Validate is not acted on in the frame the input device changed.
