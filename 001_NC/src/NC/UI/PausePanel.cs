@@ -104,8 +104,10 @@ namespace NC.UI {
                 return;
             }
             Debug.Log(">> RESUME <<");
-            // Relies on _actions_display having been found by OnEnable or Pause.
-            _actions_display.Hide();
+            // _actions_display is found by OnEnable or Pause and may be absent from the scene.
+            if (_actions_display != null) {
+                _actions_display.Hide();
+            }
             TimeManager.instance.SetPause(false);
             if (!_cursor_locked_before) {
                 CursorBehaviour.instance.UnlockCursor();
