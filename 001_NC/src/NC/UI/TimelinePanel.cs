@@ -71,9 +71,10 @@ namespace NC.UI
 
 		public void SetPreview(string clock, float percent_preview)
 		{
-			// Remembers the clock currently shown so CancelPreview can restore it after the
-			// preview tween replaces the text.
-			_saved_clock = _clock_white.text;
+			// Remembers the clock currently shown, unless SetData already recorded the real one,
+			// so CancelPreview can restore it after the preview tween replaces the text.
+			if(_saved_clock == null)
+				_saved_clock = _clock_white.text;
 			SetClock(clock, true);
 			_preview.enabled = true;
 			_preview.fillAmount = 0.0f;
