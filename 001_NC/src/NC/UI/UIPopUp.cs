@@ -158,6 +158,7 @@ namespace NC.UI
 
 			_root_panel.transform.localPosition = Vector3.zero;
 			_root_panel.transform.DOKill();
+			_hide_anim = null;
 			var dir = GetPopupDirection(rectTransform);
 			_show_anim = _root_panel.transform.DOLocalMove(GetOffset(dir), ANIMATION_DURATION)
 							.SetEase(Ease.OutQuart);
