@@ -184,7 +184,7 @@ namespace NC.UI
 
             // Keeps the next label from showing a value past the target, e.g. target 5 with an
             // overshoot to 6 shows 5.
-            float v = Mathf.Clamp(value_current, -value_to, value_to);
+            float v = direction > 0 ? Mathf.Min(value_current, value_to) : Mathf.Max(value_current, value_to);
             next.text = v.ToString(number_format);
         }
 
