@@ -47,6 +47,7 @@ namespace NC.Utils
         [SerializeField] private Image _light_animation;
 
         private SceneField _next_scene;
+        private bool _direct_loading;
         private List<ILoadingLocker> _loading_lockers;
 
         /// <summary>
@@ -101,7 +102,7 @@ namespace NC.Utils
         /// </summary>
         private void Update()
         {
-            if (_next_scene != null)
+            if (_next_scene != null && !_direct_loading)
             {
                 if (_loading_lockers != null && _loading_lockers.Count > 0)
                 {
@@ -195,6 +196,7 @@ namespace NC.Utils
         public void LoadSceneDirect(SceneField scene)
         {
             _next_scene = scene;
+            _direct_loading = true;
             if (OnLoadingStarted != null)
             {
                 OnLoadingStarted();
@@ -251,6 +253,7 @@ namespace NC.Utils
                     ao.allowSceneActivation = true;
                     FadeOut();
                     _next_scene = null;
+                    _direct_loading = false;
                     _loading_lockers.Clear();
                 }
                 yield return null;
