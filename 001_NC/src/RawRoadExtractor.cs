@@ -56,8 +56,8 @@ public class RawRoadExtractor : MonoBehaviour
                     yield return null;
                 }
 
-                // Roads are open lines, but these helpers treat them as closed. The winding and
-                // the duplicate merge below also compare the last point with the first.
+                // Roads are open lines, but these helpers treat them as closed. The winding
+                // also compares the last point with the first.
                 loop.CalculateInverted();
                 loop.CalculateBounds();
                 maxExtents = Vector2.Max(maxExtents, loop.bounds.extents);
@@ -72,7 +72,7 @@ public class RawRoadExtractor : MonoBehaviour
 
             Loop loop = roads[i];
 
-            for (int j = 0; j < loop.count; j++)
+            for (int j = 0; j < loop.count - 1; j++)
             {
                 Vector2 v0 = loop.verts[(j)];
                 Vector2 v1 = loop.verts[(j + 1) % loop.count];
