@@ -112,6 +112,7 @@ public class SuperLoopGenerator : MonoBehaviour
             Vector2 startVert = loops[loopIndex].verts[index];
             superLoop.Clear();
             superLoop.bounds = new Bounds(startVert, Vector3.forward);
+            valid = false;
 
             // The step cap ends the walk if it never gets back to the start vertex.
             for (int i = 0; i < 100000; i++)
@@ -126,7 +127,10 @@ public class SuperLoopGenerator : MonoBehaviour
                 superLoop.bounds.Encapsulate(vert1);
 
                 if ((startVert - vert1).sqrMagnitude < 0.01f)
+                {
+                    valid = true;
                     break;
+                }
 
                 // Meeting a vertex already traced ends this walk.
                 if (visited[loopIndex][index] == true)
@@ -170,6 +174,9 @@ public class SuperLoopGenerator : MonoBehaviour
                 if (bestScore > 0)
                     GetAdjecentLoops(extractor, adjecentLoops, loopIndex);
             }
+
+            if (!valid)
+                continue;
 
             superLoop.bounds.extents += Vector3.one;
             // The padding adds 2 to each side length. Loops with a padded diagonal under 10 are
