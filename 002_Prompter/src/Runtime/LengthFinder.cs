@@ -109,7 +109,7 @@ namespace Prompter.Runtime
 			{
 				/*compute the length of the next passage*/
 				PassageSection next  = FindPassage(dialog, passage.GetLink());
-				if(next != null)
+				if(next != null && current_passage_depth < max_depth)
 				{
 					/*recursive step*/
 					DialogLength result = ComputeLength (dialog, next, local_lines, current_passage_depth, max_depth, hitcount);

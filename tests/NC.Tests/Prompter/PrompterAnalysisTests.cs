@@ -28,6 +28,13 @@ namespace NC.Tests
         }
 
         [Fact]
+        public void GetLengthApprox_StopsAtItsDepthOnPassagesThatLinkToEachOther()
+        {
+            DialogLength length = StartStory(FromLines("=== start", "Go.", "-> back", "=== back", "Again.", "-> start")).GetLengthApprox(false, 8);
+            Assert.Equal((8, 8), (length.depth, length.lines));
+        }
+
+        [Fact]
         public void CountOccurrence_TakesThePathWithMostHits()
         {
             // "left" brings steps to 3, so its link reaches "home": 3 lines with "rain"; the "right" path has 2.
