@@ -100,6 +100,9 @@ namespace Prompter.Runtime
 					/*check for the type of event */
 					occurrence_count += SearchOccurrence (passage);
 					SetMaxOccurrence (occurrence_count);
+					_visited_sections [passage] = _visited_sections.ContainsKey (passage) ? _visited_sections [passage] + 1 : 1;
+					if (_visited_sections [passage] >= 100)
+						return;
 				}
 			}
 
