@@ -15,7 +15,7 @@ namespace Prompter.Runtime
 		/// <summary>
 		/// Matches an action written between double dollar signs; group 1 is the text inside.
 		/// </summary>
-		public static Regex trigger_regex = new Regex (@"\$\$(.+)\$\$");
+		public static Regex trigger_regex = new Regex (@"\$\$(.+?)\$\$");
 	}
 
 	/// <summary>

@@ -24,6 +24,14 @@ namespace NC.Tests
         }
 
         [Fact]
+        public void TwoActionsOnOneLine_RaiseTheFirstAlone()
+        {
+            List<string> triggers = new List<string>();
+            StartStory(FromLines("=== start", "$$sfx door$$ $$sfx bell$$", "Hello."), null, triggers).GetCompleteText();
+            Assert.Equal(new[] { "sfx door" }, triggers);
+        }
+
+        [Fact]
         public void GetNextBlock_EndsAtSeparator_GetCompleteTextReadsToTheChoices()
         {
             PrompterStory story = StartStory(Load("cab"));
