@@ -46,7 +46,7 @@ namespace NC.Dialogs.Display
 				{
 					// After a resize the appear sequence jumps to half its duration, so choices do
 					// not stay at positions computed for the old layout.
-					_choices_sequence.Goto(speed/2);
+					_choices_sequence.Goto(speed/2, true);
 				}
 			}
 		}
