@@ -5,7 +5,7 @@ using Xunit;
 
 namespace NC.Tests.Faults
 {
-    /// <summary>F14: the teleport's 5 s auto-stop leaves a cutscene that took over alone.</summary>
+    /// <summary>The teleport's 5 s auto-stop leaves a cutscene that took over alone.</summary>
     [Collection("engine")]
     public class CutsceneFaultTests : FaultTestBase
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace NC.Tests.Faults
 {
-    /// <summary>F15: "!anim" and "!anim-link" play the animation and lock the dialog until the queue has played.</summary>
+    /// <summary>"!anim" and "!anim-link" play the animation and lock the dialog until the queue has played.</summary>
     [Collection("engine")]
     public class DialogTriggerFaultTests : FaultTestBase
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace NC.Tests.Faults
 {
-    /// <summary>F12: a winning scratch ticket's level is its prize's tier (1 = the smallest prize).</summary>
+    /// <summary>A winning scratch ticket's level is its prize's tier (1 = the smallest prize).</summary>
     [Collection("engine")]
     public class GasStationFaultTests : FaultTestBase
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace NC.Tests.Faults
 {
-    /// <summary>F1 block 0 queued, F2 destroyed house skipped, F3 regeneration only when the car moves, F4 every roof edge checked.</summary>
+    /// <summary>Block 0 queued, a destroyed house skipped, regeneration only when the car moves, every roof edge checked.</summary>
     [Collection("engine")]
     public class MapGenerationFaultTests : FaultTestBase
     {

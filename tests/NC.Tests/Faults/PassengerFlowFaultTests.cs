@@ -12,7 +12,7 @@ using Xunit;
 
 namespace NC.Tests.Faults
 {
-    /// <summary>F6 forced narratives kept after free roam, F8 weighted draw from 0, F9 "forced passenger in the last N" reads the latest passengers.</summary>
+    /// <summary>Forced narratives kept after free roam, a weighted draw from 0, "forced passenger in the last N" reads the latest passengers.</summary>
     [Collection("engine")]
     public class PassengerFlowFaultTests : FaultTestBase
     {

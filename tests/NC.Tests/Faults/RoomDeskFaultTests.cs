@@ -13,7 +13,7 @@ using Xunit;
 
 namespace NC.Tests.Faults
 {
-    /// <summary>F7: a desk document's time cost is checked and previewed with the difficulty's analysis multiplier.</summary>
+    /// <summary>A desk document's time cost is checked and previewed with the difficulty's analysis multiplier.</summary>
     [Collection("engine")]
     public class RoomDeskFaultTests : FaultTestBase
     {

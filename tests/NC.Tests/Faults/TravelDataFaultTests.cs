@@ -5,7 +5,7 @@ using Xunit;
 
 namespace NC.Tests.Faults
 {
-    /// <summary>F5: the copy of a ride's TravelData keeps its fare and tip.</summary>
+    /// <summary>The copy of a ride's TravelData keeps its fare and tip.</summary>
     [Collection("engine")]
     public class TravelDataFaultTests : FaultTestBase
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace NC.Tests.Faults
 {
-    /// <summary>F10 toast text for a new place, F11 play time of 24 h or more, F13 thought brackets shown again.</summary>
+    /// <summary>The toast text for a new place, a play time of 24 h or more, the thought brackets shown again.</summary>
     [Collection("engine")]
     public class UIFaultTests : FaultTestBase
     {

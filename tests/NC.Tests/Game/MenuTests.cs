@@ -15,7 +15,7 @@ using Xunit;
 namespace NC.Tests.Game
 {
     /// <summary>
-    /// The boot, the splash screen and the main menu (A1–A3, A5, E1, I, J), played from the
+    /// The boot, the splash screen and the main menu, played from the
     /// player's input. The menus are driven with a gamepad's controls (fed by their names), the
     /// device whose input walks every menu without a pointer.
     /// </summary>

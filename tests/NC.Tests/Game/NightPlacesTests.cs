@@ -15,7 +15,7 @@ using Xunit;
 namespace NC.Tests.Game
 {
     /// <summary>
-    /// D8–D12, D14, D15, K1, M: the places and actions of a night (the gas station, the point of
+    /// The places and actions of a night (the gas station, the point of
     /// interest, the radio and the newspaper), running out of gas, the end of the shift, the game
     /// over and the last night's climax.
     /// </summary>

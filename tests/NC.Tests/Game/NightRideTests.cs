@@ -14,7 +14,7 @@ using Xunit;
 namespace NC.Tests.Game
 {
     /// <summary>
-    /// D3, D5, D6, D7, H, M: passengers pointed on the map, driven to, offered, and ridden through
+    /// Passengers pointed on the map, driven to, offered, and ridden through
     /// the dialog box; the triggers their dialogs hold reaching their effects.
     /// </summary>
     [Collection("engine")]

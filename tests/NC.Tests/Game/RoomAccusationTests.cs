@@ -11,7 +11,7 @@ using Xunit;
 
 namespace NC.Tests.Game
 {
-    /// <summary>The last night's accusation (F6): the cop asks for a name, the player points at a suspect card.</summary>
+    /// <summary>The last night's accusation: the cop asks for a name, the player points at a suspect card.</summary>
     [Collection("engine")]
     public class RoomAccusationTests : IDisposable
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace NC.Tests.Game
 {
     /// <summary>
-    /// F7: the room's notebook. Its pages are filled when the room starts; the page-turn animation's
+    /// The room's notebook. Its pages are filled when the room starts; the page-turn animation's
     /// events (raised by the engine from the clip, here called as the clip would) move the pages on.
     /// </summary>
     [Collection("engine")]

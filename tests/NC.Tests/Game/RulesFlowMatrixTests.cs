@@ -13,7 +13,7 @@ using Xunit;
 namespace NC.Tests.Game
 {
     /// <summary>
-    /// D4: the passengers offered by PassengersFlowMatrix.FetchNext, with the game's passengers and flow data.
+    /// The passengers offered by PassengersFlowMatrix.FetchNext, with the game's passengers and flow data.
     /// The roster is Ada (judge-related, serious), Bruno (funny), Chloe (touching), Dimitri (weird) and the cop
     /// (excluded from the matrix).
     /// </summary>

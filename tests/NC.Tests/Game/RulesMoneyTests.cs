@@ -13,7 +13,7 @@ using Xunit;
 namespace NC.Tests.Game
 {
     /// <summary>
-    /// D7/D8/D12 money rules with the game's MoneyProperties (2 per km; tips high 2, medium 1, low 0.5, none 0;
+    /// Money rules with the game's MoneyProperties (2 per km; tips high 2, medium 1, low 0.5, none 0;
     /// gas base 1.5, bands low -20..-10 %, regular -5..+5 %, high +20..+30 %; company cut 25 %, rent 25,
     /// car 35 + 0.5 per km) and the easy difficulty (tips x1.25, spending x0.8).
     /// </summary>

@@ -7,7 +7,7 @@ using Xunit;
 namespace NC.Tests.Game
 {
     /// <summary>
-    /// E2/B2: reveals in the passidex, the system reveals and the common data file, with the game's reveal
+    /// Reveals in the passidex, the system reveals and the common data file, with the game's reveal
     /// catalogue (system reveals 1-6, 11-13; one reveal for each of passengers 1-5).
     /// </summary>
     [Collection("engine")]

@@ -12,8 +12,8 @@ using Xunit;
 namespace NC.Tests.Game
 {
     /// <summary>
-    /// Save slots (B1), the common data and its settings (B2, A3), the UI strings (I1) and the
-    /// text size (J), through the managers the boot scene holds.
+    /// Save slots, the common data and its settings, the UI strings and the
+    /// text size, through the managers the boot scene holds.
     /// </summary>
     [Collection("engine")]
     public class SaveTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace NC.Tests.Game
 {
-    /// <summary>K3: the Stories episode, volume 1.</summary>
+    /// <summary>The Stories episode, volume 1.</summary>
     [Collection("engine")]
     public class StoriesTests
     {

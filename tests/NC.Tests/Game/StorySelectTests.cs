@@ -10,7 +10,7 @@ using Xunit;
 
 namespace NC.Tests.Game
 {
-    /// <summary>C1: a new game's investigation and difficulty, picked on the board with the pointer.</summary>
+    /// <summary>A new game's investigation and difficulty, picked on the board with the pointer.</summary>
     [Collection("engine")]
     public class StorySelectTests
     {
