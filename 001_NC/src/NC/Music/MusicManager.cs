@@ -266,20 +266,18 @@ namespace NC.Music
                 string trigger_key = music_name + "|" + param_name;
 
                 // Register a trigger param on our FMOD event. Not sure this is the right place to do this...?
-                {
-                    // Handles are stored per event and parameter name, and fetched again from the
-                    // current instance on every call.
-                    _event_instances[music_name].getParameter(param_name, out param);
+                // Handles are stored per event and parameter name, and fetched again from the
+                // current instance on every call.
+                _event_instances[music_name].getParameter(param_name, out param);
 
-                    if (param.isValid())
-                    {
-                        _triggers_dict[trigger_key] = param;
-                    }
-                    else
-                    {
-                        _triggers_dict.Remove(trigger_key);
-                        Debug.LogError("FMOD - Invalid param [" + param_name + "] for [" + music_name + "]");
-                    }
+                if (param.isValid())
+                {
+                    _triggers_dict[trigger_key] = param;
+                }
+                else
+                {
+                    _triggers_dict.Remove(trigger_key);
+                    Debug.LogError("FMOD - Invalid param [" + param_name + "] for [" + music_name + "]");
                 }
 
                 // Set the param for this trigger.
