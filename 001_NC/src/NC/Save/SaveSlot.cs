@@ -601,7 +601,7 @@ namespace NC.Save
 
 		public void RollbackNight()
 		{
-			// Passed nights are newest first, so this is the night just finished.
+			// Passed nights are newest first, so this is the night before the current one.
 			var previous_day = this._passed_nights.FirstOrDefault();
 			if( previous_day == null )
 			{
