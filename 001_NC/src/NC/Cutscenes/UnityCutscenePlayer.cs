@@ -133,32 +133,23 @@ namespace NC.Cutscenes
                 // Play may come before prepare completes; the ready state still waits for the
                 // prepare callback.
                 CutscenePlayer.instance._video_player.Play();
-                if (MusicManager.instance != null)
-                {
-                    if(!string.IsNullOrEmpty(this.specific_music_ref))
-                    {
-                        MusicManager.instance.PlayEventRef(this.specific_music_ref);
-                    }
-                    else if(!string.IsNullOrEmpty(this.cutscene.event_ref))
-                    {
-                        MusicManager.instance.PlayEventRef(this.cutscene.event_ref);
-                    }
-                }
             }
             else
             {
                 SetState(eState.ready);
                 CutscenePlayer.instance.ConfigureStaticRenderer(cutscene.media_static, Vector3.one);
-                if (MusicManager.instance != null)
+            }
+
+            // Music plays with a still image as with a video.
+            if (MusicManager.instance != null)
+            {
+                if(!string.IsNullOrEmpty(this.specific_music_ref))
                 {
-                    if(!string.IsNullOrEmpty(this.specific_music_ref))
-                    {
-                        MusicManager.instance.PlayEventRef(this.specific_music_ref);
-                    }
-                    else if(!string.IsNullOrEmpty(this.cutscene.event_ref))
-                    {
-                        MusicManager.instance.PlayEventRef(this.cutscene.event_ref);
-                    }
+                    MusicManager.instance.PlayEventRef(this.specific_music_ref);
+                }
+                else if(!string.IsNullOrEmpty(this.cutscene.event_ref))
+                {
+                    MusicManager.instance.PlayEventRef(this.cutscene.event_ref);
                 }
             }
         }
