@@ -23,7 +23,6 @@ namespace NC.Music
 
         //store sounds in a dictionary
         private Dictionary<string, EventInstance> _event_instances;
-        private Dictionary<string, ParameterInstance> _triggers_dict = null;
 
         //delays
         private Dictionary<string, float> _play_delay = null;
@@ -60,7 +59,6 @@ namespace NC.Music
             // Instances are keyed by a local name. PlayEventRef uses the FMOD path itself as that
             // name.
             _event_instances = new Dictionary<string, FMOD.Studio.EventInstance>();
-            _triggers_dict = new Dictionary<string, ParameterInstance>();
             _play_delay = new Dictionary<string, float>();
 
             // Gets a valid reference to the vcas
@@ -263,27 +261,19 @@ namespace NC.Music
 
             if (_event_instances.ContainsKey(music_name))
             {
-                string trigger_key = music_name + "|" + param_name;
-
-                // Register a trigger param on our FMOD event. Not sure this is the right place to do this...?
-                // Handles are stored per event and parameter name, and fetched again from the
-                // current instance on every call.
+                // The handle is fetched from the event's current instance on every call, so a
+                // replaced instance or another event with the same parameter name is never
+                // set through a stale handle.
                 _event_instances[music_name].getParameter(param_name, out param);
 
+                // Set the param for this trigger.
                 if (param.isValid())
                 {
-                    _triggers_dict[trigger_key] = param;
+                    param.setValue(value);
                 }
                 else
                 {
-                    _triggers_dict.Remove(trigger_key);
                     Debug.LogError("FMOD - Invalid param [" + param_name + "] for [" + music_name + "]");
-                }
-
-                // Set the param for this trigger.
-                if (_triggers_dict.ContainsKey(trigger_key))
-                {
-                    _triggers_dict[trigger_key].setValue(value);
                 }
             }
         }
