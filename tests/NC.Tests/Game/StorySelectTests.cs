@@ -33,9 +33,22 @@ namespace NC.Tests.Game
             StoryItem card = null;
             GameHarness.Until(() => (card = Object.FindObjectsOfType<StoryItem>().FirstOrDefault(c => !c.locked && which(c))) != null
                 && card.GetComponent<CanvasGroup>().alpha >= 1f, 10, what + " card shown");
+            PointAndValidate(card);
+        }
+
+        private static void PointAndValidate(StoryItem card)
+        {
             Input.MoveMouseTo(card.transform.position);
             GameHarness.Seconds(0.5f);
             GameHarness.Press("validate");
+        }
+
+        /// <summary>The investigation picked, up to the three difficulty cards shown.</summary>
+        private static void PickInvestigation()
+        {
+            Pick(c => c.data is InvestigationScript, "investigation");
+            GameHarness.Until(() => Object.FindObjectsOfType<StoryItem>().Count(c => c.data is EDifficulty && c.GetComponent<CanvasGroup>().alpha >= 1f) == 3,
+                10, "the three difficulty cards shown");
         }
 
         internal static void PickStory(EDifficulty difficulty)
@@ -62,13 +75,8 @@ namespace NC.Tests.Game
         public void Validating_the_chosen_investigation_again_leaves_the_difficulty_to_pick()
         {
             BootNewSlot();
-            Pick(c => c.data is InvestigationScript, "investigation");
-            GameHarness.Until(() => Object.FindObjectsOfType<StoryItem>().Count(c => c.data is EDifficulty && c.GetComponent<CanvasGroup>().alpha >= 1f) == 3,
-                10, "the three difficulty cards shown");
-            StoryItem chosen = Object.FindObjectsOfType<StoryItem>().First(c => c.locked);
-            Input.MoveMouseTo(chosen.transform.position);
-            GameHarness.Seconds(0.5f);
-            GameHarness.Press("validate");
+            PickInvestigation();
+            PointAndValidate(Object.FindObjectsOfType<StoryItem>().First(c => c.locked));
             GameHarness.Seconds(2);
             Pick(c => c.data is EDifficulty && (EDifficulty)c.data == EDifficulty.Easy, "difficulty");
 
@@ -81,9 +89,7 @@ namespace NC.Tests.Game
         public void Cancel_on_the_difficulty_step_goes_back_to_the_investigations()
         {
             BootNewSlot();
-            Pick(c => c.data is InvestigationScript, "investigation");
-            GameHarness.Until(() => Object.FindObjectsOfType<StoryItem>().Count(c => c.data is EDifficulty && c.GetComponent<CanvasGroup>().alpha >= 1f) == 3,
-                10, "the three difficulty cards shown");
+            PickInvestigation();
             GameHarness.Press("cancel");
             GameHarness.Until(() => Object.FindObjectsOfType<StoryItem>().Count(c => c.data is InvestigationScript) == 1
                 && !Object.FindObjectsOfType<StoryItem>().Any(c => c.data is EDifficulty), 10, "investigation cards back");
