@@ -1,13 +1,17 @@
+using System.Collections.Generic;
 using System.Linq;
 using NC.Accessibility;
 using NC.Dialogs;
 using NC.Game.Flow;
 using NC.Investigation;
+using NC.I18N;
 using NC.Map.UI;
 using NC.Music;
+using NC.Passengers;
 using NC.Save;
 using NC.Timeline;
 using NC.Utils;
+using Prompter.Runtime;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -51,6 +55,26 @@ namespace NC.Tests.Game
             Assert.True(night.fares > 0 && night.tips > 0);
             Assert.Equal(money + night.fares + night.tips + night.extra_profits, Save.money, 2);
             Assert.False(MusicManager.instance.IsSoundPlaying("passenger_music"));
+        }
+
+        /// <summary>At a first meeting the passenger's intro plays before the dialog: the ride's length counts both.</summary>
+        [Fact]
+        public void A_first_meeting_plays_the_intro_and_the_ride_length_adds_the_dialog_to_it()
+        {
+            NightPlay.StartNight();
+            DialogObjectScript intro = (DialogObjectScript)UnityEngine.AssetStore.Load(typeof(DialogObjectScript), "005_cop_lastnight");
+            foreach (PassengerObjectScript p in Configurator.instance.game_props.passengers.available_passengers)
+                p.intros = new List<DialogObjectScript> { intro };
+            DialogEncounter ride = null;
+            CarPassenger.instance.OnPassengerAttached += (e, p) => ride = e;
+
+            Meet(null, true);
+            GameHarness.Until(() => ride != null, 10, "the ride");
+
+            eLanguage lang = LocalizationManager.instance.current_language;
+            int lines = new PrompterStory(intro.GetDialog(lang)).GetLengthApprox(false, 8).lines + new PrompterStory(ride.dialog.GetDialog(lang)).GetLengthApprox(false, 8).lines;
+            Assert.True(CarPassenger.instance.is_dialog_intro);
+            Assert.Equal(lines, CarPassenger.instance.GetDialogLength(false).lines);
         }
 
         [Fact]

@@ -162,11 +162,11 @@ namespace NC.Passengers
                 // If we have an intro
                 if (encounter.intro != null)
                 {
-                    // The played story is the intro. A separate story is built from the intro's
+                    // The played story is the intro. A separate story is built from the main
                     // dialog only to estimate length until OnIntroDialogCompleted replaces it.
                     _intro_story = story;
                     _intro_length_start = _intro_story.GetLengthApprox(false, 8);
-                    _dialog_story = new PrompterStory(encounter.intro.GetDialog(lang), false);
+                    _dialog_story = encounter.dialog != null ? new PrompterStory(encounter.dialog.GetDialog(lang), false) : null;
                 }
 
                 // If we have a dialog
@@ -179,7 +179,7 @@ namespace NC.Passengers
 
                 // These start totals and the current totals refreshed in OnNextDialogLine feed
                 // GetDialogLength.
-                _dialog_length_start = _dialog_story.GetLengthApprox(false, 8);
+                _dialog_length_start = _dialog_story != null ? _dialog_story.GetLengthApprox(false, 8) : new DialogLength(0, 0, 0);
 
                 _intro_length_current = _intro_length_start;
                 _dialog_length_current = _dialog_length_start;
