@@ -88,6 +88,18 @@ namespace NC.Tests.Faults
         }
 
         [Fact]
+        public void UseClue_DocumentWhoseArtHasNoPrefab_AddsNoDocument()
+        {
+            FocusDocument(4f, 1f);
+            RoomInvestigationDesk desk = Object.FindObjectOfType<RoomInvestigationDesk>();
+            Configurator.instance.game_props.investigation.desk_items_prefabs = new DeskItemPrefab[0];
+
+            Call(desk, "UseClue", new InvestigationClue { id = "letter", art = "letter", type = EClueType.Document }, true, true);
+
+            Assert.Equal(0, desk.desk_document_count);
+        }
+
+        [Fact]
         public void Focus_PreviewShowsTheScaledCost()
         {
             // Cost 1 doubled: 2 of the 4 room blocks, so the preview covers half of the bar.

@@ -447,9 +447,9 @@ namespace NC.Room
         {
             if (clue.is_document)
             {
-                // CreateDocument can return null when the art has no prefab, and the next line
-                // would then throw.
+                // CreateDocument returns null when the art has no prefab: no document is added.
                 DeskItem doc = CreateDocument(clue);
+                if (doc == null) return;
 
                 doc.transform.parent = transform;
                 doc.transform.localPosition = Vector3.zero;
