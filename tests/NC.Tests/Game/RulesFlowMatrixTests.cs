@@ -164,6 +164,10 @@ namespace NC.Tests.Game
             // Soft skips give way when nobody else is left; forced ones don't.
             MetTonight("Bruno");
             Assert.Equal(when_all_met, FetchAll());
+
+            // Nor is a passenger that a hard filter leaves out someone else left.
+            Passenger("Bruno").time_range = new IntRange(1, 2);
+            Assert.Equal(when_all_met == null ? null : new[] { "Ada" }, FetchAll());
         }
 
         [Fact]

@@ -402,11 +402,10 @@ namespace NC.Passengers
 
             // Check if there's any passenger to skip or other passengers to pick and build final weights
             bool tryToSkipPass = false;
-            // Soft skips are applied only when at least one passenger is not on the try-to-skip
-            // list. If every available passenger is on it, none of them is removed, so a night
-            // rule alone never empties the pool. Passengers already at -1 still count towards this
-            // total.
-            if (totAvailablePassengers != _try_to_skip.Count)
+            // Soft skips are applied only when at least one passenger that no hard filter left out
+            // is not on the try-to-skip list. Otherwise none of them is removed, so a night rule
+            // alone never empties the pool.
+            if (_passengers_weights.Where((weight, i) => weight >= 0f && !_try_to_skip.Contains(i)).Any())
             {
                 tryToSkipPass = true;
                 // kick previous 
