@@ -23,7 +23,7 @@ namespace Prompter.Runtime
 		/// Is the story over
 		/// </summary>
 		/// <value><c>true</c> if this instance is over; otherwise, <c>false</c>.</value>
-		public bool is_over { get { return (started && !can_continue && (current_passage == null || current_passage.choices == null || current_passage.choices.Count == 0)); } }
+		public bool is_over { get { return (started && !can_continue && (_ending_chosen || current_passage == null || current_passage.choices == null || current_passage.choices.Count == 0)); } }
 
 		/// <summary>
 		/// Can we continue in the story.
@@ -90,6 +90,11 @@ namespace Prompter.Runtime
 		/// Dialog history.
 		/// </summary>
 		private DialogHistory _history = null;
+
+		/// <summary>
+		/// An ending choice was taken: the story is over although its passage has choices.
+		/// </summary>
+		private bool _ending_chosen = false;
 
 		#endregion
 
@@ -283,6 +288,7 @@ namespace Prompter.Runtime
 				return;
 
 			can_continue = true;
+			_ending_chosen = false;
 
 			current_passage = passage_section;
 			
@@ -482,7 +488,10 @@ namespace Prompter.Runtime
 					}
 				}
 				else
+				{
 					can_continue = false;
+					_ending_chosen = true;
+				}
 			}
 		}
 
@@ -513,6 +522,7 @@ namespace Prompter.Runtime
 					{
 						if(choices[idx].IsEnding()){
 							can_continue = false;
+							_ending_chosen = true;
 							return;
 						}
 

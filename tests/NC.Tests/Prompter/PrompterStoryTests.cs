@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Prompter.Runtime;
 using PrompterCompiler.Parser;
 using Xunit;
@@ -61,6 +62,22 @@ namespace NC.Tests
             Assert.Equal("Suit yourself.\n...\n", story.GetCompleteText());
             Assert.True(story.is_over);
             Assert.Null(story.GetNextLine());
+        }
+
+        [Theory]
+        [InlineData("index")]
+        [InlineData("text")]
+        public void EndingChoice_EndsTheStory(string by)
+        {
+            PrompterStory story = StartStory(Load("cab"));
+            story.GetCompleteText();
+            // The compiler writes no ending choice; a serialized dialog may hold one.
+            typeof(ChoiceSection).GetField("_ending", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(story.GetChoices()[1], true);
+            if (by == "index") { story.ChooseAnswer(1); }
+            else { story.ChooseAnswer("Mind your business."); }
+
+            Assert.False(story.can_continue);
+            Assert.True(story.is_over);
         }
 
         [Theory]
